@@ -1,0 +1,7 @@
+namespace Talvitec.Common
+{
+    public interface IAppVersionProvider
+    {
+        string AppVersion { get; }
+    }
+}

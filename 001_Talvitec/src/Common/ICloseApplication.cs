@@ -1,0 +1,7 @@
+namespace Talvitec.Common
+{
+    public interface ICloseApplication
+    {
+        void closeApplication();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Talvitec.Common
+{
+    public interface ICustomAlert
+    {
+        string ShowAlert(string message,string title);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Talvitec.Common
+{
+    public interface IDeviceIdentity
+    {
+        string DeviceId { get; }
+        string PushTokenKey { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace Talvitec.Common
+{
+    public interface IRemoteConfigurationService
+    {
+        Task FetchAndActivateAsync();
+        Task<TInput> GetAsync<TInput>(string key);
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Talvitec.Common
+{
+    public class KeyboardView : Grid
+    {
+        public KeyboardView()
+        {
+        }
+    }
+}

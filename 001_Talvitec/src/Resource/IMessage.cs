@@ -1,0 +1,7 @@
+namespace Talvitec.Resource
+{
+    public interface IMessage
+    {
+        void ToastMessage(string message = "");
+    }
+}

@@ -1,0 +1,16 @@
+using Talvitec.Common;
+using Newtonsoft.Json;
+using Talvitec.Model;
+using Talvitec.Resource;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Talvitec.ResponseModel.Recharge;
+using Talvitec.ResponseModel.Product;
+using Talvitec.Database;
+
+namespace Talvitec.Views.Shoppingcart
+{
+    public partial class Cart : ContentPage
+    {
+    }
+}
