@@ -56,5 +56,37 @@ namespace Talvitec.Common
             [Description("2")]
             HD = 2
         }
+
+        public enum NotificationType
+        {
+            NewData = 1,
+            LowData = 2,
+            Offer = 3,
+            CapDetails = 4,
+            BasePlan = 5,
+            MyPlan = 6,
+            NewRelease = 7,
+            ForceUpdate = 8
+        }
+
+        /// <summary>
+        /// InActive is CUST_STATUS "1"; Inactive is a pack flag (IsPackDisabled, IsChurnPack,
+        /// IsMarketPack) of 0.
+        /// </summary>
+        public enum ProductStatus
+        {
+            Inactive = 0,
+            InActive = 1
+        }
+
+        /// <summary>
+        /// PackStatus of a base pack change: 0 cancel, 1 new pack, 2 free-to-air.
+        /// </summary>
+        public enum AddToCart
+        {
+            Cancel = 0,
+            AddToCart = 1,
+            AddToCartSwitch = 2
+        }
     }
 }

@@ -1,6 +1,4 @@
-using Talvitec.CustomControl;
 using Talvitec.Resource;
-using Talvitec.Views.CustomErrors;
 using System;
 using Xamarin.Forms;
 
