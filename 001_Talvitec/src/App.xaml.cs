@@ -1,11 +1,8 @@
 using Talvitec.Base_Plan;
 using Talvitec.Common;
-using Talvitec.Common.DeviceIdentity;
-using Talvitec.Common.IUCVaildator;
 using Talvitec.Data;
 using Talvitec.Model;
 using Talvitec.RechargeModule;
-using Talvitec.ReusePartialView;
 using Talvitec.PackagePage;
 using Talvitec.Resource;
 using Talvitec.Services;
@@ -13,7 +10,6 @@ using Talvitec.SubscribedPacks;
 using Talvitec.Views;
 using Talvitec.Views.Home;
 using Talvitec.Views.Login;
-using Talvitec.Views.Payment;
 using Talvitec.Views.Popups;
 using Talvitec.Views.Recharge;
 using System;
@@ -95,9 +91,7 @@ namespace Talvitec
             // These flags are cleared on every start, so they only hold for the current run.
             Preferences.Remove("passwordExist");
             Preferences.Remove("UnSubscribepasswordExist");
-            // The resource value is lower-cased but the stored password is not. A stored password
-            // only counts as the default when it is already in lower case.
-            if (password == resourceManager.GetString("UserDefaultPassword").ToLower())
+            if (password.ToLower() == resourceManager.GetString("UserDefaultPassword").ToLower())
             {
                 IsDefaultPassword = true;
             }

@@ -1,10 +1,7 @@
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using Talvitec.Models;
 using Talvitec.Services;
 using Talvitec.Common;
-using Talvitec.Common.DeviceIdentity;
-using Talvitec.Common.IUCVaildator;
 using Talvitec.Data;
 using Talvitec.Model;
 using Talvitec.Resource;
@@ -17,7 +14,6 @@ using System.Resources;
 using System.Threading.Tasks;
 using System.Reflection;
 using Talvitec.Views.Home;
-using Talvitec.Common.ResourceManger;
 using Xamarin.Forms;
 using TabbedPage = Xamarin.Forms.TabbedPage;
 using Color = Xamarin.Forms.Color;

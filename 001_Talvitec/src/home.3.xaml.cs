@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Services;
 using Talvitec.Common;
-using Talvitec.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

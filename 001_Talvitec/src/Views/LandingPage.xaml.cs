@@ -1,10 +1,7 @@
 using Talvitec.Common;
-using Talvitec.DAL;
 using Talvitec.Model;
-using Talvitec.Model.WathcAndDoNew;
 using Talvitec.Resource;
 using Talvitec.Views.Login;
-using Talvitec.Views.NewPackagePurchase;
 using Talvitec.Views.Profile;
 using System;
 using System.Collections.Generic;

@@ -167,7 +167,7 @@ namespace Talvitec.Views.Login
                                 if (connection == NetworkAccess.Internet)
                                 {
                                     userPassword = await _loginAPIService.GetUserPasswordAsync(smcNumber);
-                                    if (userPasswordDto != null && userPasswordDto.PostStatus)
+                                    if (userPassword != null && userPassword.PostStatus)
                                     {
                                         // Clearing this key removes the stored "passwordExist"
                                         // flag.

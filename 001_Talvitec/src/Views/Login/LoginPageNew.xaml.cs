@@ -10,7 +10,6 @@ using Talvitec.Views.Popups;
 using Rg.Plugins.Popup.Services;
 using System.Threading.Tasks;
 using Talvitec.Views.Recharge;
-using Talvitec.DataAccess.SQLite;
 using Talvitec.Views.Home;
 using PackageModuleHome = Talvitec.PackagePage.PackagePage;
 using RechargeModuleView = Talvitec.RechargeModule.RechargeView;
@@ -19,6 +18,7 @@ using System.Diagnostics;
 using Talvitec.Model;
 namespace Talvitec.Views.Login
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class LoginPageNew : ContentPage
     {
         private readonly LoginAPIServices _loginAPIServices;
@@ -303,7 +303,7 @@ namespace Talvitec.Views.Login
                 if (IsDefaultPassword)
                 {
                     IsFirstPage = false;
-                    nextpage = new ChangePassword(IsFirstPage: true);
+                    nextpage = new ChangePassword(true);
                     setBusyStateOff();
                 }
                 else

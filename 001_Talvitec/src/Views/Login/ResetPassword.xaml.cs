@@ -30,9 +30,7 @@ namespace Talvitec.Views.Login
         public ResetPassword()
         {
             InitializeComponent();
-            // Throws if "RMN" has not been set in the application properties before this page is
-            // opened.
-            PhoneNumber.Text = (string)App.Current.Properties["RMN"];
+            PhoneNumber.Text = Preferences.Get("RMN", "");
             _loginAPIService = new LoginAPIServices();
             // Shows the password rule as a hint before the first try; validation errors later
             // reuse the same label.

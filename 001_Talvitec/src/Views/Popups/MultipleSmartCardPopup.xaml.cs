@@ -171,8 +171,8 @@ namespace Talvitec.Views.Popups
             {
                 if(IsMultipleSMC)
                 {
-                    await PopupNavigation.Instance.PushAsync(new MultipleSmartCardPopup(Login_details.smartcardList), true);
                     await PopupNavigation.Instance.PopAsync(true);
+                    await PopupNavigation.Instance.PushAsync(new MultipleSmartCardPopup(Login_details.smartcardList), true);
                 }
                 else
                 {

@@ -134,7 +134,7 @@ namespace Talvitec.Views.Popups
                         Preferences.Set("passwordExist", resourceManager.GetString("passwordExist"));
                         var user = new LoginDetailsOutputDto();
                         user = await App.Database.GetLoginDetails();
-                        var Myprofile = new Profile();
+                        var Myprofile = new Talvitec.Profile();
                         Myprofile.BindingContext = user;
                         await Navigation.PushModalAsync(Myprofile);
                         await PopupNavigation.Instance.PopAsync(true);

@@ -17,7 +17,6 @@ using Talvitec.Views.Login;
 namespace Talvitec.Views.Popups
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	[XamlFilePath("Views\\Popups\\VerificationSecurityCode.xaml")]
 	public partial class VerificationSecurityCode : PopupPage
 	{
 		readonly LoginAPIServices _loginAPIServices;

@@ -1,7 +1,6 @@
 using Rg.Plugins.Popup.Pages;
 using System;
 using Talvitec.Login;
-using Talvitec.Views.HelpView;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -12,7 +11,6 @@ using static Rg.Plugins.Popup.Animations.MoveAnimation;
 using Talvitec.Services;
 using Talvitec.Model;
 using System.Threading.Tasks;
-using Talvitec.Views.GeneralPopUp;
 using Talvitec.Resource;
 using System.Resources;
 using System.Reflection;
