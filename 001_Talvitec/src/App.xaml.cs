@@ -91,7 +91,9 @@ namespace Talvitec
             // These flags are cleared on every start, so they only hold for the current run.
             Preferences.Remove("passwordExist");
             Preferences.Remove("UnSubscribepasswordExist");
-            if (password.ToLower() == resourceManager.GetString("UserDefaultPassword").ToLower())
+            // The resource value is lower-cased but the stored password is not. A stored password
+            // only counts as the default when it is already in lower case.
+            if (password == resourceManager.GetString("UserDefaultPassword").ToLower())
             {
                 IsDefaultPassword = true;
             }
