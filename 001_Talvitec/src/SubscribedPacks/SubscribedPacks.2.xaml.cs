@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Talvitec.Common;
-using Talvitec.Helpers;
 using Talvitec.Model;
 using Talvitec.Resource;
 using Talvitec.Shoppingcart;
@@ -13,7 +12,6 @@ using static Xamarin.Forms.Internals.Profile;
 using Rg.Plugins.Popup.Services;
 using Newtonsoft.Json;
 using Talvitec.Views.Package.PackageDetailAnimationPage;
-using Talvitec.Views.LoginPages;
 
 namespace Talvitec.SubscribedPacks
 {

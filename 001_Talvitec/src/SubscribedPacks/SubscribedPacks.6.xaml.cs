@@ -8,16 +8,15 @@ namespace Talvitec.SubscribedPacks
     {
         /// <summary>
         /// Builds the card template in code rather than XAML. Every binding path below resolves
-        /// against the item object of gridView's ItemsSource, so the item type must expose each
+        /// against the item object of BroadcasterPacksList's ItemsSource, so the item type must expose each
         /// named property or that field stays empty or keeps its default.
         /// </summary>
-        public SubscribedPacks()
+        private DataTemplate CreateBroadcasterPackTemplate()
         {
-            InitializeComponent();
 
             // The factory runs once per cell the list creates, so each card gets its own gesture
             // recognizer, buttons and labels; none of these views are shared between rows.
-            gridView.ItemTemplate = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 TapGestureRecognizer tappedEvent = new TapGestureRecognizer();
                 tappedEvent.Tapped += BroadcasterSpecificLanguageList_Tapped;

@@ -8,6 +8,7 @@ namespace Talvitec.SubscribedPacks
     {
         private sealed partial class ei
         {
+            internal SubscribedPacks root;
             /// <summary>
             /// Builds one list cell in code: a 2:5 star grid with the logo on the left and, on the
             /// right, a header row (name plus action buttons) above a price and status block. Each

@@ -1,13 +1,11 @@
 using Rg.Plugins.Popup.Extensions;
 using Talvitec.Resource;
-using Talvitec.SubscribedChannelPopup;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Talvitec.SubscribedPacks
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubscribedPacks : ContentPage
     {
         /// <summary>

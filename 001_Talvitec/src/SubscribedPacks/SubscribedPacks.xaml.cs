@@ -119,6 +119,9 @@ namespace Talvitec.SubscribedPacks
             // The parameterless form opens without a target group, so after loading it expands the
             // first group that has items.
             InitializeComponent();
+            TalvitecBouquestlist.ItemTemplate = new DataTemplate(CreateSubscribedPackCell);
+            BroadcasterPacksList.ItemTemplate = CreateBroadcasterPackTemplate();
+            AlacartePacksList.ItemTemplate = new DataTemplate(new ei { root = this }.LoadDataTemplate);
             _loginAPIServices = new LoginAPIServices();
             _packagesAPIService = new PackagesAPIServices();            
             SetCartBadge();
@@ -131,6 +134,9 @@ namespace Talvitec.SubscribedPacks
         public SubscribedPacks(bool IsEnable, string AddOnsType)
         {
             InitializeComponent();
+            TalvitecBouquestlist.ItemTemplate = new DataTemplate(CreateSubscribedPackCell);
+            BroadcasterPacksList.ItemTemplate = CreateBroadcasterPackTemplate();
+            AlacartePacksList.ItemTemplate = new DataTemplate(new ei { root = this }.LoadDataTemplate);
             addOnsType = AddOnsType;            
             _loginAPIServices = new LoginAPIServices();
             _packagesAPIService = new PackagesAPIServices();            

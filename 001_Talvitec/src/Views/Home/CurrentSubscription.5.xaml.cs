@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Talvitec.Views.Home
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CurrentSubscription : ContentPage
     {
         /// <summary>

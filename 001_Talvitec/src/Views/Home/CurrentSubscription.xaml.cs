@@ -1,8 +1,6 @@
 using Rg.Plugins.Popup.Extensions;
 using Talvitec.Model;
 using Talvitec.Services;
-using Talvitec.Utill;
-using Talvitec.Views.Magazine;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -39,6 +37,8 @@ namespace Talvitec.Views.Home
         public CurrentSubscription()
         {
             InitializeComponent();
+            Activelist.ItemTemplate = new DataTemplate(CreatePackageCell);
+            Inactivelist.ItemTemplate = CreatePackageItemTemplate();
             _packagesAPIService = new PackagesAPIServices(); 
             _rechargeAPIService = new RechargeAPIServices();
             ActiveList = new List<AddOnDetail>();

@@ -4,9 +4,6 @@ using Talvitec.Model;
 using Talvitec.Resource;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using Talvitec.ResponseModel.Recharge;
-using Talvitec.ResponseModel.Product;
-using Talvitec.Database;
 
 namespace Talvitec.Views.Shoppingcart
 {

@@ -2,10 +2,7 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Talvitec.Common;
-using Talvitec.Models;
 using Talvitec.Services;
-using Talvitec.Service.Implementation;
-using Talvitec.View.PopUp;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

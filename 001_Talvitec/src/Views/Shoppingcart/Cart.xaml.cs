@@ -1,11 +1,9 @@
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Talvitec.Common;
-using Talvitec.Data.DataInterface;
 using Talvitec.Model;
 using Talvitec.Resource;
 using Talvitec.Services;
-using Talvitec.Views.Dashboard;
 using Talvitec.Views.Popups;
 using Talvitec.Views.Recharge;
 using System;
@@ -47,6 +45,7 @@ namespace Talvitec.Views.Shoppingcart
             InitializeComponent();
             loginDetailsOutput = App.Database.GetLoginDetails().Result;
             SetCart();
+            cartList.ItemTemplate = CreateCartItemTemplate();
             cartList.ItemsSource = Cartlist;
             string label = Cartlist.Count > 1 ? resourceManager.GetString("Package_small") + "s" : resourceManager.GetString("Package_small");
             cardCount.Text = Cartlist.Count.ToString() + " " + label;
