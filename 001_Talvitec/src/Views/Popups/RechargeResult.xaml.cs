@@ -44,9 +44,8 @@ namespace Talvitec.Views.Popups
                 }
             }
 
-            // Both branches give the same plural text, so one package reads "1 packages
-            // successfully processed".
-            purchasedpackcount.Text = successlist.Count() > 1 ? successlist.Count().ToString() + " packages successfully processed" : successlist.Count().ToString() + " packages successfully processed";
+            // One package reads "1 package successfully processed", as the failed line does.
+            purchasedpackcount.Text = successlist.Count() > 1 ? successlist.Count().ToString() + " packages successfully processed" : successlist.Count().ToString() + " package successfully processed";
             Failedpackcount.Text = failedlist.Count() > 1 ? failedlist.Count().ToString() + " packages failed" : failedlist.Count().ToString() + " package failed";
             ListAddOnsuccess.ItemsSource = successlist;
             ListAddOnfailed.ItemsSource = failedlist;

@@ -302,8 +302,8 @@ namespace Talvitec.Views.Shoppingcart
 						page = new Views.Recharge.Payments(Convert.ToString(TotalPrice.Gross), JsonConvert.SerializeObject(rechargepacks), Convert.ToString(TotalPrice.Gross), false);
 					}
 					await Navigation.PushModalAsync(page);
-					ProgressBarLoader.SetBusyStateOff();
 				}
+				ProgressBarLoader.SetBusyStateOff();
 			}
 			rechargeButton.IsEnabled = true;
 		}
