@@ -341,13 +341,13 @@ public partial class Api
         return true;
     }
 
-    /// <summary>Ends a subscription and gives back the unused days of its current month.</summary>
+    /// <summary>Ends a subscription and gives back its unused days (at most what its cycle cost).</summary>
     void Unsubscribe(Subscriber s, Sub sub, Item item)
     {
         s.subs.Remove(sub);
-        double days = Math.Min((sub.end - DateTime.Today).TotalDays, 30);
+        double days = (sub.end - DateTime.Today).TotalDays;
         if (days > 0)
-            db.Book(s, Math.Round(db.WithGst(item.price) * days / 30, 2), "Refund " + item.name, true);
+            db.Book(s, Math.Min(Math.Round(db.WithGst(item.price) * days / 30, 2), Cost(item, sub.cycle)), "Refund " + item.name, true);
         else
             Log.Write($"{s.smc}: {item.name} removed");
     }
