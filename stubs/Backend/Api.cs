@@ -2,10 +2,10 @@
 // dispatched on the last path segment; each answer uses the envelope the app's service for it parses
 // (quirks included: "Responce", "Sucess", "Data"). Account, help, home and recharge endpoints are here,
 // the package endpoints in Packs.cs.
+using System.Globalization;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 
 namespace Talvitec.Backend;
@@ -126,8 +126,10 @@ public partial class Api
 
     static JsonArray Copy(JsonArray a) => a.DeepClone().AsArray();
 
-    static List<T> Parse<T>(string json) =>
-        JsonSerializer.Deserialize<List<T>>(string.IsNullOrWhiteSpace(json) ? "[]" : json, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+    /// <summary>The objects of a JSON list the app sent; S and N read a field whether it came as text or number.</summary>
+    static List<JsonObject> Rows(string json) => string.IsNullOrWhiteSpace(json) ? new() : JsonNode.Parse(json).AsArray().OfType<JsonObject>().ToList();
+    static string S(JsonObject o, string key) => o[key]?.ToString() ?? "";
+    static int N(JsonObject o, string key) => double.TryParse(S(o, key), NumberStyles.Float, Store.Inv, out var v) ? (int)v : 0;
 
     static string Money(double v) => Store.Money(v);
 
@@ -357,17 +359,12 @@ public partial class Api
         var s = db.BySmc(P(1));
         if (s == null)
             return Fail("Invalid smart card number");
-        var rows = Parse<AddonIn>(P(0)).Select(a => (a, item: db.FindPoid(a.Addon_poid)));
-        return Ok(Arr(rows.ToList(), r => new JsonObject
+        return Ok(Arr(Rows(P(0)), a => new JsonObject
         {
-            ["Addon_Name"] = r.item?.name ?? r.a.Addon_name,
-            ["Result"] = r.item == null ? "Not available" : Buy(s, r.item, int.TryParse(r.a.Addon_Cycle, out var c) ? c : 1, "Purchase") ? "Added successfully" : "Insufficient balance",
+            ["Addon_Name"] = db.FindPoid(S(a, "Addon_poid"))?.name ?? S(a, "Addon_name"),
+            ["Result"] = db.FindPoid(S(a, "Addon_poid")) is not { } item ? "Not available" : Buy(s, item, N(a, "Addon_Cycle"), "Purchase") ? "Added successfully" : "Insufficient balance",
         }));
     }
-
-    record AddonIn(string Addon_name, string Addon_poid, string Addon_Cycle, string Addon_amount);
-    record CartIn(int Addon_id, int Addon_cycle, string Type);
-    record CalcIn(int PackageId, string Addon_name, string Addon_poid, int Addon_amount, string Addon_Cycle, string Addon_type);
 
     /// <summary>The account's whole new set of packs: "E" keeps what it holds (or buys what it lacks), "R" renews,
     /// and a held pack left out is unsubscribed. Charged from the wallet with GST.</summary>
@@ -376,24 +373,24 @@ public partial class Api
         var s = db.BySmc(P(2));
         if (s == null)
             return Fail("Invalid smart card number");
-        var wanted = Parse<CartIn>(P(0)).Concat(Parse<CartIn>(P(1))).Select(w => (w, item: db.Find(w.Addon_id))).ToList();
+        var wanted = Rows(P(0)).Concat(Rows(P(1))).Select(w => (w: (id: N(w, "Addon_id"), cycle: N(w, "Addon_cycle"), type: S(w, "Type")), item: db.Find(N(w, "Addon_id")))).ToList();
         bool Holds(Item i) => i.kind == "pack" ? s.plan == i.id && s.Active : s.subs.Any(b => b.id == i.id && b.end >= DateTime.Today);
-        var buy = wanted.Where(x => x.item != null && (x.w.Type == "R" || !Holds(x.item))).ToList();
-        if (buy.Sum(x => Cost(x.item, x.w.Addon_cycle)) > s.balance + 0.01)
+        var buy = wanted.Where(x => x.item != null && (x.w.type == "R" || !Holds(x.item))).ToList();
+        if (buy.Sum(x => Cost(x.item, x.w.cycle)) > s.balance + 0.01)
             return Fail("Insufficient balance in your wallet");
         var results = new JsonArray();
-        foreach (var sub in s.subs.Where(b => wanted.All(x => x.w.Addon_id != b.id)).ToList())
+        foreach (var sub in s.subs.Where(b => wanted.All(x => x.w.id != b.id)).ToList())
         {
             var item = db.Find(sub.id);
             Unsubscribe(s, sub, item);
             results.Add(new JsonObject { ["Addon_Name"] = item.name, ["Result"] = "Removed successfully" });
         }
         foreach (var x in wanted.Where(x => x.item == null))
-            results.Add(new JsonObject { ["Addon_Name"] = x.w.Addon_id.ToString(), ["Result"] = "Pack not available" });
+            results.Add(new JsonObject { ["Addon_Name"] = x.w.id.ToString(), ["Result"] = "Pack not available" });
         foreach (var (w, item) in buy)
         {
             bool renew = Holds(item);
-            Buy(s, item, w.Addon_cycle, renew ? "Renewal" : "Purchase");
+            Buy(s, item, w.cycle, renew ? "Renewal" : "Purchase");
             results.Add(new JsonObject { ["Addon_Name"] = item.name, ["Result"] = renew ? "Renewed successfully" : "Added successfully" });
         }
         return Ok(results);
@@ -402,8 +399,7 @@ public partial class Api
     /// <summary>Cart totals: pack prices for their cycles, GST on them, less the wallet when it is used.</summary>
     JsonNode CartCalculation()
     {
-        var lines = Parse<CalcIn>(P(0));
-        double price = lines.Sum(l => db.Find(l.PackageId) is { } i ? i.price * Math.Max(int.TryParse(l.Addon_Cycle, out var c) ? c : 1, 1) : l.Addon_amount);
+        double price = Rows(P(0)).Sum(l => db.Find(N(l, "PackageId")) is { } i ? i.price * Math.Max(N(l, "Addon_Cycle"), 1) : N(l, "Addon_amount"));
         double.TryParse(P(1), Store.Inv, out var balance);
         double gst = Math.Round(price * db.gstPercent / 100, 2), payable = price + gst;
         double grand = P(2) == "true" ? Math.Max(0, payable - balance) : payable;
@@ -467,9 +463,9 @@ public partial class Api
             .Select(d => double.Parse((string)d["Cashback"], Store.Inv)).DefaultIfEmpty(0).Max();
         if (p.cashback > 0)
             db.Book(s, p.cashback, "Cashback", true);
-        var packs = p.poiddtls.TrimStart().StartsWith("[") ? Parse<CalcIn>(p.poiddtls) : new();
+        var packs = p.poiddtls.TrimStart().StartsWith("[") ? Rows(p.poiddtls) : new();
         foreach (var line in packs)
-            if (db.Find(line.PackageId) is { } item && !Buy(s, item, int.TryParse(line.Addon_Cycle, out var c) ? c : 1, "Recharge of"))
+            if (db.Find(N(line, "PackageId")) is { } item && !Buy(s, item, N(line, "Addon_Cycle"), "Recharge of"))
                 Log.Write($"payment {p.tid}: balance too low for {item.name}");
         if (!packs.Any() && !s.Active && db.Find(s.plan) is { } plan)
             Buy(s, plan, 1, "Renewal");
