@@ -10,6 +10,7 @@ dir="$(mktemp -d "${TMPDIR:-/tmp}/talvitec-backend.XXXXXX")"
 dotnet build "$here/Backend/Backend.csproj" -nologo -v q -o "$dir/bin" >"$dir/build.log" 2>&1 || { cat "$dir/build.log" >&2; exit 1; }
 dotnet "$dir/bin/Backend.dll" --dir "$dir" >"$dir/backend.log" 2>&1 &
 pid=$!
+trap 'kill "$pid" 2>/dev/null' EXIT
 for _ in $(seq 1 300); do
   [ -s "$dir/ca.pem" ] && break
   kill -0 "$pid" 2>/dev/null || { cat "$dir/backend.log" >&2; exit 1; }
@@ -25,4 +26,6 @@ echo "with-backend: servers' stand-in on $TALVITEC_BACKEND, log in $TALVITEC_BAC
 status=$?
 kill "$pid" 2>/dev/null
 wait "$pid" 2>/dev/null
+# The log stays for a failed command, to see what the servers were asked.
+if [ "$status" -eq 0 ]; then rm -rf "$dir"; else echo "with-backend: exit $status; servers' log kept in $dir/backend.log" >&2; fi
 exit $status
