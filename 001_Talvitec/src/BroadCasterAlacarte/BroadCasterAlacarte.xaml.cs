@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Talvitec.BaseController;
 using Talvitec.Common;
 using Talvitec.Model;
 using Talvitec.Resource;
 using Talvitec.Services;
 using Talvitec.Shoppingcart;
-using Talvitec.Enum;
 
 namespace Talvitec.BroadCasterAlacarte
 {

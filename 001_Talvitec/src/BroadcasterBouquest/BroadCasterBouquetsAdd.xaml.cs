@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Talvitec.Common;
-using Talvitec.CustomControls;
 using Talvitec.Model;
 using Talvitec.Resource;
 using Talvitec.Services;

@@ -17,6 +17,7 @@ namespace Talvitec.Model
         public string ImageUrl { get; set; }
         public Xamarin.Forms.ImageSource MemoryStreamImageUrl { get; set; }
         public string ChannelName { get; set; }
+        public string Poid { get; set; }
         public bool IsChannelUpdated { get; set; }
         public bool IsChannelSelected { get; set; }
         /// <summary>

@@ -2,7 +2,6 @@ using Rg.Plugins.Popup.Services;
 using Talvitec.Common;
 using Talvitec.Model;
 using Talvitec.Package;
-using Talvitec.PackageChange;
 using Talvitec.Views;
 using Talvitec.Views.Popups;
 using Talvitec.Resource;

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using Talvitec.Model;
 using Talvitec.Resource;
 using System.Collections.Generic;
-using Talvitec.Helpers;
 using System.Resources;
 using Xamarin.Essentials;
 using System.Reflection;

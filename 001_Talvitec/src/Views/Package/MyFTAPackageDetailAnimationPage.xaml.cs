@@ -152,6 +152,7 @@ namespace Talvitec.Views.Package {
                             IsDefaultChannel = item.Poid == "0" && item.ChannelSelectStatus == "1",
                             IsChannelSelected = item.ChannelSelectStatus == "1" && item.Poid != "0",
                             MemoryStreamImageUrl = item.MemoryStreamChannelLogoURL,
+                            Poid = item.Poid,
                             ChannelName = item.ChannelName
                         };
                         ItemSet.Add(itemSet);
@@ -162,6 +163,7 @@ namespace Talvitec.Views.Package {
                             IsChannelUpdated = item.IsChannelUpdated,
                             IsChannelSelected = item.IsChannelSelected,
                             MemoryStreamImageUrl = item.MemoryStreamChannelLogoURL,
+                            Poid = item.Poid,
                             ChannelName = item.ChannelName
                         };
                         ItemSet.Add(itemSet);

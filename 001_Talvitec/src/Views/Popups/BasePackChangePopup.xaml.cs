@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Talvitec.Common;
 using Talvitec.Model;
-using Talvitec.Views.Subscribe;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,14 +1,8 @@
 using Newtonsoft.Json;
-using SoltaRia.Model.DigitalHome;
-using Rg.Plugins.Popup.Infrastructure;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Talvitec.Common;
-using Talvitec.DigitalHome.Views;
-using Talvitec.Helper;
-using Talvitec.LiveTV;
 using Talvitec.Model;
-using Talvitec.MyTVPhones.Views;
 using Talvitec.SubscribedPacks;
 using Talvitec.Resource;
 using Talvitec.Services;

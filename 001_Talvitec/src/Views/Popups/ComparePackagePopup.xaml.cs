@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Animations;
 using Talvitec.Model;
-using Talvitec.DB;
 using Talvitec.Common;
 
 namespace Talvitec.Views.Popups

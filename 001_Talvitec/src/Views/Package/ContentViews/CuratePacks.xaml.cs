@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Talvitec.Common;
-using Talvitec.Helpers;
 using Talvitec.Model;
 using Talvitec.Package;
 using Talvitec.Resource;

@@ -2,7 +2,6 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
 {
     using AiForms.Layouts;
     using Newtonsoft.Json;
-    using Renderers;
     using Rg.Plugins.Popup.Services;
     using Talvitec.Model;
     using Talvitec.Resource;

@@ -1,6 +1,5 @@
 using Talvitec.Common;
 using Talvitec.Model;
-using Talvitec.Model.CustomerEquipmentTypeAPIModels;
 using Talvitec.Resource;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
