@@ -9,6 +9,9 @@ using System.Threading.Tasks;
 using Talvitec.Services;
 using Xunit;
 
+// Preferences and App.Database are one store for the whole process, as on a phone.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Talvitec.Tests
 {
     public class BackendRulesTests
@@ -31,6 +34,8 @@ namespace Talvitec.Tests
             var r = await login.LoginAync("1000000001", "01");
             Assert.True(r.PostStatus);
             Assert.Equal(("9000000001", "CR-1001", "0"), (r.CUST_RMN, r.CUST_CRID, r.CUST_STATUS));
+            // The record is cached for the pages that read it back.
+            Assert.Equal("9000000001", (await App.Database.GetLoginDetails()).CUST_RMN);
         }
 
         [Fact]
