@@ -65,6 +65,9 @@ namespace Rg.Plugins.Popup.Pages
 
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
 
+        /// <summary>Back is not handled by default, so Popup.SendBackPressed closes the popup.</summary>
+        protected override bool OnBackButtonPressed() => false;
+
         /// <summary>A tap outside the popup: closes it when OnBackgroundClicked says so.</summary>
         public async Task SendBackgroundClick()
         {
