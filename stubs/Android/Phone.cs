@@ -249,7 +249,11 @@ namespace Android.StandIn
             WaitSettled();
             if (Closed) return printed;
             lock (output) { output.WriteLine("> " + command); output.Flush(); }
-            Ui.Invoke(() => Execute(command.Trim()));
+            Ui.Invoke(() =>
+            {
+                try { Execute(command.Trim()); }
+                catch (Exception e) { Crash(e); }
+            });
             return WaitSettled();
         }
 
@@ -266,7 +270,7 @@ namespace Android.StandIn
                 if (httpInFlight <= 0 && launching <= 0 && Ui.IdleFor >= quiet)
                 {
                     var text = Ui.Invoke(Render, false);
-                    if (Ui.IdleFor >= quiet) return text;
+                    if (httpInFlight <= 0 && launching <= 0 && Ui.IdleFor >= quiet) return text;
                 }
                 Thread.Sleep(10);
             }
@@ -309,6 +313,13 @@ namespace Android.StandIn
         public bool IsCurrent => Thread.CurrentThread == thread;
         public long IdleFor => busy || queue.Count > 0 || Dirty ? 0 : sinceWork.ElapsedMilliseconds;
         public void Start() => thread.Start();
+
+        /// <summary>The phone itself set something going (a page appeared, a page loads): counts as work.</summary>
+        public void Touch()
+        {
+            Dirty = true;
+            sinceWork.Restart();
+        }
         public void Stop() { stopped = true; queue.Add((_ => { }, null, false)); }
         public override void Post(SendOrPostCallback d, object state) { if (!stopped) queue.Add((d, state, true)); }
         public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return 0; });

@@ -38,6 +38,8 @@ namespace Android.StandIn
         readonly ConditionalWeakTable<WebView, WebState> webViews = new ConditionalWeakTable<WebView, WebState>();
         readonly ConditionalWeakTable<ToolbarItem, MenuItem> menuItems = new ConditionalWeakTable<ToolbarItem, MenuItem>();
         StringBuilder text;
+        static readonly MethodInfo nameOf = typeof(NameScope).GetMethod("NameOf", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<Type, FieldInfo[]> elementFields = new System.Collections.Concurrent.ConcurrentDictionary<Type, FieldInfo[]>();
 
         #region drawing
 
@@ -55,8 +57,8 @@ namespace Android.StandIn
                     page.IsPlatformEnabled = true;
                 visible = Chain(main.Navigation.ModalStack.LastOrDefault() ?? main);
             }
-            foreach (var gone in appeared.Except(visible).Reverse().ToList()) { appeared.Remove(gone); gone.SendDisappearing(); }
-            foreach (var shown in visible.Where(p => appeared.Add(p)).ToList()) shown.SendAppearing();
+            foreach (var gone in appeared.Except(visible).Reverse().ToList()) { appeared.Remove(gone); gone.SendDisappearing(); Ui.Touch(); }
+            foreach (var shown in visible.Where(p => appeared.Add(p)).ToList()) { shown.SendAppearing(); Ui.Touch(); }
 
             var top = visible.LastOrDefault(p => !(p is IPageContainer<Page> || p is FlyoutPage));
             var popup = popups.LastOrDefault();
@@ -186,7 +188,7 @@ namespace Android.StandIn
                 {
                     var cell = ((IReadOnlyList<Cell>)list)[i];
                     var index = i;
-                    var row = new Target { Item = cell, Parent = parent,
+                    var row = new Target { Item = cell, Text = (cell as TextCell)?.Text, Parent = parent,
                         Tap = () => { if (g >= 0) lv.NotifyRowTapped(g, index, cell); else lv.NotifyRowTapped(index, cell); } };
                     Line(depth + 1, $"[{Add(row)}] row {i}");
                     DrawCell(cell, depth + 2, row);
@@ -216,12 +218,12 @@ namespace Android.StandIn
         static string NameOf(Element e)
         {
             for (var a = e; a != null; a = a.Parent)
-                if (NameScope.GetNameScope(a) is NameScope scope &&
-                    typeof(NameScope).GetMethod("NameOf", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(scope, new object[] { e }) is string n)
+                if (NameScope.GetNameScope(a) is NameScope scope && nameOf.Invoke(scope, new object[] { e }) is string n)
                     return n;
             for (var a = e.Parent; a != null; a = a.Parent)
-                foreach (var f in a.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (typeof(Element).IsAssignableFrom(f.FieldType) && f.GetValue(a) == e)
+                foreach (var f in elementFields.GetOrAdd(a.GetType(), t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                             .Where(f => typeof(Element).IsAssignableFrom(f.FieldType)).ToArray()))
+                    if (f.GetValue(a) == e)
                         return f.Name;
             return string.IsNullOrEmpty(e.AutomationId) ? null : e.AutomationId;
         }
@@ -239,6 +241,7 @@ namespace Android.StandIn
                 state.Source = wv.Source;
                 state.Url = null;
                 state.Title = state.Text = "";
+                Ui.Touch();
                 if (wv.Source is UrlWebViewSource u) Load(wv, state, u.Url);
                 else if (wv.Source is HtmlWebViewSource h) state.Text = PlainText(h.Html);
             }

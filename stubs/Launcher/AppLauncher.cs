@@ -10,7 +10,7 @@ using System.Runtime.Loader;
 
 namespace Talvitec.Launcher
 {
-    public static class Program
+    public static class AppLauncher
     {
         /// <summary>A started app on its phone: send commands, read the screen, stop.</summary>
         public sealed class Device : IDisposable
@@ -35,8 +35,10 @@ namespace Talvitec.Launcher
         {
             protected override Assembly Load(AssemblyName name)
             {
+                // The runtime's own assemblies are shared, as in any process.
                 var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-                return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+                var shared = File.Exists(Path.Combine(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory(), name.Name + ".dll"));
+                return File.Exists(path) && !shared ? LoadFromAssemblyPath(path) : null;
             }
         }
 
