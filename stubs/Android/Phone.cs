@@ -28,6 +28,7 @@ namespace Android.StandIn
         readonly Assembly head;
         readonly TextWriter output;
         readonly List<Activity> activities = new List<Activity>();
+        readonly HashSet<Activity> resumed = new HashSet<Activity>();
         readonly List<string> notes = new List<string>();
         readonly List<object> alerts = new List<object>();
         readonly List<IDisposable> listeners = new List<IDisposable>();
@@ -125,19 +126,16 @@ namespace Android.StandIn
                 foreach (var above in activities.SkipWhile(a => a != existing).Skip(1).Reverse().ToList())
                     Finish(above);
                 existing.NewIntent(intent);
+                Resume(existing);
                 return;
             }
             var previous = activities.LastOrDefault();
-            previous?.Pause();
+            if (previous != null && resumed.Remove(previous)) previous.Pause();
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
             activities.Add(activity);
             activity.Create(null);
-            if (!activity.IsFinishing)
-            {
-                activity.Start();
-                activity.Resume();
-            }
+            Resume(activity);
             if (previous != null && !previous.IsFinishing)
             {
                 previous.Stop();
@@ -146,14 +144,24 @@ namespace Android.StandIn
             }
         }
 
+        /// <summary>Brings an activity to the front: started and resumed, unless it is finishing or is already.</summary>
+        void Resume(Activity activity)
+        {
+            if (activity.IsFinishing || !resumed.Add(activity)) return;
+            activity.Start();
+            activity.Resume();
+        }
+
         internal void Finish(Activity activity)
         {
             if (activity.IsFinishing) return;
             activity.IsFinishing = true;
+            var wasTop = activities.LastOrDefault() == activity;
             if (!activities.Remove(activity)) return;
-            activity.Pause();
+            if (resumed.Remove(activity)) activity.Pause();
             activity.Stop();
             activity.Destroy();
+            if (wasTop && launching == 0 && activities.Count > 0) Resume(activities.Last());
             CheckClosed();
         }
 

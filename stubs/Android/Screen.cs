@@ -60,7 +60,7 @@ namespace Android.StandIn
             foreach (var gone in appeared.Except(visible).Reverse().ToList()) { appeared.Remove(gone); gone.SendDisappearing(); Ui.Touch(); }
             foreach (var shown in visible.Where(p => appeared.Add(p)).ToList()) { shown.SendAppearing(); Ui.Touch(); }
 
-            var top = visible.LastOrDefault(p => !(p is IPageContainer<Page> || p is FlyoutPage));
+            var top = visible.LastOrDefault(p => !(p is IPageContainer<Page> || p is FlyoutPage)) ?? visible.LastOrDefault();
             var popup = popups.LastOrDefault();
             if (popup != null)
                 DrawPage(popup, $" (popup over {top?.GetType().Name ?? "nothing"})");
