@@ -175,7 +175,7 @@ namespace Android.StandIn
         {
             if (activities.Count > 0 || launching > 0 || Closed) return;
             Closed = true;
-            lock (notes) notes.Add("~ application closed");
+            printed += "\n~ application closed";
             lock (output) { output.WriteLine("~ application closed"); output.Flush(); }
         }
 
