@@ -106,7 +106,8 @@ namespace Rg.Plugins.Popup.Services
                 if (stack.Contains(page)) return;
                 stack.Add(page);
             }
-            page.Parent = Application.Current;
+            // As on the platform, a popup hangs under the main page, so its Navigation is the main page's.
+            page.Parent = Application.Current.MainPage;
             page.SendAppearing();
             StackChanged?.Invoke(this, EventArgs.Empty);
         });
