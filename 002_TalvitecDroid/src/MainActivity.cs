@@ -23,8 +23,8 @@ namespace Talvitec.Droid
     {
         protected override void OnCreate(Bundle savedInstanceState)
         {
-            TabLayoutResource = Resource.Layout.Tabbar;
-            ToolbarResource = Resource.Layout.Toolbar;
+            TabLayoutResource = Resource.Layout.tabbar;
+            ToolbarResource = Resource.Layout.toolbar;
 
             base.OnCreate(savedInstanceState);
 
