@@ -58,6 +58,12 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Xamarin.Forms.Application.Current = application;
+            // As the activity does, a new main page gets a new platform: the old page's modal pages go with it.
+            application.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(application.MainPage))
+                    while (application.NavigationProxy.ModalStack.Count > 0) application.NavigationProxy.PopModalAsync(false);
+            };
             Phone.Current.Redraw();
             CheckForAppLink(Intent);
         }
