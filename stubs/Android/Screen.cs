@@ -31,7 +31,7 @@ namespace Android.StandIn
             public Target Parent;
         }
 
-        sealed class WebState { public WebViewSource Source; public string Url, Title, Text; }
+        sealed class WebState { public WebViewSource Source; public string Url, Title, Text; public List<(string Text, string Href)> Links = new List<(string, string)>(); }
 
         readonly List<Target> targets = new List<Target>();
         readonly HashSet<Page> appeared = new HashSet<Page>();
@@ -170,6 +170,7 @@ namespace Android.StandIn
             else if (tap != null)
                 me = new Target { Item = e, Tap = tap, Parent = parent };
             if (e is ListView lv) { DrawList(lv, nm, depth, me); return; }
+            if (e is WebView web) { DrawLinks(web, depth, me); return; }
             foreach (var child in ((IElementController)e).LogicalChildren)
                 Walk(child, depth, me);
         }
@@ -241,6 +242,7 @@ namespace Android.StandIn
                 state.Source = wv.Source;
                 state.Url = null;
                 state.Title = state.Text = "";
+                state.Links.Clear();
                 Ui.Touch();
                 if (wv.Source is UrlWebViewSource u) Load(wv, state, u.Url);
                 else if (wv.Source is HtmlWebViewSource h) state.Text = PlainText(h.Html);
@@ -271,6 +273,8 @@ namespace Android.StandIn
                                 var html = await response.Content.ReadAsStringAsync();
                                 state.Title = Regex.Match(html, "<title>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups[1].Value.Trim();
                                 state.Text = PlainText(html);
+                                state.Links = Regex.Matches(html, "<a[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
+                                    .Select(m => (PlainText(m.Groups[2].Value), m.Groups[1].Value)).ToList();
                                 if (!response.IsSuccessStatusCode) result = WebNavigationResult.Failure;
                             }
                         }
@@ -284,6 +288,14 @@ namespace Android.StandIn
                     url = next;
                     Redraw();
                 }
+        }
+
+        /// <summary>The page's links, each a line a tap follows (the page then navigates to it).</summary>
+        void DrawLinks(WebView wv, int depth, Target parent)
+        {
+            if (!webViews.TryGetValue(wv, out var state)) return;
+            foreach (var (label, href) in state.Links.ToList())
+                Line(depth, $"[{Add(new Target { Item = wv, Text = label, Parent = parent, Tap = () => Load(wv, state, new Uri(new Uri(state.Url), href).ToString()) })}] link \"{label}\"");
         }
 
         static string PlainText(string html)

@@ -66,6 +66,8 @@ public partial class Api
                 return FirebaseLog(req, url);
             if (url.AbsolutePath.Contains("/mobilepreprodpg/"))
                 return GatewayPage(url);
+            if (url.Host == "chat.dthprovider.example")
+                return ChatPage(url);
             string name = method = url.Segments.Last();
             Log.Write($"{req.Method} {url.Host}{url.AbsolutePath} " + (plain != null ? $"decrypted='{string.Join('|', plain)}'"
                 : string.Join("&", form.Select(f => f.Key + "=" + f.Value))));
@@ -422,6 +424,17 @@ public partial class Api
         db.payments[p.tid] = p;
         Log.Write($"payment {p.tid}: {s.smc} pays {Money(p.amount)} by {P(5)}");
         return Ok(new JsonArray(new JsonObject { ["Trans_id"] = p.tid, ["Transid_url"] = Gateway + "pay?tid=" + p.tid }));
+    }
+
+    /// <summary>The customer-care chat site (HelpPage's ChatURL): a chat page per state whose "End chat" link sends
+    /// the browser to the closing URL the app watches for.</summary>
+    Reply ChatPage(Uri url)
+    {
+        Log.Write($"GET {url.Host}{url.AbsolutePath}");
+        string path = url.AbsolutePath.TrimEnd('/');
+        return path.EndsWith("/closeModal")
+            ? new Reply(200, "<html><head><title>Chat ended</title></head><body>Thank you for chatting with us</body></html>", "text/html")
+            : new Reply(200, $"<html><head><title>Customer care chat</title></head><body>Chat with customer care ({path.TrimStart('/')}) <a href=\"{path}/closeModal\">End chat</a></body></html>", "text/html");
     }
 
     /// <summary>The gateway: its page settles the payment (failed unless a test asked for the next one to be paid)

@@ -125,14 +125,9 @@ namespace Talvitec.Services
                 else
                 {
                     // Reached when responseData has no '[', for example when the request threw
-                    // before any body arrived. ja is still the empty array from its declaration,
-                    // so ja[0] throws here, inside the catch. That exception escapes to the
-                    // caller, and the cache save below is skipped.
-                    var responseErrorData = JsonConvert.DeserializeObject<List<ErrorDto>>(ja[0]["data"].ToString());
-                    foreach (var ResponseError in responseErrorData)
-                    {
-                        output.PostMessage = ResponseError.Status;
-                    }
+                    // before any body arrived; ja is still empty, so the exception's message is
+                    // returned, as the other help services do.
+                    output.PostMessage = ex.Message.ToString();
                     output.PostStatus = false;
                 }
 

@@ -71,12 +71,15 @@ namespace Talvitec.Views.Help
             }
             else
             {
-                // Offline, the cached record is deserialized but RefreshTypesDtos stays the empty
-                // list from above, so the picker is bound to no items.
+                // Offline, the cached record is deserialized and read as the online branch reads it.
                 refreshTypeList = await App.Database.GetRefreshTypeDetailsAsync();
                 if (refreshTypeList != null)
                 {
                     refreshTypeList.RefreshTypeList = JsonConvert.DeserializeObject<List<RefreshType>>(refreshTypeList.RefershListString);
+                    foreach (RefreshType res in refreshTypeList.RefreshTypeList)
+                    {
+                        RefreshTypesDtos = res.refreshtype;
+                    }
                 }
                 else
                 {

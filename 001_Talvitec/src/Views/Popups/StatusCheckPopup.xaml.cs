@@ -34,6 +34,7 @@ namespace Talvitec.Views.Popups
             if (!string.IsNullOrEmpty(status))
             {
                 this.Status.Text = status;
+                this.StatusHide.Text = status;
             }
 
         }
