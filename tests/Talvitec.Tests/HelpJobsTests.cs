@@ -97,6 +97,7 @@ namespace Talvitec.Tests
 
                 TapImage(phone, "bt_ok.png").Shows("home");
                 Open(phone, "Complaint management");
+                Until(phone, "1=Some channels");
                 phone.Send("tap StatusCheckLabel");
                 phone.Send("type SRContactNo " + sr);
                 var status = TapImage(phone, "bt_submit.png");
@@ -112,6 +113,7 @@ namespace Talvitec.Tests
             using (var phone = LoggedIn(Phone.NewData()))
             {
                 Open(phone, "Complaint management");
+                Until(phone, "1=Some channels");
                 phone.Send("tap StatusCheckLabel");
                 phone.Send("type SRContactNo SR24");
                 Assert.Contains("SRNoRequired \"Invalid SR number\"", TapImage(phone, "bt_submit.png"));
