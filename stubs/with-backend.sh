@@ -7,6 +7,8 @@
 set -u
 here="$(cd "$(dirname "$0")" && pwd)"
 dir="$(mktemp -d "${TMPDIR:-/tmp}/talvitec-backend.XXXXXX")"
+# Packages come from the registry directly, before the proxy takes the command's traffic.
+dotnet restore "$here/../Talvitec.sln" -v q >"$dir/restore.log" 2>&1 || { cat "$dir/restore.log" >&2; exit 1; }
 dotnet build "$here/Backend/Backend.csproj" -nologo -v q -o "$dir/bin" >"$dir/build.log" 2>&1 || { cat "$dir/build.log" >&2; exit 1; }
 dotnet "$dir/bin/Backend.dll" --dir "$dir" >"$dir/backend.log" 2>&1 &
 pid=$!
