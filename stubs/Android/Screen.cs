@@ -58,7 +58,13 @@ namespace Android.StandIn
                 visible = Chain(main.Navigation.ModalStack.LastOrDefault() ?? main);
             }
             foreach (var gone in appeared.Except(visible).Reverse().ToList()) { appeared.Remove(gone); gone.SendDisappearing(); Ui.Touch(); }
-            foreach (var shown in visible.Where(p => appeared.Add(p)).ToList()) { shown.SendAppearing(); Ui.Touch(); }
+            foreach (var shown in visible.Where(p => appeared.Add(p)).ToList())
+            {
+                shown.SendAppearing();
+                // A page on the screen is laid out once at the phone's size, as Android does (OnSizeAllocated).
+                if (shown.Width <= 0) shown.Layout(new Xamarin.Forms.Rectangle(0, 0, 360, 640));
+                Ui.Touch();
+            }
 
             var top = visible.LastOrDefault(p => !(p is IPageContainer<Page> || p is FlyoutPage)) ?? visible.LastOrDefault();
             var popup = popups.LastOrDefault();

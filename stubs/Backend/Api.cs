@@ -161,7 +161,8 @@ public partial class Api
             ["CUST_SMARTCARD"] = s.smc, ["SMARTCARD"] = s.smc, ["CUST_CRID"] = s.crid, ["CUST_TYPE"] = s.type,
             ["CUST_FNAME"] = s.name, ["CUST_ADDRESS"] = s.address, ["CUST_CITY"] = s.city, ["CUST_STATE"] = s.state,
             ["CUST_COUNTRY"] = "India", ["CUST_ZIP"] = s.zip, ["CUST_MAIL"] = s.mail, ["CUST_RMN"] = s.rmn ?? "",
-            ["CUST_PLAN"] = plan?.name ?? "", ["CUST_PLAN_AMOUNT"] = Money(plan?.price ?? 0), ["CUST_PLAN_MONTH"] = s.planMonths.ToString(),
+            // The plan amount in whole rupees: the app reads it with Convert.ToInt64 (Profile, BasePlan).
+            ["CUST_PLAN"] = plan?.name ?? "", ["CUST_PLAN_AMOUNT"] = (plan?.price ?? 0).ToString(Store.Inv), ["CUST_PLAN_MONTH"] = s.planMonths.ToString(),
             ["CUST_STATUS"] = s.Active ? "0" : "1", ["CUST_EXP"] = s.exp.ToString("yyyy-MM-dd"), ["CUST_BAL"] = Money(s.balance),
             ["Last_Recharge_Date"] = lastRecharge?.at.ToString("yyyy-MM-dd") ?? "", ["Wallet_LastUpdate"] = s.walletUpdate.ToString("yyyy-MM-dd"),
             // Each add-on as name|start|end|flag (d/M/yyyy; flag 1 = expired), comma separated: the app sends it back as is.
@@ -169,7 +170,7 @@ public partial class Api
             ["CUST_ACCOUNT_ADDON_COUNT"] = addons.Count(x => x.sub.end >= DateTime.Today).ToString(),
             ["CUSTOMER_PLAN_TYPE"] = "Prepaid", ["Package_ID"] = plan?.id.ToString() ?? "", ["Package_Name"] = plan?.name ?? "",
             ["Channel_Count"] = ((plan?.channels.Count ?? 0) + (plan?.name == "MY FTA" ? s.fta.Count : 0)).ToString(),
-            ["Language_Name"] = (string)language?["name"] ?? "", ["Android_VersionNumber"] = "1.0", ["IOS_VersionNumber"] = "1.0",
+            ["Language_Name"] = (string)language?["name"] ?? "", ["Android_VersionNumber"] = s.appVersion, ["IOS_VersionNumber"] = s.appVersion,
             ["PlayStoreURL"] = "", ["AppStoreURL"] = "",
             ["IsPackDisabled"] = s.Active ? 1 : 0, ["IsMarketPack"] = 0, ["IsChurnPack"] = 0,
         };

@@ -35,7 +35,7 @@ public class Txn
 
 public class Subscriber
 {
-    public string smc, rmn, crid, name, password, type = "SD", address, city, state, zip, mail;
+    public string smc, rmn, crid, name, password, type = "SD", address, city, state, zip, mail, appVersion = "1.0";
     public int plan, planMonths = 1, expDays;
     public double balance;
     public DateTime exp, walletUpdate = DateTime.Today;
