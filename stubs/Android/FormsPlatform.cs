@@ -58,6 +58,13 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Xamarin.Forms.Application.Current = application;
+            // A new main page replaces the whole screen, modal pages included, as the Android platform's SetPage does.
+            application.PropertyChanging += (s, e) =>
+            {
+                var modals = e.PropertyName == nameof(application.MainPage) ? application.MainPage?.Navigation : null;
+                for (var n = modals?.ModalStack.Count ?? 0; n > 0; n--)
+                    modals.PopModalAsync(false);
+            };
             Phone.Current.Redraw();
             CheckForAppLink(Intent);
         }
