@@ -141,13 +141,15 @@ namespace Talvitec.SubscribedPacks
             _loginAPIServices = new LoginAPIServices();
             _packagesAPIService = new PackagesAPIServices();            
             SetCartBadge();
+            IsUnsubscribedChannel = IsEnable;
             // Passing true makes the load switch the busy loader off when it finishes.
             GetUserSubscribedPacks(true);
-            IsUnsubscribedChannel = IsEnable;
 
-            // The "PopBack" message closes this modal page when the back handlers below send it.
-            MessagingCenter.Subscribe<App>((App)Application.Current, "PopBack", (sender) => {
-                Navigation.PopModalAsync();
+            // The "PopBack" message, sent by the back handlers below, closes the modal page under
+            // this one (the list from before the unsubscribe), once.
+            MessagingCenter.Subscribe<App>(this, "PopBack", (sender) => {
+                MessagingCenter.Unsubscribe<App>(this, "PopBack");
+                Application.Current.MainPage.Navigation.PopModalAsync();
             });
         }
 
@@ -457,6 +459,7 @@ namespace Talvitec.SubscribedPacks
                 TalvitecBouquetsPlusButton.IsVisible = false;
                 TalvitecBouquetsMinusButton.IsVisible = true;
                 TalvitecBouquestlist.IsVisible = true;
+                TalvitecBouquetsStackExpandCollapse = true;
             }
             else if (BroadcasterBouquetscount > 0)
             {
@@ -465,6 +468,7 @@ namespace Talvitec.SubscribedPacks
                 BroadcasterBouquetsPlusButton.IsVisible = false;
                 BroadcasterBouquetsMinusButton.IsVisible = true;
                 BroadcasterPacksList.IsVisible = true;
+                BroadCasterBouquetsStackExpandCollapse = true;
             }
             else if (BroadcasterAlacartecount > 0)
             {
@@ -473,6 +477,7 @@ namespace Talvitec.SubscribedPacks
                 AlacartePlusButton.IsVisible = false;
                 AlacarteMinusButton.IsVisible = true;
                 AlacartePacksList.IsVisible = true;
+                AlacarteStackExpandCollapse = true;
             }
 
             // Only the second constructor's call switches the loader off. The Android branch above
@@ -497,6 +502,7 @@ namespace Talvitec.SubscribedPacks
                 TalvitecBouquetsPlusButton.IsVisible = false;
                 TalvitecBouquetsMinusButton.IsVisible = true;
                 TalvitecBouquestlist.IsVisible = true;
+                TalvitecBouquetsStackExpandCollapse = true;
 
                 // On Android the deletion toast is shown here, after the list is expanded. On iOS
                 // it is shown in OnAppearing.
@@ -513,6 +519,7 @@ namespace Talvitec.SubscribedPacks
                 BroadcasterBouquetsPlusButton.IsVisible = false;
                 BroadcasterBouquetsMinusButton.IsVisible = true;
                 BroadcasterPacksList.IsVisible = true;
+                BroadCasterBouquetsStackExpandCollapse = true;
 
                 if (Device.RuntimePlatform == Device.Android)
                 {
@@ -527,6 +534,7 @@ namespace Talvitec.SubscribedPacks
                 AlacartePlusButton.IsVisible = false;
                 AlacarteMinusButton.IsVisible = true;
                 AlacartePacksList.IsVisible = true;
+                AlacarteStackExpandCollapse = true;
 
                 if (Device.RuntimePlatform == Device.Android)
                 {
