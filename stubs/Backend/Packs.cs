@@ -39,9 +39,9 @@ public partial class Api
     static string DateOf(string text) =>
         DateTime.TryParseExact(text?.Trim(), "d/M/yyyy", Store.Inv, DateTimeStyles.None, out var d) || DateTime.TryParse(text, Store.Inv, DateTimeStyles.None, out d) ? Dmy(d) : "";
 
-    /// <summary>The item's entries in a subscription string, as packsnameslist rows.</summary>
+    /// <summary>The item's entries in a subscription string, as packsnameslist rows (with the item's cycles).</summary>
     static JsonArray NamesList(Item item, string subscribed) => Arr(Entries(subscribed).Where(e => string.Equals(e[0].Trim(), item.name, StringComparison.OrdinalIgnoreCase)),
-        e => new JsonObject { ["PackageName"] = item.name, ["startdate"] = DateOf(e.ElementAtOrDefault(1)), ["Enddate"] = DateOf(e.ElementAtOrDefault(2)), ["Flag"] = e.ElementAtOrDefault(3) ?? "0" });
+        e => new JsonObject { ["PackageName"] = item.name, ["startdate"] = DateOf(e.ElementAtOrDefault(1)), ["Enddate"] = DateOf(e.ElementAtOrDefault(2)), ["Flag"] = e.ElementAtOrDefault(3) ?? "0", ["Cycle"] = Arr(item.cycles, c => c) });
 
     JsonObject Curated(Item p, string subscribed) => new()
     {
