@@ -17,6 +17,12 @@ namespace Talvitec
 {
     public partial class home : ContentPage
     {
+        private async void CurrentPack_Tapped(object sender, EventArgs e)
+        {
+            var loginDetailOutput = await App.Database.GetLoginDetails();
+            await SubscriptionCheckAsync(loginDetailOutput.Package_ID, loginDetailOutput.Package_Name, loginDetailOutput);
+        }
+
         /// <summary>
         /// Chooses the home-screen route: any active subscription opens CurrentSubscription;
         /// otherwise the login flags pick between rebuilding a recharge cart from the previous
