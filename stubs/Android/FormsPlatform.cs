@@ -58,6 +58,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Xamarin.Forms.Application.Current = application;
+            application.NavigationProxy.Inner = new ModalNavigation();
             Phone.Current.Redraw();
             CheckForAppLink(Intent);
         }
@@ -199,6 +200,35 @@ namespace Android.StandIn
     public class SystemResources : ISystemResourcesProvider
     {
         public IResourceDictionary GetSystemResources() => new Xamarin.Forms.ResourceDictionary();
+    }
+
+    /// <summary>The activity's modal stack: as on Android, an animated pop leaves the stack at once but ends after the
+    /// animation, so the popped page keeps its navigation until then (a page may pop the pages beneath it too).
+    /// A push outside a NavigationPage lands on a list nothing shows, as before.</summary>
+    class ModalNavigation : Xamarin.Forms.INavigation
+    {
+        readonly List<Xamarin.Forms.Page> modals = new List<Xamarin.Forms.Page>();
+        readonly NavigationProxy pushed = new NavigationProxy();
+        public IReadOnlyList<Xamarin.Forms.Page> ModalStack => modals;
+        public Task PushModalAsync(Xamarin.Forms.Page page) => PushModalAsync(page, true);
+        public Task PushModalAsync(Xamarin.Forms.Page page, bool animated) { modals.Add(page); return Task.CompletedTask; }
+        public Task<Xamarin.Forms.Page> PopModalAsync() => PopModalAsync(true);
+        public async Task<Xamarin.Forms.Page> PopModalAsync(bool animated)
+        {
+            var page = modals.LastOrDefault();
+            modals.Remove(page);
+            if (animated) await Task.Yield();
+            return page;
+        }
+        public IReadOnlyList<Xamarin.Forms.Page> NavigationStack => pushed.NavigationStack;
+        public void InsertPageBefore(Xamarin.Forms.Page page, Xamarin.Forms.Page before) => pushed.InsertPageBefore(page, before);
+        public Task<Xamarin.Forms.Page> PopAsync() => pushed.PopAsync();
+        public Task<Xamarin.Forms.Page> PopAsync(bool animated) => pushed.PopAsync(animated);
+        public Task PopToRootAsync() => pushed.PopToRootAsync();
+        public Task PopToRootAsync(bool animated) => pushed.PopToRootAsync(animated);
+        public Task PushAsync(Xamarin.Forms.Page page) => pushed.PushAsync(page);
+        public Task PushAsync(Xamarin.Forms.Page page, bool animated) => pushed.PushAsync(page, animated);
+        public void RemovePage(Xamarin.Forms.Page page) => pushed.RemovePage(page);
     }
 
     /// <summary>Application.Properties, written to the data folder: each value as JSON with its type, as they may hold any DTO.</summary>
