@@ -99,7 +99,8 @@ namespace Talvitec.Views.Recharge
                 e.Cancel = true;
                 await Task.Run(() => ProgressBarLoader.SetBusyStateOn("Loading"));
                 await Task.Run(() => { });
-                var reponse = await _rechargeAPIService.GetResponseFromUrlAsync(e.Url);
+                // A blank reply comes back as null; it is shown as a pending transaction.
+                var reponse = await _rechargeAPIService.GetResponseFromUrlAsync(e.Url) ?? new RechargeResponseDto();
                 // Prefers the amount the gateway reports and falls back to the locally rounded
                 // Amount.
                 reponse.RechargeAmount = !string.IsNullOrEmpty(reponse.Trans_amount) ? resourceManager.GetString("Label_RsSymbol") + " " + reponse.Trans_amount : resourceManager.GetString("Label_RsSymbol") + " " + Amount.ToString();
