@@ -138,7 +138,8 @@ namespace Rg.Plugins.Popup.Services
         void Remove(PopupPage page)
         {
             page.SendDisappearing();
-            page.Parent = null;
+            // The platform lets go of the page's Parent only after the closing animation, so work a page goes on
+            // with after a PopAsync it did not await still navigates through the main page: the stand-in keeps it.
             StackChanged?.Invoke(this, EventArgs.Empty);
         }
 

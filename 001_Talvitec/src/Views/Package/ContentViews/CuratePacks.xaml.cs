@@ -281,6 +281,7 @@ namespace Talvitec.Views.Package.ContentViews
                         HDColorChange.TextColor = Color.FromHex("#B9B9B9");
 
                         string prodid = Common.Enums.GetEnumDescription(Common.Enums.ProductType.SD);
+                        sessionProductId = prodid;
                         packageList = await GetPackageList(sessionLanguageId, prodid);
                     }
                     else
@@ -345,6 +346,7 @@ namespace Talvitec.Views.Package.ContentViews
                         SDColorChange.TextColor = Color.FromHex("#B9B9B9");
 
                         string prodid = Common.Enums.GetEnumDescription(Common.Enums.ProductType.HD);
+                        sessionProductId = prodid;
                         packageList = await GetPackageList(sessionLanguageId, prodid);
                     }
                     else
