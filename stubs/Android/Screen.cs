@@ -59,6 +59,8 @@ namespace Android.StandIn
             }
             foreach (var gone in appeared.Except(visible).Reverse().ToList()) { appeared.Remove(gone); gone.SendDisappearing(); Ui.Touch(); }
             foreach (var shown in visible.Where(p => appeared.Add(p)).ToList()) { shown.SendAppearing(); Ui.Touch(); }
+            // A page on the screen has the screen's size (pages that arrange themselves in OnSizeAllocated wait for it).
+            foreach (var page in visible.Concat(popups).Where(p => p.Width <= 0)) page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
 
             var top = visible.LastOrDefault(p => !(p is IPageContainer<Page> || p is FlyoutPage)) ?? visible.LastOrDefault();
             var popup = popups.LastOrDefault();
