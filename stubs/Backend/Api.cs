@@ -161,7 +161,7 @@ public partial class Api
             ["CUST_SMARTCARD"] = s.smc, ["SMARTCARD"] = s.smc, ["CUST_CRID"] = s.crid, ["CUST_TYPE"] = s.type,
             ["CUST_FNAME"] = s.name, ["CUST_ADDRESS"] = s.address, ["CUST_CITY"] = s.city, ["CUST_STATE"] = s.state,
             ["CUST_COUNTRY"] = "India", ["CUST_ZIP"] = s.zip, ["CUST_MAIL"] = s.mail, ["CUST_RMN"] = s.rmn ?? "",
-            ["CUST_PLAN"] = plan?.name ?? "", ["CUST_PLAN_AMOUNT"] = Money(plan?.price ?? 0), ["CUST_PLAN_MONTH"] = s.planMonths.ToString(),
+            ["CUST_PLAN"] = plan?.name ?? "", ["CUST_PLAN_AMOUNT"] = Math.Round(plan?.price ?? 0).ToString(Store.Inv), ["CUST_PLAN_MONTH"] = s.planMonths.ToString(),
             ["CUST_STATUS"] = s.Active ? "0" : "1", ["CUST_EXP"] = s.exp.ToString("yyyy-MM-dd"), ["CUST_BAL"] = Money(s.balance),
             ["Last_Recharge_Date"] = lastRecharge?.at.ToString("yyyy-MM-dd") ?? "", ["Wallet_LastUpdate"] = s.walletUpdate.ToString("yyyy-MM-dd"),
             // Each add-on as name|start|end|flag (d/M/yyyy; flag 1 = expired), comma separated: the app sends it back as is.

@@ -221,7 +221,7 @@ namespace Talvitec.Base_Plan
                     obj_basePlanDetail.ISBasePlan = true;
 
 
-                    byMonthDetailsList = await App.Database.GetMonthDetailAsync();
+                    byMonthDetailsList = await App.Database.GetMonthDetailAsync() ?? await new RechargeAPIServices().GetBYMonthDetails(basePlanDetails.PackageName);
                     // Month prices come from the cached recharge table, not the server, so this
                     // step also works offline. Amounts are parsed with the invariant culture, so
                     // "199.00" reads as 199 on a device whose locale uses a comma as its decimal
@@ -349,7 +349,7 @@ namespace Talvitec.Base_Plan
                 // this point.
                 packagedetails = bs[0];
 
-                byMonthDetailsList = await App.Database.GetMonthDetailAsync();
+                byMonthDetailsList = await App.Database.GetMonthDetailAsync() ?? await new RechargeAPIServices().GetBYMonthDetails(packagedetails.PackageName);
                 byMonthDetailsList.ByMonthDetailsList = JsonConvert.DeserializeObject<List<ByMonthDetails>>(byMonthDetailsList.rechargeMonthString);
 
                 // If the cached month table reports a failure, its message is shown as a toast,
