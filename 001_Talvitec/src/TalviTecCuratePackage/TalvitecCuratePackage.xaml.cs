@@ -189,6 +189,7 @@ namespace Talvitec.TalviTecCuratePackage
                          CompareTextHide = false,
                          CompareHide = false
                      }).ToList();
+            Application.Current.Properties["PackageList"] = items;
         }
         private async Task<PackDetailsListDto> GetPackageList(string languageId, string productID)
         {
@@ -512,7 +513,7 @@ namespace Talvitec.TalviTecCuratePackage
                                     {
                                         if (recommendedPackDetails.RecommendedPackPriceList != null && recommendedPackDetails.RecommendedPackPriceList.Count > 0)
                                         {
-                                            recommendedProductsList = recommendedPackDetails.RecommendedPackPriceList.Select(a => new PriceListDto { PriceDescription = a.PriceDescription, PackagePrice = float.Parse(a.Pack_rate, CultureInfo.InvariantCulture.NumberFormat), PackageTotalPrice = float.Parse(a.PackageTotalPrice, CultureInfo.InvariantCulture.NumberFormat) }).ToList();
+                                            recommendedProductsList = recommendedPackDetails.RecommendedPackPriceList.Select(a => new PriceListDto { PriceDescription = a.PriceDescription, PackagePrice = float.Parse(a.Pack_rate, CultureInfo.InvariantCulture.NumberFormat), PackageTotalPrice = float.Parse(a.PackageTotalPrice, CultureInfo.InvariantCulture.NumberFormat), Poid = a.Poid }).ToList();
 
                                             await PopupNavigation.Instance.PushAsync(new RechargePopup(packagedetails.PackageName, recommendedProductsList, false, packagedetails.PackageId, packagedetails.Poid), true);
                                             ProgressBarLoader.SetBusyStateOff();
