@@ -31,10 +31,12 @@ namespace Talvitec.Bengali
             InitializeComponent();
             GenreDetails = genreDetails;
             BindingContext = GenreDetails;
-            // Re-runs OnAppearing when the cycle popup posts this message, so the rows and cart
-            // count reflect a channel added from the popup.
-            MessagingCenter.Subscribe<App>(Application.Current, "OnAlacarteMonthTapClicked", (sender) =>
+            // The cycle popup posts the channel with its term: it is added to the cart and
+            // OnAppearing re-runs, so the rows and cart count reflect it.
+            MessagingCenter.Unsubscribe<App, Model.AlacarteChannelDetail>(Application.Current, "OnAlacarteMonthSelected");
+            MessagingCenter.Subscribe<App, Model.AlacarteChannelDetail>(Application.Current, "OnAlacarteMonthSelected", async (sender, value) =>
             {
+                await AddPackageToCart(GenreDetails.channels, value, GenreDetails.channels.IndexOf(value));
                 OnAppearing();
             });
 
@@ -382,6 +384,7 @@ namespace Talvitec.Bengali
                 PackageId = obj.ChannelId,
                 Month = obj.month,
                 Poid = obj.Poid,
+                IsAlacarte = true,
                 Cycle = obj.Cycle,
                 CycleJsonString = JsonConvert.SerializeObject(obj.Cycle)
             };

@@ -50,10 +50,12 @@ namespace Talvitec.BroadcasterBouquest
             PackagesDetails = packageDetails;
             NetworkName.Text = packageDetails.NetworkName;
             ChannelList.ItemsSource = new System.Collections.ObjectModel.ObservableCollection<Packages>(packages);
-            // A billing-cycle choice in the popup is broadcast under this message, and rerunning
-            // OnAppearing rebuilds the selection flags from the cart database.
-            MessagingCenter.Subscribe<App>((App)Application.Current, "OnBroadcasterBouqMonthTapClicked", (sender) =>
+            // A billing-cycle choice in the popup is broadcast under this message with the pack; it
+            // is added to the cart, and rerunning OnAppearing rebuilds the selection flags from it.
+            MessagingCenter.Unsubscribe<App, Packages>((App)Application.Current, "OnBouquetMonthSelected");
+            MessagingCenter.Subscribe<App, Packages>((App)Application.Current, "OnBouquetMonthSelected", async (sender, value) =>
             {
+                await AddPackageToCart(PackagesDetails.PackageList, value, PackagesDetails.PackageList.IndexOf(value));
                 OnAppearing();
             });
         }
@@ -385,7 +387,7 @@ namespace Talvitec.BroadcasterBouquest
                 PackageName = obj.PackageName,
                 BasePrice = obj.baseprice,
                 Price = Convert.ToString(obj.Price),
-                PackageId = Convert.ToString(obj.PackageId),
+                PackageId = Convert.ToString(obj.PackageID),
                 Poid = Convert.ToString(obj.Poid),
                 Month = obj.Month,
                 Cycle = obj.Cycle,

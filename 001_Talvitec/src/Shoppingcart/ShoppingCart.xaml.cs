@@ -328,6 +328,13 @@ namespace Talvitec.Shoppingcart
                     DependencyService.Get<Resource.IMessage>().ToastMessage(resourceManager.GetString("SelectAtleastOneItem"));
 
                 }
+                else
+                {
+                    var purchase = await _rechargeAPIService.PurAddOnDto(JsonConvert.SerializeObject(inputDto), smartCard);
+                    if (purchase.PostStatus)
+                        await App.Database.Cart_DeleteAllCartItems();
+                    await PopupNavigation.Instance.PushAsync(new AddonResultPage(purchase));
+                }
 
             }
             else

@@ -42,9 +42,11 @@ namespace Talvitec.TalvitecBouquetsPage
 			InitializeComponent ();
             _packagesAPIServices = new PackagesAPIServices();
 
-			// The message sets IsMove and re-runs OnAppearing, so the badge and tick marks are
-			// refreshed without the page reappearing.
-			MessagingCenter.Subscribe<App> (Application.Current, "OnTalvitecBouqMonthTapClicked", (sender) => {
+			// The cycle popup's message carries the pack with its chosen term: it is added to the
+			// cart, then IsMove and OnAppearing refresh the badge and tick marks.
+			MessagingCenter.Unsubscribe<App, AddOnDetail> (Application.Current, "OnTalvitecBouqMonthSelected");
+			MessagingCenter.Subscribe<App, AddOnDetail> (Application.Current, "OnTalvitecBouqMonthSelected", async (sender, value) => {
+				await AddPackageToCart(items, value, items.IndexOf(value));
 				IsMove = true;
 				OnAppearing();
 			});
