@@ -631,15 +631,14 @@ namespace Talvitec.Data
 
         /// <summary>
         /// The cart keeps one row per added package with no duplicate check, so adding the same
-        /// package twice stores two rows. SetCartBadge is sent as soon as the insert is started,
-        /// not after it finishes. A listener that reads the cart immediately may still see the
-        /// earlier count.
+        /// package twice stores two rows. SetCartBadge is sent once the insert has finished, so a
+        /// listener that reads the cart sees the new count.
         /// </summary>
-        public Task<int> Cart_SavePackge(ShoppingCart shoppingCart)
+        public async Task<int> Cart_SavePackge(ShoppingCart shoppingCart)
         {
-            var reposnce = database.InsertAsync(shoppingCart);
+            var reposnce = await database.InsertAsync(shoppingCart);
             // The cast to App requires that Application.Current is this app's App type. If it is
-            // not, the cast throws before the task is returned.
+            // not, the cast throws.
             MessagingCenter.Send((App)App.Current, "SetCartBadge");
             return reposnce;
         }
@@ -648,18 +647,18 @@ namespace Talvitec.Data
         /// DeleteAsync matches by the primary key of the object passed in. An object not loaded
         /// from the table may match no row, in which case the task yields 0.
         /// </summary>
-        public Task<int> Cart_DeletePackage(ShoppingCart shoppingCart)
+        public async Task<int> Cart_DeletePackage(ShoppingCart shoppingCart)
         {
-            var reposnce = database.DeleteAsync(shoppingCart);
+            var reposnce = await database.DeleteAsync(shoppingCart);
             MessagingCenter.Send((App)App.Current, "SetCartBadge");
             return reposnce;
         }
         /// <summary>
         /// UpdateAsync also matches by primary key, and the task yields 0 when no row has that key.
         /// </summary>
-        public Task<int> Cart_UpdatePackage(ShoppingCart shoppingCart)
+        public async Task<int> Cart_UpdatePackage(ShoppingCart shoppingCart)
         {
-            var reposnce = database.UpdateAsync(shoppingCart);
+            var reposnce = await database.UpdateAsync(shoppingCart);
             MessagingCenter.Send((App)App.Current, "SetCartBadge");
             return reposnce;
         }

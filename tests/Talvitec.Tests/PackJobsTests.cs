@@ -1,0 +1,275 @@
+// Issue 10: packs, cart and wallet purchase, each job driven from the start on the data file's subscribers
+// (1000000007 MY FTA, 1000000008 buys packs, 1000000009 a small wallet).
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Talvitec.Launcher;
+using Talvitec.Services;
+using Xunit;
+
+namespace Talvitec.Tests
+{
+    public class PackJobsTests
+    {
+        string data;
+
+        /// <summary>A phone with the subscriber logged in, started again with args when given.</summary>
+        AppLauncher.Device Open(string smc, string pwd, params string[] args)
+        {
+            data = Phone.NewData();
+            var phone = Phone.Start(data);
+            phone.LogIn(smc, pwd).Shows("home");
+            if (args.Length == 0) return phone;
+            phone.Dispose();
+            return Phone.Start(data, args);
+        }
+
+        /// <summary>The cart the app keeps on the phone (its SQLite file in the data folder).</summary>
+        System.Collections.Generic.List<Model.ShoppingCart> Cart()
+        {
+            using var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(data, "TalvitecSQLite.db3"));
+            return db.Table<Model.ShoppingCart>().ToList();
+        }
+
+        /// <summary>The number of the first line holding what, after the first line holding text.</summary>
+        static string At(string screen, string text, string what = null)
+        {
+            var lines = screen.Split('\n');
+            int i = Array.FindIndex(lines, l => l.Contains(text));
+            if (what != null) i = Array.FindIndex(lines, i, l => l.Contains(what));
+            return Regex.Match(lines[i], @"\[(\d+)\]").Groups[1].Value;
+        }
+
+        static string Tap(AppLauncher.Device phone, string text, string what = null) => phone.Send("tap " + At(phone.Screen, text, what));
+
+        static async Task<double> Balance(string smc) => double.Parse((await new LoginAPIServices().LoginAync(smc, "01")).CUST_BAL);
+
+        static async Task<string[]> Packs(string smc) =>
+            (await new PackagesAPIServices().GetSubscriptionDetails(smc)).subscriptionlist.Select(s => s.Addon_Name).ToArray();
+
+        AppLauncher.Device Packages(string smc = "1000000008", string pwd = "Arun@1234")
+        {
+            var phone = Open(smc, pwd);
+            phone.Send("menu");
+            phone.Send("tap \"View packages\"").Shows("ViewPackage");
+            return phone;
+        }
+
+        [Fact]
+        public void ViewPackages_AddingAndRemovingEachKind_ChangesTheCartAndBadge()
+        {
+            using var phone = Packages();
+            phone.Send("tap TalvitecBouquetsPlusButton");
+            Tap(phone, "\"Kids Fun Bouquet\"", "addButton");
+            Assert.Contains("(ic_cart.png badge 1)", phone.Send("tap \"3 months\""));
+            Assert.DoesNotContain("badge", Tap(phone, "\"Kids Fun Bouquet\"", "tickFrame"));
+            phone.Send("tap BroadcasterBouquetPlusButton");
+            Tap(phone, "\"Suryodaya Networks\"", "SelectedIcon");
+            Tap(phone, "\"Suryodaya Tamil Pack\"", "addButton");
+            phone.Send("tap \"1 month\"");
+            phone.Send("tap BroadcasterAlacartePlusButton");
+            Tap(phone, "\"Sports\"", "ic_plus");
+            Tap(phone, "\"Cricket One\"", "addButton");
+            Assert.Contains("badge 2", phone.Send("tap \"1 month\""));
+            var cart = Cart();
+            Assert.Equal(new[] { ("Suryodaya Tamil Pack", "301", false), ("Cricket One", "408", true) }, cart.Select(c => (c.PackageName, c.PackageId, c.IsAlacarte)));
+            phone.Send("tap BroadcasterAlacarteSearchButton");
+            string none = phone.Send("type SearchBar zzz");
+            Assert.DoesNotContain("row 0", none.Substring(none.IndexOf("BroadCasteAlacartelist")));
+            Assert.Contains("~ toast: Not available", none);
+        }
+
+        [Fact]
+        public void CuratedPacks_SearchAfterHdTap_SearchesTheHdPacks()
+        {
+            using var phone = Packages();
+            Assert.Contains("\"English Basic SD\"", phone.Screen);
+            phone.Send("tap HDClick");
+            phone.Send("tap TalvitecCuratePackSearchButton");
+            string found = phone.Send("type SearchBar English");
+            Assert.Contains("\"English Premium HD\"", found);
+            Assert.DoesNotContain("\"English Basic SD\"", found);
+        }
+
+        [Fact]
+        public void PackDetail_ShowsChannelsByGenre_AndTwoPacksCompare()
+        {
+            using var phone = Packages();
+            Tap(phone, "\"English Basic SD\"");
+            phone.Screen.Shows("PackageDetailAnimationPage");
+            Assert.Contains("\"Football Plus\"", phone.Send("tap Sports"));
+            phone.Send("back");
+            Tap(phone, "\"English Basic SD\"", "Add to compare");
+            string compare = Tap(phone, "\"MY FTA\"", "Add to compare");
+            compare.Shows("ComparePage");
+            Assert.Contains("PackageNameLeft \"English Basic SD\"", compare);
+            Assert.Contains("PackageNameRight \"MY FTA\"", compare);
+        }
+
+        [Fact]
+        public void LanguageChoice_SetsTheLanguageOfTheCuratedList()
+        {
+            using var phone = Packages();
+            phone.Send("tap " + (int.Parse(At(phone.Screen, "lang_english.png")) - 1));
+            string list = phone.Send("tap Telugu");
+            list.Shows("ViewPackage");
+            Assert.Contains("\"Telugu Value SD\"", list);
+        }
+
+        [Fact]
+        public void MyFta_SubmittedAndUpdatedChannels_AreKeptByTheServer()
+        {
+            using var phone = Open("1000000007", "Nila@1234");
+            Tap(phone, "bt_changeMyFTApack.png").Shows("MyFTAPackageDetailAnimationPage");
+            phone.Send("toggle " + At(phone.Screen, "\"Aaj Samachar\"", "CheckBox"));
+            Assert.Contains("~ toast: Your FTA channels are submitted", Tap(phone, "bt_updatepack.png"));
+            phone.Send("tap BackBtn");
+            string again = Tap(phone, "bt_changeMyFTApack.png");
+            Assert.Contains("CheckBox checked", again.Substring(again.IndexOf("\"Aaj Samachar\"")));
+            phone.Send("toggle " + At(again, "\"Aaj Samachar\"", "CheckBox"));
+            Tap(phone, "bt_updatepack.png");
+            phone.Send("tap BackBtn");
+            string last = Tap(phone, "bt_changeMyFTApack.png");
+            Assert.Contains("CheckBox unchecked", last.Substring(last.IndexOf("\"Aaj Samachar\"")));
+        }
+
+        [Fact]
+        public void BasePlan_FromTheNotification_ShowsChannelsAndRepeatsThePlan()
+        {
+            using var phone = Open("1000000008", "Arun@1234", "--notification", "5");
+            phone.Screen.Shows("BasePlan");
+            Tap(phone, "\"English Basic SD\"").Shows("PackageDetailAnimationPage");
+            phone.Send("back");
+            phone.Send("tap RepeatEnable").Shows("RechargePopup");
+            phone.Send("tap \"3 Months\"").Shows("Payments");
+            phone.Send("back");
+            phone.Send("tap ChangePlanEnable").Shows("TalviTecCuartePacks");
+        }
+
+        [Fact]
+        public void RecommendedPacks_ViewAll_DetailAndRechargeWithAPack()
+        {
+            using var phone = Open("1000000008", "Arun@1234");
+            phone.Send("tap ViewAll_Button").Shows("TalvitecCuratePackage");
+            Tap(phone, "\"Telugu Value SD\"").Shows("PackageDetailAnimationPage");
+            phone.Send("back");
+            Tap(phone, "\"Telugu Value SD\"", "bt_add.png").Shows("RechargePopup");
+            string summary = phone.Send("tap \"3 Months\"");
+            summary.Shows("SummaryPage");
+            Assert.Contains("\"Telugu Value SD\"", summary);
+            Assert.Contains("\"Telugu Value SD\"", phone.Send("tap proceed"));
+            // The cart prices the pack under the Poid of the period picked.
+            Assert.Contains("\"PackageId\":103,\"Addon_name\":\"Telugu Value SD\",\"Addon_poid\":\"P103-3\"", System.IO.File.ReadAllText(Environment.GetEnvironmentVariable("TALVITEC_BACKEND_LOG")));
+        }
+
+        [Fact]
+        public void RecommendedList_AfterViewPackages_MyFtaRechargeDoesNotBreakTheCuratedList()
+        {
+            using var phone = Packages();
+            phone.Send("menu");
+            phone.Send("tap Home");
+            phone.Send("tap ViewAll_Button");
+            Tap(phone, "\"MY FTA\"", "bt_add.png").Shows("MyFTAPackageDetailAnimationPage");
+            string back = Tap(phone, "bt_recharge.png");
+            back.Shows("TalvitecCuratePackage");
+            Assert.DoesNotContain("exception", back);
+        }
+
+        [Fact]
+        public async Task AddonsLink_BouquetBoughtInItsCart_ReachesTheServer()
+        {
+            double before = await Balance("1000000008");
+            using (var phone = Open("1000000008", "Arun@1234", "--link", "https://www.dthportal.example/addons"))
+            {
+                phone.Screen.Shows("PackagePage");
+                phone.Send("tap \"Talvitec bouquets\"");
+                Tap(phone, "\"Kids Fun Bouquet\"", "addButton");
+                phone.Send("tap \"3 months\"");
+                phone.Send("tap Checkout").Shows("ShoppingCart");
+                string result = phone.Send("tap paynowButton");
+                result.Shows("AddonResultPage");
+                Assert.Contains("\"Added successfully\"", result);
+            }
+            Assert.Contains("Kids Fun Bouquet", await Packs("1000000008"));
+            Assert.Equal(before - 102.66, await Balance("1000000008"), 2);
+        }
+
+        [Fact]
+        public void AddonsPages_CyclePicks_AddBroadcasterAndAlacarteRows()
+        {
+            using var phone = Open("1000000008", "Arun@1234", "--link", "https://www.dthportal.example/addons");
+            phone.Send("tap \"Broadcaster bouquets\"");
+            phone.Send("tap \"Bluebird Media\"").Shows("BroadCasterBouquetsAdd");
+            Tap(phone, "\"Bluebird Value Pack\"", "bt_add_unselected");
+            Assert.Contains("\"1 item in the cart\"", phone.Send("tap \"3 months\""));
+            phone.Send("back");
+            phone.Send("back");
+            phone.Send("tap A-la-carte");
+            phone.Send("tap Sports").Shows("SpecificLanguageChannelAdd");
+            Tap(phone, "\"Football Plus\"", "bt_add_unselected");
+            Assert.Contains("\"2 items in the cart\"", phone.Send("tap \"1 month\""));
+            var cart = Cart();
+            Assert.Equal(new[] { ("Bluebird Value Pack", "303", "3 months", false), ("Football Plus", "410", "1 month", true) },
+                cart.Select(c => (c.PackageName, c.PackageId, c.Month, c.IsAlacarte)));
+        }
+
+        /// <summary>From ViewPackage: Sports Bouquet for a month, the toolbar cart, the summary, the cart.</summary>
+        AppLauncher.Device CartWithSportsBouquet(string smc, string pwd)
+        {
+            var phone = Packages(smc, pwd);
+            phone.Send("tap TalvitecBouquetsPlusButton");
+            Tap(phone, "\"Sports Bouquet\"", "addButton");
+            phone.Send("tap \"1 month\"");
+            phone.Send("tap cart").Shows("SummaryPage");
+            phone.Send("tap proceed").Shows("Cart");
+            return phone;
+        }
+
+        [Fact]
+        public async Task Cart_EditMonthsAndWallet_BuysThePacksFromTheWallet()
+        {
+            double before = await Balance("1000000008");
+            using (var phone = CartWithSportsBouquet("1000000008", "Arun@1234"))
+            {
+                Tap(phone, "\"Sports Bouquet\"", "edit.png");
+                string cart = phone.Send("tap \"6 months\"");
+                Assert.Contains("\"6 months\"", cart);
+                Assert.Contains("\"346.92\"", cart);
+                Assert.Contains("paynowButton", phone.Send("toggle WalletChecbox"));
+                phone.Send("tap paynowButton").Shows("PasswordPopupPage");
+                phone.Send("type passwordEntry Arun@1234");
+                string result = phone.Send("tap ConfirmButton");
+                result.Shows("RechargeResult");
+                Assert.Contains("\"Sports Bouquet\"", result);
+            }
+            Assert.Contains("Sports Bouquet", await Packs("1000000008"));
+            Assert.Equal(before - 346.92, await Balance("1000000008"), 2);
+        }
+
+        [Fact]
+        public void Cart_DeletingTheRow_EmptiesTheCartAndItsTotals()
+        {
+            using var phone = CartWithSportsBouquet("1000000008", "Arun@1234");
+            string cart = phone.Send("tap " + At(phone.Screen, "row 0", "StackLayout"));
+            Assert.Contains("cardCount \"0 package\"", cart);
+            Assert.Empty(Cart());
+        }
+
+        [Fact]
+        public async Task Cart_WrongPasswordOrTooSmallWallet_EndInTheirMessages()
+        {
+            using var phone = CartWithSportsBouquet("1000000009", "Lata@1234");
+            phone.Send("toggle WalletChecbox");
+            phone.Send("tap paynowButton");
+            phone.Send("type passwordEntry Wrong@1234");
+            Assert.Contains("~ toast: Incorrect password", phone.Send("tap ConfirmButton"));
+            // Meanwhile the wallet is spent elsewhere (Movies Mega Bouquet, 69.62 of the 100).
+            Assert.Equal("Added successfully", (await new RechargeAPIServices().PurAddOnDto("[{\"Addon_name\":\"Movies Mega Bouquet\",\"Addon_poid\":\"A204\",\"Addon_Cycle\":\"1\",\"Addon_amount\":\"59\"}]", "1000000009")).AddOnOutputDtoList.Single().Result);
+            phone.Send("type passwordEntry Lata@1234");
+            string refused = phone.Send("tap ConfirmButton");
+            Assert.Contains("~ toast: Insufficient balance in your wallet", refused);
+            Assert.DoesNotContain("Sports Bouquet", await Packs("1000000009"));
+        }
+    }
+}
