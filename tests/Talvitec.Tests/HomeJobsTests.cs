@@ -119,7 +119,7 @@ namespace Talvitec.Tests
         [Fact]
         public void UpdateAskedFor_GetsThePopup_ItsButtonOpensTheStore()
         {
-            using var phone = LoggedIn("1000000007", "Nila@1234");
+            using var phone = LoggedIn("1000000010", "Kavi@1234");
             string popup = phone.Screen;
             popup.Shows("InActiveAndForceUpdatePopup (popup over MainPage)");
             Assert.Contains("Title \"Update available\"", popup);
