@@ -16,12 +16,6 @@ namespace Talvitec.Tests
 {
     public class BackendRulesTests
     {
-        static BackendRulesTests()
-        {
-            // Preferences and App.Database live in LocalApplicationData: keep them out of the user's folder.
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("XDG_DATA_HOME")))
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("talvitec-tests").FullName);
-        }
 
         readonly LoginAPIServices login = new LoginAPIServices();
         readonly RechargeAPIServices recharge = new RechargeAPIServices();

@@ -13,12 +13,6 @@ namespace Talvitec.Tests
 {
     public class HelpJobsTests
     {
-        static HelpJobsTests()
-        {
-            // The services called directly keep App.Database in LocalApplicationData: out of the user's folder.
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("XDG_DATA_HOME")))
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("talvitec-tests").FullName);
-        }
 
         /// <summary>A phone with Asha (1000000001, Tamil Value SD) logged in, on home.</summary>
         static AppLauncher.Device LoggedIn(string data)
@@ -33,10 +27,6 @@ namespace Talvitec.Tests
             phone.Send("menu");
             return phone.Send("tap \"" + menuItem + "\"");
         }
-
-        /// <summary>Taps the (unnamed) image button showing <paramref name="image"/>.</summary>
-        static string TapImage(AppLauncher.Device phone, string image) =>
-            phone.Send("tap " + Regex.Match(phone.Screen, @"\[(\d+)\] ImageButton[^\n]*\(" + Regex.Escape(image) + @"\)").Groups[1].Value);
 
         /// <summary>Looks again until the screen shows <paramref name="text"/> (a page that loads after it appeared).</summary>
         static string Until(AppLauncher.Device phone, string text)
@@ -86,21 +76,21 @@ namespace Talvitec.Tests
             {
                 Open(phone, "Complaint management").Shows("COMPLAINT_MANAGEMENT");
                 Until(phone, "1=Some channels");
-                Assert.Equal(3, Regex.Matches(TapImage(phone, "bt_submit.png"), "This field is required").Count);
+                Assert.Equal(3, Regex.Matches(phone.TapImage("bt_submit.png"), "This field is required").Count);
                 phone.Send("pick ErrorTypeList 0");
                 phone.Send("pick ErrorSymptomList 0");
                 phone.Send("type Summary No picture since morning");
-                var done = TapImage(phone, "bt_submit.png");
+                var done = phone.TapImage("bt_submit.png");
                 done.Shows("RefreshAndComplaintSuccess");
                 string sr = Regex.Match(done, @"Complaint ID: (SR\d{12})").Groups[1].Value;
                 Assert.Contains($"complaint {sr} for 1000000001: No Signal / All channels / Blank screen", BackendLog());
 
-                TapImage(phone, "bt_ok.png").Shows("home");
+                phone.TapImage("bt_ok.png").Shows("home");
                 Open(phone, "Complaint management");
                 Until(phone, "1=Some channels");
                 phone.Send("tap StatusCheckLabel");
                 phone.Send("type SRContactNo " + sr);
-                var status = TapImage(phone, "bt_submit.png");
+                var status = phone.TapImage("bt_submit.png");
                 status.Shows("StatusCheckPopup");
                 Assert.Contains("TAT \"48 hours\"", status);
                 Assert.Contains("Status \"Open: No Signal - Blank screen\"", status);
@@ -116,9 +106,9 @@ namespace Talvitec.Tests
                 Until(phone, "1=Some channels");
                 phone.Send("tap StatusCheckLabel");
                 phone.Send("type SRContactNo SR24");
-                Assert.Contains("SRNoRequired \"Invalid SR number\"", TapImage(phone, "bt_submit.png"));
+                Assert.Contains("SRNoRequired \"Invalid SR number\"", phone.TapImage("bt_submit.png"));
                 phone.Send("type SRContactNo SR240102000002");
-                var status = TapImage(phone, "bt_submit.png");
+                var status = phone.TapImage("bt_submit.png");
                 status.Shows("StatusCheckPopup");
                 Assert.DoesNotContain("TATHeader", status);
                 Assert.Contains("StatusHide \"Open: No Signal - E-16 on screen\"", status);
@@ -132,9 +122,9 @@ namespace Talvitec.Tests
             {
                 Open(phone, "Refresh set-top box").Shows("RefreshAndTroubleShoot");
                 Until(phone, "1=E-32 Card not authorised");
-                Assert.Contains("ErrorListRequired \"This field is required\"", TapImage(phone, "bt_submit.png"));
+                Assert.Contains("ErrorListRequired \"This field is required\"", phone.TapImage("bt_submit.png"));
                 phone.Send("pick ErrorList 1");
-                var done = TapImage(phone, "bt_submit.png");
+                var done = phone.TapImage("bt_submit.png");
                 done.Shows("RefreshAndComplaintSuccess");
                 Assert.Contains("The refresh is successful", done);
                 Assert.Contains("refresh 'E-32 Card not authorised' sent to set top box 1000000001", BackendLog());

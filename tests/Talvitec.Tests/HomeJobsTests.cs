@@ -8,19 +8,10 @@ namespace Talvitec.Tests
 {
     public class HomeJobsTests
     {
-        /// <summary>A phone where the subscriber logged in once, started again (so the start's checks run).</summary>
-        static AppLauncher.Device LoggedIn(string smartCard, string password, params string[] args)
-        {
-            string data = Phone.NewData();
-            using (var phone = Phone.Start(data))
-                phone.LogIn(smartCard, password);
-            return Phone.Start(data, args);
-        }
-
         [Fact]
         public void Home_ShowsTheAccount_OpensPacksAndOffers_OfflineKeepsTheCache()
         {
-            using var phone = LoggedIn("1000000001", "Asha@1234");
+            using var phone = Phone.LoggedIn("1000000001", "Asha@1234");
             string home = phone.Screen;
             home.Shows("home");
             Assert.Contains("Accountnum \"1000000001\"", home);
@@ -44,7 +35,7 @@ namespace Talvitec.Tests
         [Fact]
         public void Drawer_OpensEachPage_OfflineStays_LogoutReachesLogin()
         {
-            using var phone = LoggedIn("1000000001", "Asha@1234");
+            using var phone = Phone.LoggedIn("1000000001", "Asha@1234");
             foreach (var (item, page) in new[] { ("View packages", "ViewPackage"), ("Complaint management", "COMPLAINT_MANAGEMENT"),
                 ("Refresh set-top box", "RefreshAndTroubleShoot"), ("Contact us", "HelpPage"), ("Home", "home") })
             {
@@ -64,7 +55,7 @@ namespace Talvitec.Tests
         [Fact]
         public void Profile_BehindThePassword_ListsTransactions_OpensItsPages()
         {
-            using var phone = LoggedIn("1000000001", "Asha@1234");
+            using var phone = Phone.LoggedIn("1000000001", "Asha@1234");
             phone.Send("tap profile").Shows("PasswordPopupPage");
             phone.Send("type passwordEntry Asha@1234");
             string profile = phone.Send("tap LoginButton");
@@ -87,7 +78,7 @@ namespace Talvitec.Tests
         [Fact]
         public void TransactionHistory_Offline_ComesFromTheCacheOnly()
         {
-            using var phone = LoggedIn("1000000001", "Asha@1234");
+            using var phone = Phone.LoggedIn("1000000001", "Asha@1234");
             phone.Send("tap profile");
             phone.Send("type passwordEntry Asha@1234");
             phone.Send("tap LoginButton");
@@ -105,7 +96,7 @@ namespace Talvitec.Tests
         [Fact]
         public void InactiveAccount_GetsThePopup_ItsButtonOpensPacks_DrawerListsOnlyLogout()
         {
-            using var phone = LoggedIn("1000000004", "Meena@1234");
+            using var phone = Phone.LoggedIn("1000000004", "Meena@1234");
             string popup = phone.Screen;
             popup.Shows("InActiveAndForceUpdatePopup (popup over MainPage)");
             Assert.Contains("Title \"Account inactive\"", popup);
@@ -119,7 +110,7 @@ namespace Talvitec.Tests
         [Fact]
         public void UpdateAskedFor_GetsThePopup_ItsButtonOpensTheStore()
         {
-            using var phone = LoggedIn("1000000010", "Kavi@1234");
+            using var phone = Phone.LoggedIn("1000000010", "Kavi@1234");
             string popup = phone.Screen;
             popup.Shows("InActiveAndForceUpdatePopup (popup over MainPage)");
             Assert.Contains("Title \"Update available\"", popup);
@@ -194,7 +185,7 @@ namespace Talvitec.Tests
         [Fact]
         public void CurrentPack_OpensCurrentSubscription()
         {
-            using var phone = LoggedIn("1000000001", "Asha@1234");
+            using var phone = Phone.LoggedIn("1000000001", "Asha@1234");
             string page = phone.Send("tap curentpacks");
             page.Shows("CurrentSubscription");
             Assert.Contains("\"Tamil Value SD\"", page);

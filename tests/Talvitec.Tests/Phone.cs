@@ -1,5 +1,8 @@
 // Starts the app as the launcher does (Splash → MainActivity → App) on the phone stand-in, in a data folder of its own.
+using System;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Talvitec.Launcher;
 using Xunit;
 
@@ -7,6 +10,11 @@ namespace Talvitec.Tests
 {
     static class Phone
     {
+        /// <summary>The tests' own calls of the app's services keep Preferences and App.Database in a folder of their own.</summary>
+        [ModuleInitializer]
+        internal static void TestsDataFolder() =>
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("talvitec-tests").FullName);
+
         /// <summary>A new, empty data folder: a phone the app was just installed on.</summary>
         public static string NewData() => Directory.CreateTempSubdirectory("talvitec-phone").FullName;
 
@@ -25,6 +33,19 @@ namespace Talvitec.Tests
             phone.Send("type passwordEntry " + password);
             return phone.Send("tap ConfirmButtonPassword");
         }
+
+        /// <summary>A phone where the subscriber logged in once, started again (so the start's checks run).</summary>
+        public static AppLauncher.Device LoggedIn(string smartCard, string password, params string[] args)
+        {
+            string data = NewData();
+            using (var phone = Start(data))
+                phone.LogIn(smartCard, password);
+            return Start(data, args);
+        }
+
+        /// <summary>Taps the (unnamed) image button showing <paramref name="image"/>, e.g. "rechargenow.png".</summary>
+        public static string TapImage(this AppLauncher.Device phone, string image) =>
+            phone.Send("tap " + Regex.Match(phone.Screen, @"\[(\d+)\] ImageButton[^\n]*\(" + Regex.Escape(image) + @"\)").Groups[1].Value);
 
         /// <summary>The page title line of a screen, e.g. "== home (modal) ==".</summary>
         public static void Shows(this string screen, string page) => Assert.StartsWith("== " + page, screen);

@@ -12,27 +12,14 @@ namespace Talvitec.Tests
     {
         const string Link = "https://www.dthportal.example/quickrecharge";
 
-        /// <summary>Taps an unnamed image button by its picture, e.g. "rechargenow.png".</summary>
-        static string TapImage(Talvitec.Launcher.AppLauncher.Device phone, string image) =>
-            phone.Send("tap " + Regex.Match(phone.Screen, @"\[(\d+)\] ImageButton \(" + Regex.Escape(image) + @"\)").Groups[1].Value);
-
         static string Value(string screen, string name) => Regex.Match(screen, name + " \"([^\"]*)\"").Groups[1].Value;
-
-        /// <summary>A logged-in phone started from the given link.</summary>
-        static Talvitec.Launcher.AppLauncher.Device StartFromLink(string link)
-        {
-            string data = Phone.NewData();
-            using (var phone = Phone.Start(data))
-                phone.LogIn("1000000001", "Asha@1234").Shows("home");
-            return Phone.Start(data, "--link", link);
-        }
 
         [Fact]
         public void RechargeByAmount_FromHome_OpensPaymentsWithTheAmount()
         {
             using var phone = Phone.Start(Phone.NewData());
             phone.LogIn("1000000001", "Asha@1234");
-            string popup = TapImage(phone, "rechargenow.png");
+            string popup = phone.TapImage("rechargenow.png");
             popup.Shows("ByAmountRechargePopUp");
             Assert.Contains("\"500\"", popup);
             phone.Send("tap \"200\"");
@@ -42,7 +29,7 @@ namespace Talvitec.Tests
         [Fact]
         public void QuickRechargeLink_ListsMonthsAndAmounts_AndPaysTheMonthChosen()
         {
-            using var phone = StartFromLink(Link);
+            using var phone = Phone.LoggedIn("1000000001", "Asha@1234", "--link", Link);
             string view = phone.Screen;
             view.Shows("RechargeView");
             Assert.Contains("\"3 Months\"", view);
@@ -65,7 +52,7 @@ namespace Talvitec.Tests
             Assert.Equal(before, double.Parse(Value(phone.Send("tap BackBtn"), "Current_Balance")));
 
             await new HttpClient().PostAsync(Environment.GetEnvironmentVariable("TALVITEC_BACKEND") + "/__control/pay-next", null);
-            TapImage(phone, "rechargenow.png");
+            phone.TapImage("rechargenow.png");
             phone.Send("tap \"200\"");
             phone.Send("tap RechargeButton");
             phone.Send("tap UPIText");
@@ -85,7 +72,7 @@ namespace Talvitec.Tests
         {
             using var phone = Phone.Start(Phone.NewData());
             phone.LogIn("1000000001", "Asha@1234");
-            string summary = TapImage(phone, "bt_renew.png");
+            string summary = phone.TapImage("bt_renew.png");
             summary.Shows("SummaryPage");
             Assert.Contains("\"Tamil Value SD\"", summary);
             Assert.Contains("\"Sports Bouquet\"", summary);
@@ -96,7 +83,7 @@ namespace Talvitec.Tests
         {
             using var phone = Phone.Start(Phone.NewData());
             phone.LogIn("1000000001", "Asha@1234");
-            TapImage(phone, "bt_renew.png");
+            phone.TapImage("bt_renew.png");
             string cart = phone.Send("tap proceed");
             cart.Shows("Cart");
             string total = Regex.Match(cart, "\"Grand total\"\\s*\\n\\[\\d+\\] Label \"([\\d.]+)\"").Groups[1].Value;
@@ -111,7 +98,7 @@ namespace Talvitec.Tests
         [Fact]
         public void QuickRechargeLinkWithAmount_OpensPayments()
         {
-            using var phone = StartFromLink(Link + "?250");
+            using var phone = Phone.LoggedIn("1000000001", "Asha@1234", "--link", Link + "?250");
             phone.Screen.Shows("Payments");
             Assert.Contains("Price \"Pay 250\"", phone.Screen);
         }
@@ -119,7 +106,7 @@ namespace Talvitec.Tests
         [Fact]
         public void Proceed_NeedsACompleteChoice_AndAValidAmount()
         {
-            using var phone = StartFromLink(Link + "?0");
+            using var phone = Phone.LoggedIn("1000000001", "Asha@1234", "--link", Link + "?0");
             // Nothing chosen, or UPI without its provider: no request, a message.
             Assert.Contains("~ toast: Select a payment option", phone.Send("tap ProceedBtn"));
             phone.Send("tap UPIText");

@@ -13,12 +13,6 @@ namespace Talvitec.Tests
 {
     public class SubscriptionJobsTests
     {
-        static SubscriptionJobsTests()
-        {
-            // The services called here keep Preferences and App.Database: keep them out of the user's folder.
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("XDG_DATA_HOME")))
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("talvitec-tests").FullName);
-        }
 
         /// <summary>Taps the n-th element (from 0) whose screen line holds the text, by its number.</summary>
         static string Tap(AppLauncher.Device phone, string text, int n = 0) =>
