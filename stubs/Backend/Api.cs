@@ -174,7 +174,7 @@ public partial class Api
             ["Channel_Count"] = ((plan?.channels.Count ?? 0) + (plan?.name == "MY FTA" ? s.fta.Count : 0)).ToString(),
             ["Language_Name"] = (string)language?["name"] ?? "", ["Android_VersionNumber"] = s.appVersion, ["IOS_VersionNumber"] = s.appVersion,
             ["PlayStoreURL"] = "", ["AppStoreURL"] = "",
-            ["IsPackDisabled"] = s.Active ? 1 : 0, ["IsMarketPack"] = 0, ["IsChurnPack"] = 0,
+            ["IsPackDisabled"] = s.Active || s.renewable ? 1 : 0, ["IsMarketPack"] = 0, ["IsChurnPack"] = 0,
         };
     }
 

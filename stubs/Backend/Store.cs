@@ -42,6 +42,7 @@ public class Subscriber
     public List<Sub> subs = new();
     public List<int> fta = new();
     public List<Txn> txns = new();
+    public bool renewable; // expired, but its old packs can still be renewed (login IsPackDisabled 1)
     public bool Active => exp >= DateTime.Today;
 }
 

@@ -92,6 +92,17 @@ namespace Talvitec.Tests
         }
 
         [Fact]
+        public void QuickRecharge_ExpiredRenewableSubscriber_TakesItsOldPacksToSummary()
+        {
+            using var phone = Phone.Start(Phone.NewData());
+            phone.LogIn("1000000011", "Uma@1234").Shows("home");
+            string summary = TapImage(phone, "bt_renew.png");
+            summary.Shows("SummaryPage");
+            Assert.Contains("\"Tamil Value SD\"", summary);
+            Assert.Contains("\"Kids Fun Bouquet\"", summary); // expired, from Get_Subscription_details_inactive
+        }
+
+        [Fact]
         public void CartRecharge_PaysTheGrandTotalWithThePacks()
         {
             using var phone = Phone.Start(Phone.NewData());
