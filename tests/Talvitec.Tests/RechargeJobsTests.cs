@@ -83,7 +83,7 @@ namespace Talvitec.Tests
         {
             using var phone = Phone.Start(Phone.NewData());
             phone.LogIn("1000000011", "Uma@1234").Shows("home");
-            string summary = TapImage(phone, "bt_renew.png");
+            string summary = phone.TapImage("bt_renew.png");
             summary.Shows("SummaryPage");
             Assert.Contains("\"Tamil Value SD\"", summary);
             Assert.Contains("\"Kids Fun Bouquet\"", summary); // expired, from Get_Subscription_details_inactive
