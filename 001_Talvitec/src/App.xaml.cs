@@ -80,6 +80,8 @@ namespace Talvitec
             // The device id is stored before any routing, so pages opened below can read it.
             var deviceid = DependencyService.Get<IDeviceIdentity>().DeviceId.ToString();
             Preferences.Set("DeviceId", deviceid);
+            // The remote configuration says whether the services' requests are logged (Log_Firebase).
+            _ = new Log_Firebase().GetRemoteConfig();
             Preferences.Remove("ISUpdatePage");
             if (Preferences.Get("ISUpdatePage", "") != "")
             {
