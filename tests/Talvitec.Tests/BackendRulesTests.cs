@@ -20,8 +20,6 @@ namespace Talvitec.Tests
         readonly LoginAPIServices login = new LoginAPIServices();
         readonly RechargeAPIServices recharge = new RechargeAPIServices();
 
-        async Task<double> Balance(string smartCard) => double.Parse((await login.LoginAync(smartCard, "01")).CUST_BAL);
-
         [Fact]
         public async Task Login_BySmartcard_KeepsTheAccount()
         {
@@ -87,11 +85,11 @@ namespace Talvitec.Tests
         [Fact]
         public async Task WalletPurchase_ChargesTheBalance()
         {
-            double before = await Balance("1000000006");
+            double before = await Phone.Balance("1000000006");
             // Keeps the base pack (107) and adds Sports Bouquet HD (203, 69.00 + GST) for a month.
             var r = await recharge.PurchasePacksWallet("[{\"Addon_id\":107,\"Addon_cycle\":1,\"Type\":\"E\"},{\"Addon_id\":203,\"Addon_cycle\":1,\"Type\":\"E\"}]", "[]", "1000000006");
             Assert.Equal("Added successfully", r.AddOnOutputDtoList.Single().Result);
-            Assert.Equal(before - 81.42, await Balance("1000000006"), 2);
+            Assert.Equal(before - 81.42, await Phone.Balance("1000000006"), 2);
         }
 
         /// <summary>Starts a recharge as the Payments page does and follows the gateway to the app's return URL.</summary>
@@ -107,18 +105,18 @@ namespace Talvitec.Tests
         [Fact]
         public async Task Gateway_UnpaidByDefault_LeavesTheBalance()
         {
-            double before = await Balance("1000000003");
+            double before = await Phone.Balance("1000000003");
             Assert.Equal("1", (await Pay("1000000003", "200")).Payment_status);
-            Assert.Equal(before, await Balance("1000000003"), 2);
+            Assert.Equal(before, await Phone.Balance("1000000003"), 2);
         }
 
         [Fact]
         public async Task Gateway_PaidOnRequest_CreditsTheBalance()
         {
-            double before = await Balance("1000000002");
+            double before = await Phone.Balance("1000000002");
             await new HttpClient().PostAsync(Environment.GetEnvironmentVariable("TALVITEC_BACKEND") + "/__control/pay-next", null);
             Assert.Equal("0", (await Pay("1000000002", "200")).Payment_status);
-            Assert.Equal(before + 200, await Balance("1000000002"), 2);
+            Assert.Equal(before + 200, await Phone.Balance("1000000002"), 2);
         }
     }
 }

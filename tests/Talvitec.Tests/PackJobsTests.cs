@@ -43,8 +43,6 @@ namespace Talvitec.Tests
 
         static string Tap(AppLauncher.Device phone, string text, string what = null) => phone.Send("tap " + At(phone.Screen, text, what));
 
-        static async Task<double> Balance(string smc) => double.Parse((await new LoginAPIServices().LoginAync(smc, "01")).CUST_BAL);
-
         static async Task<string[]> Packs(string smc) =>
             (await new PackagesAPIServices().GetSubscriptionDetails(smc)).subscriptionlist.Select(s => s.Addon_Name).ToArray();
 
@@ -179,7 +177,7 @@ namespace Talvitec.Tests
         [Fact]
         public async Task AddonsLink_BouquetBoughtInItsCart_ReachesTheServer()
         {
-            double before = await Balance("1000000008");
+            double before = await Phone.Balance("1000000008");
             using (var phone = Open("1000000008", "Arun@1234", "--link", "https://www.dthportal.example/addons"))
             {
                 phone.Screen.Shows("PackagePage");
@@ -192,7 +190,7 @@ namespace Talvitec.Tests
                 Assert.Contains("\"Added successfully\"", result);
             }
             Assert.Contains("Kids Fun Bouquet", await Packs("1000000008"));
-            Assert.Equal(before - 102.66, await Balance("1000000008"), 2);
+            Assert.Equal(before - 102.66, await Phone.Balance("1000000008"), 2);
         }
 
         [Fact]
@@ -229,7 +227,7 @@ namespace Talvitec.Tests
         [Fact]
         public async Task Cart_EditMonthsAndWallet_BuysThePacksFromTheWallet()
         {
-            double before = await Balance("1000000008");
+            double before = await Phone.Balance("1000000008");
             using (var phone = CartWithSportsBouquet("1000000008", "Arun@1234"))
             {
                 Tap(phone, "\"Sports Bouquet\"", "edit.png");
@@ -244,7 +242,7 @@ namespace Talvitec.Tests
                 Assert.Contains("\"Sports Bouquet\"", result);
             }
             Assert.Contains("Sports Bouquet", await Packs("1000000008"));
-            Assert.Equal(before - 346.92, await Balance("1000000008"), 2);
+            Assert.Equal(before - 346.92, await Phone.Balance("1000000008"), 2);
         }
 
         [Fact]

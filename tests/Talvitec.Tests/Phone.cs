@@ -47,6 +47,10 @@ namespace Talvitec.Tests
         public static string TapImage(this AppLauncher.Device phone, string image) =>
             phone.Send("tap " + Regex.Match(phone.Screen, @"\[(\d+)\] ImageButton[^\n]*\(" + Regex.Escape(image) + @"\)").Groups[1].Value);
 
+        /// <summary>The subscriber's wallet balance on the servers' stand-in, through the app's login service.</summary>
+        public static async System.Threading.Tasks.Task<double> Balance(string smartCard) =>
+            double.Parse((await new Services.LoginAPIServices().LoginAync(smartCard, "01")).CUST_BAL);
+
         /// <summary>The page title line of a screen, e.g. "== home (modal) ==".</summary>
         public static void Shows(this string screen, string page) => Assert.StartsWith("== " + page, screen);
     }
