@@ -222,8 +222,8 @@ namespace Talvitec.Base_Plan
 
 
                     byMonthDetailsList = await App.Database.GetMonthDetailAsync() ?? await new RechargeAPIServices().GetBYMonthDetails(basePlanDetails.PackageName);
-                    // Month prices come from the cached recharge table, not the server, so this
-                    // step also works offline. Amounts are parsed with the invariant culture, so
+                    // Month prices come from the cached recharge table, fetched from the server
+                    // when nothing is cached yet. Amounts are parsed with the invariant culture, so
                     // "199.00" reads as 199 on a device whose locale uses a comma as its decimal
                     // mark.
                     byMonthDetailsList.ByMonthDetailsList = JsonConvert.DeserializeObject<List<ByMonthDetails>>(byMonthDetailsList.rechargeMonthString);

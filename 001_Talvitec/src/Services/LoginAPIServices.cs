@@ -23,7 +23,6 @@ namespace Talvitec.Services
         /// </summary>
         Log_Firebase log = new Log_Firebase();
 
-        #region Login
         /// <summary>
         /// Gets the login details by smartcard, RMN or CR-ID (loginType "01", "02", "03"). An RMN or
         /// CR-ID that owns several smartcards returns them in smartcardList, with no account chosen.
@@ -60,9 +59,7 @@ namespace Talvitec.Services
             Preferences.Set("appstoreurl", string.IsNullOrEmpty(details.AppStoreURL) ? Constants.AppStoreURL : details.AppStoreURL);
             return details;
         }
-        #endregion
 
-        #region Password
         /// <summary>
         /// Gets the user's password; it is kept in Preferences "password" for the password checks.
         /// </summary>
@@ -95,9 +92,7 @@ namespace Talvitec.Services
             await App.Database.SaveNewPasswordDetailsAsync(details);
             return details;
         }
-        #endregion
 
-        #region Mobile number
         /// <summary>
         /// Changes the registered mobile number.
         /// </summary>
@@ -113,9 +108,7 @@ namespace Talvitec.Services
             await App.Database.SaveNewNumberDetailsAsync(details);
             return details;
         }
-        #endregion
 
-        #region OTP
         /// <summary>
         /// Sends an OTP to the registered mobile number; Trans_id identifies it for the check.
         /// </summary>
@@ -152,9 +145,7 @@ namespace Talvitec.Services
             }
             return details;
         }
-        #endregion
 
-        #region Push notification
         /// <summary>
         /// Registers the device's push token for the subscriber.
         /// </summary>
@@ -169,7 +160,6 @@ namespace Talvitec.Services
             }
             return details;
         }
-        #endregion
 
         /// <summary>
         /// Posts the fields joined by "|" with the time, encrypted as "splainText" with its "count".

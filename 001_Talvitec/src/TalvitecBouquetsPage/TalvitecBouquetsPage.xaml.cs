@@ -24,7 +24,7 @@ namespace Talvitec.TalvitecBouquetsPage
         private readonly PackagesAPIServices _packagesAPIServices;
         /// <summary>
         /// Set before this page opens the cart or a detail page, and by the
-        /// "OnTalvitecBouqMonthTapClicked" message. OnAppearing refreshes the badge only when it is
+        /// "OnTalvitecBouqMonthSelected" message. OnAppearing refreshes the badge only when it is
         /// set.
         /// </summary>
         bool IsMove;

@@ -313,18 +313,6 @@ namespace Talvitec.Views.Home
             cardFrame.GestureRecognizers.Add(tapGesture);
 
             return new ViewCell { View = cardFrame };
-
-        IValueConverter GetConverter()
-        {
-            // The page's own resources are checked first so that a converter defined on this page
-            // takes precedence. Only if none is found does the lookup fall back to the
-            // application-wide "Converter" entry.
-            if (Resources != null && Resources.TryGetValue("Converter", out var value))
-                return (IValueConverter)value;
-            // The indexer throws if no "Converter" key exists at application level, so one of the
-            // two dictionaries must define it before any cell is created.
-            return (IValueConverter)Application.Current.Resources["Converter"];
-        }
         }
     }
 }

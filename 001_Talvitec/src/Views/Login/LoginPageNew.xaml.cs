@@ -18,7 +18,6 @@ using System.Diagnostics;
 using Talvitec.Model;
 namespace Talvitec.Views.Login
 {
-    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class LoginPageNew : ContentPage
     {
         private readonly LoginAPIServices _loginAPIServices;
