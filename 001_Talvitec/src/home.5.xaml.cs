@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
-using Talvitec.Connection;
 using Talvitec.Login;
 using Talvitec.Resource;
 using Xamarin.Forms;
@@ -12,6 +11,7 @@ namespace Talvitec
     {
         private sealed partial class bl
         {
+            internal home root;
             /// <summary>
             /// Builds one card per item; the returned Frame takes its bindings from the item it is
             /// shown for, so every card must be built fresh by this call.

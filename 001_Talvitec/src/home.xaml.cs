@@ -52,6 +52,7 @@ namespace Talvitec
         public home()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(Recommended_Button, new DataTemplate(new bl { root = this }.LoadDataTemplate));
             _homeAPIService = new HomeAPIService();
             _loginAPIServices = new LoginAPIServices();
             _packagesAPIService = new PackagesAPIServices();

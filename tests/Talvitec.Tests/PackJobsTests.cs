@@ -83,6 +83,7 @@ namespace Talvitec.Tests
         {
             using var phone = Packages();
             Assert.Contains("\"English Basic SD\"", phone.Screen);
+            Assert.Contains("Button \"Show more\"", phone.Screen);
             phone.Send("tap HDClick");
             phone.Send("tap TalvitecCuratePackSearchButton");
             string found = phone.Send("type SearchBar English");

@@ -4,15 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Talvitec.ComparePage
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ComparePage : ContentPage
     {
-        public ComparePage()
-        {
-            // Must run first, because it creates the elements declared in the XAML.
-            InitializeComponent();
-        }
-
         private sealed partial class ChannelLogoTemplates
         {
             internal sealed class FirstPackageLogoTemplate

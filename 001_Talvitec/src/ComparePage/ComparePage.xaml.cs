@@ -46,6 +46,8 @@ namespace Talvitec.ComparePage
         public ComparePage(bool isSDCustomer = false)
         {
             InitializeComponent();
+            Resources["Channels1Logo"] = new DataTemplate(new ChannelLogoTemplates.FirstPackageLogoTemplate().LoadDataTemplate);
+            Resources["Channels2Logo"] = new DataTemplate(new ChannelLogoTemplates.SecondPackageLogoTemplate().LoadDataTemplate);
             _packagesAPIService = new PackagesAPIServices();
             IsSDCustomer = isSDCustomer;
         }
@@ -56,6 +58,8 @@ namespace Talvitec.ComparePage
         public ComparePage(bool isAnimationPageNavigation = false, bool isSdCustomer = false)
         {
             InitializeComponent();
+            Resources["Channels1Logo"] = new DataTemplate(new ChannelLogoTemplates.FirstPackageLogoTemplate().LoadDataTemplate);
+            Resources["Channels2Logo"] = new DataTemplate(new ChannelLogoTemplates.SecondPackageLogoTemplate().LoadDataTemplate);
             _packagesAPIService = new PackagesAPIServices();
             IsAnimationPageNavigation = isAnimationPageNavigation;
             IsSDCustomer = isSdCustomer;

@@ -1,17 +1,13 @@
 using AiForms.Layouts;
 using Rg.Plugins.Popup.Services;
 using Talvitec.Model;
-using Talvitec.Resources;
 using Talvitec.Services;
-using Talvitec.ViewModels;
-using Talvitec.Views.Account;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Talvitec.Views.Package
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyFTAPackageDetailAnimationPage : ContentPage
     {
         /// <summary>

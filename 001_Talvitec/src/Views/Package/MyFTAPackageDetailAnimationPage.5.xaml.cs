@@ -9,15 +9,10 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Talvitec.Resource;
-using FFImageLoading;
-using FFImageLoading.Transformations;
-using AiForms.Renderers;
 using Newtonsoft.Json.Converters;
-using SlideOverKit;
 
 namespace Talvitec.Views.Package
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyFTAPackageDetailAnimationPage : ContentPage
     {
         /// <summary>

@@ -35,6 +35,8 @@ namespace Talvitec.Views.Package {
 
         public MyFTAPackageDetailAnimationPage() {
             InitializeComponent();
+            StackLayWidth.ItemTemplate = GenreItemTemplate;
+            BindableLayout.SetItemTemplate(ChannelFlexLAyout, CreateChannelItemTemplate());
             InitializeHeading();
             UpdateSelectAllCheckboxes();
             _PackagesAPIServices = new PackagesAPIServices();
@@ -45,6 +47,8 @@ namespace Talvitec.Views.Package {
         }
         public MyFTAPackageDetailAnimationPage(AddOnDetail addOnDetailsListDto, bool value, bool IsFromHomePage = false) {
             InitializeComponent();
+            StackLayWidth.ItemTemplate = GenreItemTemplate;
+            BindableLayout.SetItemTemplate(ChannelFlexLAyout, CreateChannelItemTemplate());
             _PackagesAPIServices = new PackagesAPIServices();
             _homeAPIService = new HomeAPIService();
             RechargeButton.IsVisible = !IsFromHomePage;

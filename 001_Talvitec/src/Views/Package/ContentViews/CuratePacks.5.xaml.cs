@@ -1,26 +1,13 @@
 using Rg.Plugins.Popup.Extensions;
 using Talvitec.Resource;
-using Talvitec.Views.Package.Popup;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Talvitec.Views.Package.ContentViews
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CuratePacks : ContentView
     {
-        public string ImagePath { get; set; }
-        public string LanguageName { get; set; }
-        public string LanguageId { get; set; }
-        /// <summary>
-        /// Each bindable property defaults to an empty string rather than null and binds two-way by
-        /// default, so a bound source can receive values written here.
-        /// </summary>
-        public static readonly BindableProperty ImagePathProperty = BindableProperty.Create(nameof(ImagePath), typeof(string), typeof(CuratePacks), string.Empty,BindingMode.TwoWay);
-        public static readonly BindableProperty LanguageNameProperty = BindableProperty.Create(nameof(LanguageName), typeof(string), typeof(CuratePacks), string.Empty, BindingMode.TwoWay);
-        public static readonly BindableProperty LanguageIdProperty = BindableProperty.Create(nameof(LanguageId), typeof(string), typeof(CuratePacks), string.Empty, BindingMode.TwoWay);
-
         /// <summary>
         /// Builds the "Show more" row used inside the package list template.
         /// </summary>

@@ -10,6 +10,7 @@ namespace Talvitec.Views.Package.ContentViews
     {
         private sealed partial class tc
         {
+            internal CuratePacks root;
             /// <summary>
             /// Builds the cell for one pack row. The pack card (channel count over a background
             /// image) sits on the left, and on the right are the name and price, then the tax note

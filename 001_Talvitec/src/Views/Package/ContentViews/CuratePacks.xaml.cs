@@ -61,6 +61,8 @@ namespace Talvitec.Views.Package.ContentViews
         public CuratePacks()
         {
             InitializeComponent();
+            TalviTecCuratePackage.FooterTemplate = new DataTemplate(CreateShowMoreView);
+            TalviTecCuratePackage.ItemTemplate = new DataTemplate(new tc { root = this }.LoadDataTemplate);
           
             _packagesAPIService = new PackagesAPIServices();
             IsRecommendedPacks = false;

@@ -1,21 +1,14 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
-using Talvitec.APIKey;
-using Talvitec.APIServices.Cache;
 using Talvitec.Common;
-using Talvitec.Database;
-using Talvitec.DTO;
 using Talvitec.Resource;
-using Talvitec.Views.DestinationPage.DestinationTCPage;
 using Rg.Plugins.Popup.Extensions;
-using Talvitec.Services.SecureStorageServices;
 using Talvitec.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using AiForms.Layouts;
-using static Talvitec.Common.SecureStorageAPIService;
 using CollectionView = Xamarin.Forms.CollectionView;
 
 namespace Talvitec.Views.Package.PackageDetailAnimationPage
@@ -27,9 +20,8 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
         /// templates assume each item exposes the bound property names as plain strings, so a
         /// renamed property silently shows nothing.
         /// </summary>
-        public PackageDetailAnimationPage()
+        private void SetGenreAndChannelTemplates()
         {
-            InitializeComponent();
             StackLayWidth.ItemTemplate = new DataTemplate(() =>
             {
                 // The tap recognizer sits on the outer RepeatableStack, so a tap anywhere on the
@@ -118,14 +110,14 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                 // Cards are fixed at 50 wide and 90 high; with 5 padding and 5 margin each one
                 // takes 60 across, so how many fit per row depends only on the layout's width.
                 frame.SetValue(VisualElement.WidthRequestProperty, 50.0);
-                frame.SetValue(Layout.PaddingProperty, new Thickness(5));
+                frame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(5));
                 frame.SetValue(Xamarin.Forms.View.MarginProperty, new Thickness(5));
                 frame.SetValue(VisualElement.HeightRequestProperty, 90.0);
 
                 StackLayout stackLayout = new StackLayout();
 
                 stackLayout.SetValue(StackLayout.OrientationProperty, StackOrientation.Vertical);
-                stackLayout.SetValue(Layout.PaddingProperty, new Thickness(0.0));
+                stackLayout.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0.0));
                 stackLayout.SetValue(Xamarin.Forms.View.MarginProperty, new Thickness(0.0));
                 stackLayout.SetValue(Xamarin.Forms.View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
                 stackLayout.SetValue(Xamarin.Forms.View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);

@@ -63,6 +63,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
         public PackageDetailAnimationPage()
         {
             InitializeComponent();
+            SetGenreAndChannelTemplates();
             InitializeHeading();
             _homeAPIService = new HomeAPIService();
             _packagesAPIService = new PackagesAPIServices();
@@ -100,6 +101,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
         public PackageDetailAnimationPage(AddOnDetail addOnDetailsListDto, bool value, int languageId, string languageName, string languageImage, bool BroadCasterBoquetsShowPackName)
         {
             InitializeComponent();
+            SetGenreAndChannelTemplates();
             _homeAPIService = new HomeAPIService();
             _packagesAPIService = new PackagesAPIServices();
             // The nullable channel count is kept here even though the labels below format it
@@ -214,6 +216,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
         public PackageDetailAnimationPage(AddOnDetail addOnDetailsListDto, bool value, bool BroadCasterBoquetsShowPackName, bool isBasePlanNavigation = false)
         {
             InitializeComponent();
+            SetGenreAndChannelTemplates();
             adddetails = addOnDetailsListDto;
             IsBasePlanNavigation = isBasePlanNavigation;
             _homeAPIService = new HomeAPIService();
