@@ -26,11 +26,11 @@ namespace Talvitec.Droid
         public override void Draw(Canvas canvas)
         {
             icon?.Draw(canvas);
-        }
-
-        public override string ToString()
-        {
-            return icon + " badge " + text;
+            // The bubble sits on the icon's top right corner, with the count in its middle.
+            float radius = Bounds.Width() / 4f;
+            float x = Bounds.Right - radius, y = Bounds.Top + radius;
+            canvas.DrawCircle(x, y, radius, new Paint { Color = backgroundColor });
+            canvas.DrawText(text, x, y + radius / 2, new Paint { Color = textColor, TextSize = radius, TextAlign = Paint.Align.Center });
         }
 
         public static void SetBadgeText(Context context, IMenuItem menuItem, string text, Color backgroundColor, Color textColor)

@@ -56,6 +56,8 @@ namespace Android.Graphics.Drawables
 {
     public abstract class Drawable
     {
+        /// <summary>Where the drawable draws itself: nothing lays the toolbar out here, so it stays empty.</summary>
+        public Rect Bounds { get; } = new Rect();
         public virtual void Draw(Canvas canvas) { }
     }
 
@@ -64,13 +66,35 @@ namespace Android.Graphics.Drawables
     {
         public string File { get; }
         public BitmapDrawable(string file) { File = file; }
-        public override string ToString() => File;
+        public override void Draw(Canvas canvas) => canvas.Keep(File);
     }
 }
 
 namespace Android.Graphics
 {
-    public class Canvas { }
+    public class Rect
+    {
+        public int Left, Top, Right;
+        public int Width() => Right - Left;
+    }
+
+    public class Paint
+    {
+        public enum Align { Left, Center, Right }
+        public Color Color { get; set; }
+        public float TextSize { get; set; }
+        public Align TextAlign { get; set; }
+    }
+
+    /// <summary>Keeps what is drawn on it, in order, as the words the screen shows (e.g. "ic_cart.png circle #FFDF3277 "1" #FFFFFFFF").</summary>
+    public class Canvas
+    {
+        readonly List<string> drawn = new List<string>();
+        internal void Keep(string what) => drawn.Add(what);
+        public void DrawCircle(float cx, float cy, float radius, Paint paint) => Keep("circle " + paint.Color);
+        public void DrawText(string text, float x, float y, Paint paint) => Keep($"\"{text}\" {paint.Color}");
+        public override string ToString() => string.Join(" ", drawn);
+    }
 }
 
 namespace Android.Content.PM

@@ -120,7 +120,8 @@ namespace Android.StandIn
             text.Insert(0, $"== {page.GetType().Name}{where} ==\n");
             foreach (var item in page.ToolbarItems)
             {
-                var icon = menuItems.GetValue(item, i => new MenuItem(i)).Icon;
+                var icon = new Android.Graphics.Canvas();
+                menuItems.GetValue(item, i => new MenuItem(i)).Icon.Draw(icon);
                 Line(0, $"[{Add(new Target { Item = item, Name = NameOf(item), Text = item.Text, Tap = ((IMenuItemController)item).Activate })}] ToolbarItem{(NameOf(item) == null ? "" : " " + NameOf(item))} \"{item.Text}\" ({icon})");
             }
             Walk(page is ContentPage c ? c.Content : null, 0, null);
@@ -151,7 +152,7 @@ namespace Android.StandIn
                 case Editor ed: shown = ed.Placeholder; line = $"Editor{nm}  placeholder=\"{ed.Placeholder}\"  text=\"{ed.Text}\""; break;
                 case Picker pk:
                     shown = pk.Title;
-                    line = $"Picker{nm}  title=\"{pk.Title}\"  selected=\"{pk.SelectedItem ?? (pk.SelectedIndex >= 0 && pk.SelectedIndex < pk.Items.Count ? pk.Items[pk.SelectedIndex] : "")}\"  items: {string.Join(" | ", pk.Items.Select((s, i) => i + "=" + s))}";
+                    line = $"Picker{nm}  title=\"{pk.Title}\"  selected=\"{(pk.SelectedIndex >= 0 && pk.SelectedIndex < pk.Items.Count ? pk.Items[pk.SelectedIndex] : "")}\"  items: {string.Join(" | ", pk.Items.Select((s, i) => i + "=" + s))}";
                     break;
                 case CheckBox cb: tap = () => cb.IsChecked = !cb.IsChecked; line = $"CheckBox{nm} {(cb.IsChecked ? "checked" : "unchecked")}"; break;
                 case Switch sw: tap = () => sw.IsToggled = !sw.IsToggled; line = $"Switch{nm} {(sw.IsToggled ? "on" : "off")}"; break;

@@ -210,7 +210,7 @@ public partial class Api
         return Ok(new JsonArray(new JsonObject
         {
             ["PackageId"] = id, ["PackageName"] = F("packagename"), ["PackageNewPrice"] = pack.price, ["PackageExistPrice"] = pack.price,
-            ["OverAllChannelCount"] = free.Count(c => fixedIds.Contains(c.id) || s.fta.Contains(c.id)),
+            ["OverAllChannelCount"] = free.Count,
             ["Genres"] = Genres(free, c => fixedIds.Contains(c.id) ? Channel(c, "1", "0") : Channel(c, s.fta.Contains(c.id) ? "1" : "0")),
         }), "GetchennalDetail", "Sucess");
     }

@@ -51,7 +51,9 @@ namespace Talvitec.Tests
                 var states = phone.Send("tap ViewOtherStateEnble");
                 states.Shows("ViewOtherStates");
                 Assert.Contains("title=\"Tamil Nadu\"", states);
-                Assert.Contains("helplineNo \"18002000004\"", phone.Send("pick StateList 3"));
+                string delhi = phone.Send("pick StateList 3");
+                Assert.Contains("helplineNo \"18002000004\"", delhi);
+                Assert.Contains("selected=\"Delhi\"", delhi);
                 Assert.Contains("opened: dialer: 18002000004", phone.Send("tap Call_Button"));
             }
         }

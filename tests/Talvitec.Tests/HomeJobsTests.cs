@@ -172,7 +172,7 @@ namespace Talvitec.Tests
                 phone.Send("tap TalvitecBouquetsPlusButton");
                 phone.Send("tap addButton");
                 phone.Send("tap \"1 month\"");
-                Assert.Contains("ToolbarItem \"cart\" (ic_cart.png badge 1)", phone.Send("tap BroadcasterBouquetPlusButton"));
+                Assert.Contains("ToolbarItem \"cart\" (ic_cart.png circle #FFDF3277 \"1\" #FFFFFFFF)", phone.Send("tap BroadcasterBouquetPlusButton"));
                 phone.Send("menu");
                 phone.Send("tap \"Home\"");
                 Assert.Contains("! alert \"Exit\" \"Do you want to exit the app?\"", phone.Send("back"));

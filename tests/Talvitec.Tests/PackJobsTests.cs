@@ -1,5 +1,5 @@
 // Issue 10: packs, cart and wallet purchase, each job driven from the start on the data file's subscribers
-// (1000000007 MY FTA, 1000000008 buys packs, 1000000009 a small wallet).
+// (1000000007 MY FTA, 1000000008 buys packs, 1000000009 a small wallet, 1000000012 pays for part of its cart).
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -60,8 +60,9 @@ namespace Talvitec.Tests
             using var phone = Packages();
             phone.Send("tap TalvitecBouquetsPlusButton");
             Tap(phone, "\"Kids Fun Bouquet\"", "addButton");
-            Assert.Contains("(ic_cart.png badge 1)", phone.Send("tap \"3 months\""));
-            Assert.DoesNotContain("badge", Tap(phone, "\"Kids Fun Bouquet\"", "tickFrame"));
+            // The badge is what BadgeDrawable drew: the icon, its bubble and the count, in their colours.
+            Assert.Contains("(ic_cart.png circle #FFDF3277 \"1\" #FFFFFFFF)", phone.Send("tap \"3 months\""));
+            Assert.DoesNotContain("circle", Tap(phone, "\"Kids Fun Bouquet\"", "tickFrame"));
             phone.Send("tap BroadcasterBouquetPlusButton");
             Tap(phone, "\"Suryodaya Networks\"", "SelectedIcon");
             Tap(phone, "\"Suryodaya Tamil Pack\"", "addButton");
@@ -69,7 +70,7 @@ namespace Talvitec.Tests
             phone.Send("tap BroadcasterAlacartePlusButton");
             Tap(phone, "\"Sports\"", "ic_plus");
             Tap(phone, "\"Cricket One\"", "addButton");
-            Assert.Contains("badge 2", phone.Send("tap \"1 month\""));
+            Assert.Contains("(ic_cart.png circle #FFDF3277 \"2\" #FFFFFFFF)", phone.Send("tap \"1 month\""));
             var cart = Cart();
             Assert.Equal(new[] { ("Suryodaya Tamil Pack", "301", false), ("Cricket One", "408", true) }, cart.Select(c => (c.PackageName, c.PackageId, c.IsAlacarte)));
             phone.Send("tap BroadcasterAlacarteSearchButton");
@@ -119,7 +120,10 @@ namespace Talvitec.Tests
         public void MyFta_SubmittedAndUpdatedChannels_AreKeptByTheServer()
         {
             using var phone = Open("1000000007", "Nila@1234");
-            Tap(phone, "bt_changeMyFTApack.png").Shows("MyFTAPackageDetailAnimationPage");
+            string first = Tap(phone, "bt_changeMyFTApack.png");
+            first.Shows("MyFTAPackageDetailAnimationPage");
+            // The count is against the 12 free channels listed: 3 fixed ones and 1 chosen.
+            Assert.Contains("SelectedChannelsCount \"4/12 Channels selected\"", first);
             phone.Send("toggle " + At(phone.Screen, "\"Aaj Samachar\"", "CheckBox"));
             Assert.Contains("~ toast: Your FTA channels are submitted", Tap(phone, "bt_updatepack.png"));
             phone.Send("tap BackBtn");
@@ -130,6 +134,9 @@ namespace Talvitec.Tests
             phone.Send("tap BackBtn");
             string last = Tap(phone, "bt_changeMyFTApack.png");
             Assert.Contains("CheckBox unchecked", last.Substring(last.IndexOf("\"Aaj Samachar\"")));
+            string all = phone.Send("tap " + (int.Parse(At(last, "SelectedChannelsCount")) + 1));
+            Assert.Contains("SelectedChannelsCount \"12/12 Channels selected\"", all);
+            Assert.Contains("SelectAllText \"Deselect all\"", all);
         }
 
         [Fact]
@@ -143,6 +150,9 @@ namespace Talvitec.Tests
             phone.Send("tap \"3 Months\"").Shows("Payments");
             phone.Send("back");
             phone.Send("tap ChangePlanEnable").Shows("TalviTecCuartePacks");
+            string packs = phone.Send("tap Telugu");
+            packs.Shows("ViewPackage");
+            Assert.Contains("\"Telugu Value SD\"", packs);
         }
 
         [Fact]
@@ -177,20 +187,36 @@ namespace Talvitec.Tests
         [Fact]
         public async Task AddonsLink_BouquetBoughtInItsCart_ReachesTheServer()
         {
-            double before = await Phone.Balance("1000000008");
-            using (var phone = Open("1000000008", "Arun@1234", "--link", "https://www.dthportal.example/addons"))
+            double before = await Phone.Balance("1000000012");
+            using (var phone = Open("1000000012", "Devi@1234", "--link", "https://www.dthportal.example/addons"))
             {
                 phone.Screen.Shows("PackagePage");
+                phone.Send("tap \"Curated packs\"");
+                string curated = phone.Send("tap Tamil");
+                curated.Shows("ViewPackage");
+                Assert.Contains("\"Tamil Value SD\"", curated);
+                phone.Send("back");
                 phone.Send("tap \"Talvitec bouquets\"");
                 Tap(phone, "\"Kids Fun Bouquet\"", "addButton");
                 phone.Send("tap \"3 months\"");
-                phone.Send("tap Checkout").Shows("ShoppingCart");
+                Tap(phone, "\"Sports Bouquet\"", "addButton");
+                phone.Send("tap \"3 months\"");
+                string cart = phone.Send("tap Checkout");
+                cart.Shows("ShoppingCart");
+                Assert.Contains("GstLabel \"GST (18%) :\"", cart);
+                // 260 pays for Kids Fun Bouquet (102.66) but not then for Sports Bouquet (173.46).
                 string result = phone.Send("tap paynowButton");
                 result.Shows("AddonResultPage");
                 Assert.Contains("\"Added successfully\"", result);
+                Assert.Contains("\"Insufficient balance\"", result);
+                string left = phone.Send("back");
+                Assert.DoesNotContain("Kids Fun Bouquet", left);
+                Assert.Contains("cardCount \"1 package\"", left);
+                phone.Send("tap paynowButton");
+                Assert.Equal(new[] { "Sports Bouquet" }, Cart().Select(c => c.PackageName));
             }
-            Assert.Contains("Kids Fun Bouquet", await Packs("1000000008"));
-            Assert.Equal(before - 102.66, await Phone.Balance("1000000008"), 2);
+            Assert.Contains("Kids Fun Bouquet", await Packs("1000000012"));
+            Assert.Equal(before - 102.66, await Phone.Balance("1000000012"), 2);
         }
 
         [Fact]

@@ -439,6 +439,12 @@ namespace Talvitec.Base_Plan
             _ = Task.Run(() => { ProgressBarLoader.SetBusyStateOn("Loading"); });
 
             LanguageListDto languagelist = new LanguageListDto(); 
+            // The language chosen on the packs page opens its packs once that page has closed.
+            MessagingCenter.Unsubscribe<App, LanguagesDto>((App)Application.Current, "LanguageSelection");
+            MessagingCenter.Subscribe<App, LanguagesDto>((App)Application.Current, "LanguageSelection", (sender, arg) =>
+            {
+                Device.BeginInvokeOnMainThread(() => Navigation.PushModalAsync(new Views.Package.ViewPackage.ViewPackage(arg.ILANGUAGEID, arg.VLANGUAGENAME, arg.VLanguageImage)));
+            });
 
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {

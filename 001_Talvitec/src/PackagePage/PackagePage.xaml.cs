@@ -156,6 +156,12 @@ namespace Talvitec.PackagePage
             {
             });
             LanguageListDto languagelist = new LanguageListDto();
+            // The language chosen on the packs page opens its packs once that page has closed.
+            MessagingCenter.Unsubscribe<App, LanguagesDto>((App)Application.Current, "LanguageSelection");
+            MessagingCenter.Subscribe<App, LanguagesDto>((App)Application.Current, "LanguageSelection", (sender, arg) =>
+            {
+                Device.BeginInvokeOnMainThread(() => Navigation.PushModalAsync(new Views.Package.ViewPackage.ViewPackage(arg.ILANGUAGEID, arg.VLANGUAGENAME, arg.VLanguageImage)));
+            });
             // Online, the language list comes from the API. Offline, it comes from the local packs
             // cache, and a null cache shows the no-internet toast instead of opening the page.
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)

@@ -65,7 +65,7 @@ namespace Talvitec.Shoppingcart
             TotalPrice.Gst = Math.Round(gstAmount, 2);
             TotalPrice.Gross = Math.Round(Gross, 2);
             TotalPrice_Grid.BindingContext = TotalPrice;
-            GstLabel.Text = resourceManager.GetString("gstdetailLabel");
+            GstLabel.Text = string.Format(resourceManager.GetString("gstdetailLabel"), Convert.ToDouble(resourceManager.GetString("gstPercentage")) * 100);
             // Not awaited; the page appears at once and the balance fields fill in when the lookup
             // finishes.
             checkAvailableBalanceAsync(total);
@@ -263,7 +263,7 @@ namespace Talvitec.Shoppingcart
             TotalPrice.Gst = Math.Round(gstAmount, 2);
             TotalPrice.Gross = Math.Round(Gross, 2);
             TotalPrice_Grid.BindingContext = TotalPrice;
-            GstLabel.Text = resourceManager.GetString("gstdetailLabel");
+            GstLabel.Text = string.Format(resourceManager.GetString("gstdetailLabel"), Convert.ToDouble(resourceManager.GetString("gstPercentage")) * 100);
 
 
             checkAvailableBalanceAsync(totalCalc, true);
@@ -331,8 +331,14 @@ namespace Talvitec.Shoppingcart
                 else
                 {
                     var purchase = await _rechargeAPIService.PurAddOnDto(JsonConvert.SerializeObject(inputDto), smartCard);
-                    if (purchase.PostStatus)
-                        await App.Database.Cart_DeleteAllCartItems();
+                    // Only the packs the server bought leave the cart; a refused one stays to be paid for later.
+                    foreach (var bought in purchase.AddOnOutputDtoList.Where(a => a.Result.ToLower().Contains("successfully")))
+                        await cartdto.RemovePackfromCart(new Model.ShoppingCart { PackageName = bought.Addon_Name });
+                    Cartlist = App.Database.Cart_GetAllCartItems();
+                    cartList.ItemsSource = Cartlist;
+                    String str = Cartlist.Count > 1 ? resourceManager.GetString("Package_small") + "s" : resourceManager.GetString("Package_small");
+                    cardCount.Text = Cartlist.Count.ToString() + " " + str;
+                    OnAppearing();
                     await PopupNavigation.Instance.PushAsync(new AddonResultPage(purchase));
                 }
 
