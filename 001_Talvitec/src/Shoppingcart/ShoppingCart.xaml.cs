@@ -290,8 +290,8 @@ namespace Talvitec.Shoppingcart
                         
                         // Month text such as "3 Months" becomes "3" and any text containing
                         // "Unlimited" becomes "0"; this overwrites the row's Month in place, so
-                        // the list shows the reduced value afterwards. A missing Month counts as
-                        // one cycle.
+                        // the list shows the reduced value until a purchase reloads the cart. A
+                        // missing Month counts as one cycle.
                         if ((item.Month.Contains(Regex.Match(item.Month, @"\d+").Value) == true) && item.Month.Contains("Unlimited") == false)
                         {
                             item.Month = Regex.Match(item.Month, @"\d+").Value;
