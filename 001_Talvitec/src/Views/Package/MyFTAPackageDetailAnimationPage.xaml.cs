@@ -35,8 +35,6 @@ namespace Talvitec.Views.Package {
 
         public MyFTAPackageDetailAnimationPage() {
             InitializeComponent();
-            StackLayWidth.ItemTemplate = GenreItemTemplate;
-            BindableLayout.SetItemTemplate(ChannelFlexLAyout, CreateChannelItemTemplate());
             InitializeHeading();
             UpdateSelectAllCheckboxes();
             _PackagesAPIServices = new PackagesAPIServices();

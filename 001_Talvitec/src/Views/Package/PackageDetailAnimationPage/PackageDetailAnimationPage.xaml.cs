@@ -63,7 +63,6 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
         public PackageDetailAnimationPage()
         {
             InitializeComponent();
-            SetGenreAndChannelTemplates();
             InitializeHeading();
             _homeAPIService = new HomeAPIService();
             _packagesAPIService = new PackagesAPIServices();
