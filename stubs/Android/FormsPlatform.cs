@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android (Forms' Android platform): FormsAppCompatActivity, Forms.Init/Context,
 // ColorExtensions, and the headless platform services Forms.Init installs (UI thread, ticker, timers, OpenUri,
-// system resources, Application.Properties storage). What a renderer would draw, the phone stand-in writes as text.
+// system resources, Application.Properties and the app's file store). What a renderer would draw, the phone stand-in
+// writes as text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -167,7 +168,7 @@ namespace Android.StandIn
                 return new MemoryStream(await client.GetByteArrayAsync(uri, cancellationToken));
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new UserStore();
         public void OpenUriAction(Uri uri) => phone.Note("~ opened: " + uri);
         public void QuitApplication() => phone.FinishAll();
 
@@ -235,6 +236,20 @@ namespace Android.StandIn
         public Task PushAsync(Xamarin.Forms.Page page) => pushed.PushAsync(page);
         public Task PushAsync(Xamarin.Forms.Page page, bool animated) => pushed.PushAsync(page, animated);
         public void RemovePage(Xamarin.Forms.Page page) => pushed.RemovePage(page);
+    }
+
+    /// <summary>The app's own file store (UriImageSource keeps its image cache there): a folder in the data folder.</summary>
+    class UserStore : IIsolatedStorageFile
+    {
+        static string Full(string path) => Path.Combine(Path.GetDirectoryName(Xamarin.Essentials.Preferences.StorePath), "files", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     /// <summary>Application.Properties, written to the data folder: each value as JSON with its type, as they may hold any DTO.</summary>

@@ -156,7 +156,7 @@ namespace Android.StandIn
                     break;
                 case CheckBox cb: tap = () => cb.IsChecked = !cb.IsChecked; line = $"CheckBox{nm} {(cb.IsChecked ? "checked" : "unchecked")}"; break;
                 case Switch sw: tap = () => sw.IsToggled = !sw.IsToggled; line = $"Switch{nm} {(sw.IsToggled ? "on" : "off")}"; break;
-                case Image im: if (name != null || tap != null) line = $"Image{nm} ({Source(im.Source)})"; break;
+                case Image im: if (name != null || tap != null || im.Source is UriImageSource) line = $"Image{nm} ({Source(im.Source)})"; break;
                 case ActivityIndicator ai: if (ai.IsRunning) line = $"ActivityIndicator{nm} running"; break;
                 case WebView wv: line = WebLine(wv, nm); break;
                 default: if (tap != null) line = e.GetType().Name + nm; break;

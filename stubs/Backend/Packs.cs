@@ -16,9 +16,12 @@ public partial class Api
     IEnumerable<Item> ChannelsOf(Item p) => p.channels.Select(db.Find).Where(c => c != null);
     bool Match(Item i) => i.name.Contains(F("searchkey").Trim(), StringComparison.OrdinalIgnoreCase);
 
+    /// <summary>A channel logo's address: the app shows only absolute http(s) logos (ChannelDetail).</summary>
+    static string Logo(Item c) => "http://api.dthprovider.example/logos/" + c.logo;
+
     JsonObject Channel(Item c, string status = "1", string poid = null) => new()
     {
-        ["ChannelId"] = c.id, ["ChannelName"] = c.name, ["ChannelLogo"] = c.logo, ["Poid"] = poid ?? c.poid,
+        ["ChannelId"] = c.id, ["ChannelName"] = c.name, ["ChannelLogo"] = Logo(c), ["Poid"] = poid ?? c.poid,
         ["ChannelSelectStatus"] = status, ["ChannelPrice"] = c.price,
     };
 
@@ -69,7 +72,7 @@ public partial class Api
 
     JsonObject AlacarteChannel(Item c, string subscribed) => new()
     {
-        ["ChannelId"] = c.id.ToString(), ["ChannelName"] = c.name, ["name"] = c.name, ["ChannelLogo"] = c.logo, ["sms_code"] = c.sms,
+        ["ChannelId"] = c.id.ToString(), ["ChannelName"] = c.name, ["name"] = c.name, ["ChannelLogo"] = Logo(c), ["sms_code"] = c.sms,
         ["Poid"] = c.poid, ["ChannelPrice"] = c.price, ["baseprice"] = Money(c.price), ["HDorSD"] = c.HDorSD, ["Cycle"] = Arr(c.cycles, x => x),
         ["PacksNamesList"] = NamesList(c, subscribed),
     };

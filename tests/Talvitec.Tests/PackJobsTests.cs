@@ -105,6 +105,7 @@ namespace Talvitec.Tests
             compare.Shows("ComparePage");
             Assert.Contains("PackageNameLeft \"English Basic SD\"", compare);
             Assert.Contains("PackageNameRight \"MY FTA\"", compare);
+            Assert.Contains("Image (http://api.dthprovider.example/logos/world_news.png)", Tap(phone, "\"NEWS\"", "ic_plus.png"));
         }
 
         [Fact]
