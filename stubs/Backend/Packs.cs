@@ -21,8 +21,8 @@ public partial class Api
 
     JsonObject Channel(Item c, string status = "1", string poid = null) => new()
     {
-        ["ChannelId"] = c.id, ["ChannelName"] = c.name, ["ChannelLogo"] = Logo(c), ["Poid"] = poid ?? c.poid,
-        ["ChannelSelectStatus"] = status, ["ChannelPrice"] = c.price,
+        ["ChannelId"] = c.id, ["ChannelName"] = c.name, ["ChannelLogo"] = Logo(c), ["ChannelLogoURL"] = Logo(c),
+        ["Poid"] = poid ?? c.poid, ["ChannelSelectStatus"] = status, ["ChannelPrice"] = c.price,
     };
 
     JsonArray Genres(IEnumerable<Item> channels, Func<Item, JsonObject> f) => Arr(channels.GroupBy(c => c.genre).OrderBy(g => g.Key),

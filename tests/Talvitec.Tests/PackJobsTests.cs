@@ -126,6 +126,7 @@ namespace Talvitec.Tests
             first.Shows("MyFTAPackageDetailAnimationPage");
             // The count is against the 12 free channels listed: 3 fixed ones and 1 chosen.
             Assert.Contains("SelectedChannelsCount \"4/12 Channels selected\"", first);
+            Assert.Contains("Image (http://api.dthprovider.example/logos/aaj_samachar.png)", first);
             phone.Send("toggle " + At(phone.Screen, "\"Aaj Samachar\"", "CheckBox"));
             Assert.Contains("~ toast: Your FTA channels are submitted", Tap(phone, "bt_updatepack.png"));
             phone.Send("tap BackBtn");
