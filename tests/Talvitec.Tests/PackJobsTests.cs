@@ -2,7 +2,6 @@
 // (1000000007 MY FTA, 1000000008 buys packs, 1000000009 a small wallet, 1000000012 pays for part of its cart).
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Talvitec.Launcher;
 using Talvitec.Services;
@@ -32,17 +31,6 @@ namespace Talvitec.Tests
             return db.Table<Model.ShoppingCart>().ToList();
         }
 
-        /// <summary>The number of the first line holding what, after the first line holding text.</summary>
-        static string At(string screen, string text, string what = null)
-        {
-            var lines = screen.Split('\n');
-            int i = Array.FindIndex(lines, l => l.Contains(text));
-            if (what != null) i = Array.FindIndex(lines, i, l => l.Contains(what));
-            return Regex.Match(lines[i], @"\[(\d+)\]").Groups[1].Value;
-        }
-
-        static string Tap(AppLauncher.Device phone, string text, string what = null) => phone.Send("tap " + At(phone.Screen, text, what));
-
         static async Task<string[]> Packs(string smc) =>
             (await new PackagesAPIServices().GetSubscriptionDetails(smc)).subscriptionlist.Select(s => s.Addon_Name).ToArray();
 
@@ -59,17 +47,17 @@ namespace Talvitec.Tests
         {
             using var phone = Packages();
             phone.Send("tap TalvitecBouquetsPlusButton");
-            Tap(phone, "\"Kids Fun Bouquet\"", "addButton");
+            phone.Tap("\"Kids Fun Bouquet\"", "addButton");
             // The badge is what BadgeDrawable drew: the icon, its bubble and the count, in their colours.
             Assert.Contains("(ic_cart.png circle #FFDF3277 \"1\" #FFFFFFFF)", phone.Send("tap \"3 months\""));
-            Assert.DoesNotContain("circle", Tap(phone, "\"Kids Fun Bouquet\"", "tickFrame"));
+            Assert.DoesNotContain("circle", phone.Tap("\"Kids Fun Bouquet\"", "tickFrame"));
             phone.Send("tap BroadcasterBouquetPlusButton");
-            Tap(phone, "\"Suryodaya Networks\"", "SelectedIcon");
-            Tap(phone, "\"Suryodaya Tamil Pack\"", "addButton");
+            phone.Tap("\"Suryodaya Networks\"", "SelectedIcon");
+            phone.Tap("\"Suryodaya Tamil Pack\"", "addButton");
             phone.Send("tap \"1 month\"");
             phone.Send("tap BroadcasterAlacartePlusButton");
-            Tap(phone, "\"Sports\"", "ic_plus");
-            Tap(phone, "\"Cricket One\"", "addButton");
+            phone.Tap("\"Sports\"", "ic_plus");
+            phone.Tap("\"Cricket One\"", "addButton");
             Assert.Contains("(ic_cart.png circle #FFDF3277 \"2\" #FFFFFFFF)", phone.Send("tap \"1 month\""));
             var cart = Cart();
             Assert.Equal(new[] { ("Suryodaya Tamil Pack", "301", false), ("Cricket One", "408", true) }, cart.Select(c => (c.PackageName, c.PackageId, c.IsAlacarte)));
@@ -96,23 +84,23 @@ namespace Talvitec.Tests
         public void PackDetail_ShowsChannelsByGenre_AndTwoPacksCompare()
         {
             using var phone = Packages();
-            Tap(phone, "\"English Basic SD\"");
+            phone.Tap("\"English Basic SD\"");
             phone.Screen.Shows("PackageDetailAnimationPage");
             Assert.Contains("\"Football Plus\"", phone.Send("tap Sports"));
             phone.Send("back");
-            Tap(phone, "\"English Basic SD\"", "Add to compare");
-            string compare = Tap(phone, "\"MY FTA\"", "Add to compare");
+            phone.Tap("\"English Basic SD\"", "Add to compare");
+            string compare = phone.Tap("\"MY FTA\"", "Add to compare");
             compare.Shows("ComparePage");
             Assert.Contains("PackageNameLeft \"English Basic SD\"", compare);
             Assert.Contains("PackageNameRight \"MY FTA\"", compare);
-            Assert.Contains("Image (http://api.dthprovider.example/logos/world_news.png)", Tap(phone, "\"NEWS\"", "ic_plus.png"));
+            Assert.Contains("Image (http://api.dthprovider.example/logos/world_news.png)", phone.Tap("\"NEWS\"", "ic_plus.png"));
         }
 
         [Fact]
         public void LanguageChoice_SetsTheLanguageOfTheCuratedList()
         {
             using var phone = Packages();
-            phone.Send("tap " + (int.Parse(At(phone.Screen, "lang_english.png")) - 1));
+            phone.Send("tap " + (int.Parse(phone.Screen.At("lang_english.png")) - 1));
             string list = phone.Send("tap Telugu");
             list.Shows("ViewPackage");
             Assert.Contains("\"Telugu Value SD\"", list);
@@ -122,22 +110,22 @@ namespace Talvitec.Tests
         public void MyFta_SubmittedAndUpdatedChannels_AreKeptByTheServer()
         {
             using var phone = Open("1000000007", "Nila@1234");
-            string first = Tap(phone, "bt_changeMyFTApack.png");
+            string first = phone.Tap("bt_changeMyFTApack.png");
             first.Shows("MyFTAPackageDetailAnimationPage");
             // The count is against the 12 free channels listed: 3 fixed ones and 1 chosen.
             Assert.Contains("SelectedChannelsCount \"4/12 Channels selected\"", first);
             Assert.Contains("Image (http://api.dthprovider.example/logos/aaj_samachar.png)", first);
-            phone.Send("toggle " + At(phone.Screen, "\"Aaj Samachar\"", "CheckBox"));
-            Assert.Contains("~ toast: Your FTA channels are submitted", Tap(phone, "bt_updatepack.png"));
+            phone.Send("toggle " + phone.Screen.At("\"Aaj Samachar\"", "CheckBox"));
+            Assert.Contains("~ toast: Your FTA channels are submitted", phone.Tap("bt_updatepack.png"));
             phone.Send("tap BackBtn");
-            string again = Tap(phone, "bt_changeMyFTApack.png");
+            string again = phone.Tap("bt_changeMyFTApack.png");
             Assert.Contains("CheckBox checked", again.Substring(again.IndexOf("\"Aaj Samachar\"")));
-            phone.Send("toggle " + At(again, "\"Aaj Samachar\"", "CheckBox"));
-            Tap(phone, "bt_updatepack.png");
+            phone.Send("toggle " + again.At("\"Aaj Samachar\"", "CheckBox"));
+            phone.Tap("bt_updatepack.png");
             phone.Send("tap BackBtn");
-            string last = Tap(phone, "bt_changeMyFTApack.png");
+            string last = phone.Tap("bt_changeMyFTApack.png");
             Assert.Contains("CheckBox unchecked", last.Substring(last.IndexOf("\"Aaj Samachar\"")));
-            string all = phone.Send("tap " + (int.Parse(At(last, "SelectedChannelsCount")) + 1));
+            string all = phone.Send("tap " + (int.Parse(last.At("SelectedChannelsCount")) + 1));
             Assert.Contains("SelectedChannelsCount \"12/12 Channels selected\"", all);
             Assert.Contains("SelectAllText \"Deselect all\"", all);
         }
@@ -147,7 +135,7 @@ namespace Talvitec.Tests
         {
             using var phone = Open("1000000008", "Arun@1234", "--notification", "5");
             phone.Screen.Shows("BasePlan");
-            Tap(phone, "\"English Basic SD\"").Shows("PackageDetailAnimationPage");
+            phone.Tap("\"English Basic SD\"").Shows("PackageDetailAnimationPage");
             phone.Send("back");
             phone.Send("tap RepeatEnable").Shows("RechargePopup");
             phone.Send("tap \"3 Months\"").Shows("Payments");
@@ -163,9 +151,9 @@ namespace Talvitec.Tests
         {
             using var phone = Open("1000000008", "Arun@1234");
             phone.Send("tap ViewAll_Button").Shows("TalvitecCuratePackage");
-            Tap(phone, "\"Telugu Value SD\"").Shows("PackageDetailAnimationPage");
+            phone.Tap("\"Telugu Value SD\"").Shows("PackageDetailAnimationPage");
             phone.Send("back");
-            Tap(phone, "\"Telugu Value SD\"", "bt_add.png").Shows("RechargePopup");
+            phone.Tap("\"Telugu Value SD\"", "bt_add.png").Shows("RechargePopup");
             string summary = phone.Send("tap \"3 Months\"");
             summary.Shows("SummaryPage");
             Assert.Contains("\"Telugu Value SD\"", summary);
@@ -181,8 +169,8 @@ namespace Talvitec.Tests
             phone.Send("menu");
             phone.Send("tap Home");
             phone.Send("tap ViewAll_Button");
-            Tap(phone, "\"MY FTA\"", "bt_add.png").Shows("MyFTAPackageDetailAnimationPage");
-            string back = Tap(phone, "bt_recharge.png");
+            phone.Tap("\"MY FTA\"", "bt_add.png").Shows("MyFTAPackageDetailAnimationPage");
+            string back = phone.Tap("bt_recharge.png");
             back.Shows("TalvitecCuratePackage");
             Assert.DoesNotContain("exception", back);
         }
@@ -200,9 +188,9 @@ namespace Talvitec.Tests
                 Assert.Contains("\"Tamil Value SD\"", curated);
                 phone.Send("back");
                 phone.Send("tap \"Talvitec bouquets\"");
-                Tap(phone, "\"Kids Fun Bouquet\"", "addButton");
+                phone.Tap("\"Kids Fun Bouquet\"", "addButton");
                 phone.Send("tap \"3 months\"");
-                Tap(phone, "\"Sports Bouquet\"", "addButton");
+                phone.Tap("\"Sports Bouquet\"", "addButton");
                 phone.Send("tap \"3 months\"");
                 string cart = phone.Send("tap Checkout");
                 cart.Shows("ShoppingCart");
@@ -228,13 +216,13 @@ namespace Talvitec.Tests
             using var phone = Open("1000000008", "Arun@1234", "--link", "https://www.dthportal.example/addons");
             phone.Send("tap \"Broadcaster bouquets\"");
             phone.Send("tap \"Bluebird Media\"").Shows("BroadCasterBouquetsAdd");
-            Tap(phone, "\"Bluebird Value Pack\"", "bt_add_unselected");
+            phone.Tap("\"Bluebird Value Pack\"", "bt_add_unselected");
             Assert.Contains("\"1 item in the cart\"", phone.Send("tap \"3 months\""));
             phone.Send("back");
             phone.Send("back");
             phone.Send("tap A-la-carte");
             phone.Send("tap Sports").Shows("SpecificLanguageChannelAdd");
-            Tap(phone, "\"Football Plus\"", "bt_add_unselected");
+            phone.Tap("\"Football Plus\"", "bt_add_unselected");
             Assert.Contains("\"2 items in the cart\"", phone.Send("tap \"1 month\""));
             var cart = Cart();
             Assert.Equal(new[] { ("Bluebird Value Pack", "303", "3 months", false), ("Football Plus", "410", "1 month", true) },
@@ -246,7 +234,7 @@ namespace Talvitec.Tests
         {
             var phone = Packages(smc, pwd);
             phone.Send("tap TalvitecBouquetsPlusButton");
-            Tap(phone, "\"Sports Bouquet\"", "addButton");
+            phone.Tap("\"Sports Bouquet\"", "addButton");
             phone.Send("tap \"1 month\"");
             phone.Send("tap cart").Shows("SummaryPage");
             phone.Send("tap proceed").Shows("Cart");
@@ -259,7 +247,7 @@ namespace Talvitec.Tests
             double before = await Phone.Balance("1000000008");
             using (var phone = CartWithSportsBouquet("1000000008", "Arun@1234"))
             {
-                Tap(phone, "\"Sports Bouquet\"", "edit.png");
+                phone.Tap("\"Sports Bouquet\"", "edit.png");
                 string cart = phone.Send("tap \"6 months\"");
                 Assert.Contains("\"6 months\"", cart);
                 Assert.Contains("\"346.92\"", cart);
@@ -278,7 +266,7 @@ namespace Talvitec.Tests
         public void Cart_DeletingTheRow_EmptiesTheCartAndItsTotals()
         {
             using var phone = CartWithSportsBouquet("1000000008", "Arun@1234");
-            string cart = phone.Send("tap " + At(phone.Screen, "row 0", "StackLayout"));
+            string cart = phone.Send("tap " + phone.Screen.At("row 0", "StackLayout"));
             Assert.Contains("cardCount \"0 package\"", cart);
             Assert.Empty(Cart());
         }

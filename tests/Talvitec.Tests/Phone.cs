@@ -43,6 +43,17 @@ namespace Talvitec.Tests
             return Start(data, args);
         }
 
+        /// <summary>The number of the first line holding what, after the first line holding text.</summary>
+        public static string At(this string screen, string text, string what = null)
+        {
+            var lines = screen.Split('\n');
+            int i = Array.FindIndex(lines, l => l.Contains(text));
+            if (what != null) i = Array.FindIndex(lines, i, l => l.Contains(what));
+            return Regex.Match(lines[i], @"\[(\d+)\]").Groups[1].Value;
+        }
+
+        public static string Tap(this AppLauncher.Device phone, string text, string what = null) => phone.Send("tap " + phone.Screen.At(text, what));
+
         /// <summary>Taps the (unnamed) image button showing <paramref name="image"/>, e.g. "rechargenow.png".</summary>
         public static string TapImage(this AppLauncher.Device phone, string image) =>
             phone.Send("tap " + Regex.Match(phone.Screen, @"\[(\d+)\] ImageButton[^\n]*\(" + Regex.Escape(image) + @"\)").Groups[1].Value);

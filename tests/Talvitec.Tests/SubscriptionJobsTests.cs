@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Talvitec.Launcher;
 using Talvitec.Services;
@@ -13,10 +12,6 @@ namespace Talvitec.Tests
 {
     public class SubscriptionJobsTests
     {
-
-        /// <summary>Taps the n-th element (from 0) whose screen line holds the text, by its number.</summary>
-        static string Tap(AppLauncher.Device phone, string text, int n = 0) =>
-            phone.Send("tap " + Regex.Matches(phone.Screen, @"^\s*\[(\d+)\][^\n]*" + Regex.Escape(text), RegexOptions.Multiline)[n].Groups[1].Value);
 
         static AppLauncher.Device SubscribedPacks(string data, string smartCard, string password)
         {
@@ -40,7 +35,7 @@ namespace Talvitec.Tests
                 Assert.Contains("BroadcasterAlacarteCount \"1 Channels\"", s);
                 Assert.Contains("Sports Bouquet", s);
                 // The group opened at load closes on the first tap of its header.
-                Assert.DoesNotContain("Sports Bouquet", Tap(phone, "StackLayout  (tappable)"));
+                Assert.DoesNotContain("Sports Bouquet", phone.Tap("StackLayout  (tappable)"));
                 s = phone.Send("tap AlacartePlusButton");
                 Assert.Contains("Tamil News 24", s);
                 Assert.Contains("Valid till", s);
@@ -60,7 +55,7 @@ namespace Talvitec.Tests
             using (var phone = Phone.Start(data, "--link", "https://www.dthportal.example/addons"))
             {
                 phone.Screen.Shows("PackagePage");
-                Assert.Contains("Sports Bouquet", Tap(phone, "Subscribed packs"));
+                Assert.Contains("Sports Bouquet", phone.Tap("Subscribed packs"));
                 phone.Screen.Shows("SubscribedPacks");
             }
             using (var phone = Phone.Start(data, "--notification", "6"))
@@ -78,8 +73,8 @@ namespace Talvitec.Tests
                 // An empty group shows its no-data line.
                 Assert.Contains("BouquetsNOData \"No subscription available\"", phone.Send("tap BroadcasterBouquetsPlusButton"));
                 phone.Send("tap TalvitecBouquetsPlusButton");
-                Tap(phone, "ic_unsubscribe.png").Shows("BouquetsPopup");
-                Tap(phone, "bt_ok1.png").Shows("PasswordPopupPage");
+                phone.Tap("ic_unsubscribe.png").Shows("BouquetsPopup");
+                phone.Tap("bt_ok1.png").Shows("PasswordPopupPage");
                 phone.Send("type passwordEntry Wrong@1234");
                 Assert.Contains("~ toast: Incorrect password", phone.Send("tap SubmitButton"));
                 phone.Send("type passwordEntry Ravi@1234");
@@ -93,8 +88,8 @@ namespace Talvitec.Tests
             using (var phone = SubscribedPacks(Phone.NewData(), "1000000002", "Ravi@1234"))
             {
                 Assert.Contains("Hyderabad Hits", phone.Screen);
-                Tap(phone, "ic_unsubscribe.png").Shows("AlacartePopup");
-                Tap(phone, "bt_Remove.png");
+                phone.Tap("ic_unsubscribe.png").Shows("AlacartePopup");
+                phone.Tap("bt_Remove.png");
                 phone.Send("type passwordEntry Ravi@1234");
                 string s = phone.Send("tap SubmitButton");
                 s.Shows("SubscribedPacks");
@@ -109,7 +104,7 @@ namespace Talvitec.Tests
             using (var phone = SubscribedPacks(Phone.NewData(), "1000000001", "Asha@1234"))
             {
                 phone.Send("tap BroadcasterBouquetsPlusButton");
-                Assert.Contains("bt_selected.png", Tap(phone, "bt_add_unselected"));
+                Assert.Contains("bt_selected.png", phone.Tap("bt_add_unselected"));
                 string cart = phone.Send("tap SubmitBtn");
                 cart.Shows("ShoppingCart");
                 Assert.Contains("Suryodaya Tamil Pack", cart);
@@ -147,14 +142,14 @@ namespace Talvitec.Tests
                     Assert.Contains(pack, s);
                 Assert.Contains("\"1 Month\"", phone.Send("tap InactivePackPlusButton"));
                 phone.Send("tap ActivePackPlusButton");
-                string detail = Tap(phone, "Frame _view");
+                string detail = phone.Tap("Frame _view");
                 detail.Shows("PackageDetailAnimationPage");
                 Assert.Contains("ChannelCount \"11 channels\"", detail);
                 phone.Send("back");
-                Tap(phone, "bt_renew.png").Shows("RechargePopup");
-                Assert.Contains("\"597.00\"", Tap(phone, "3 Months"));
-                Tap(phone, "bt_renew.png").Shows("MutipleCyclePopup");
-                Tap(phone, "3 months");
+                phone.Tap("bt_renew.png").Shows("RechargePopup");
+                Assert.Contains("\"597.00\"", phone.Tap("3 Months"));
+                phone.Tap("bt_renew.png").Shows("MutipleCyclePopup");
+                phone.Tap("3 months");
                 string summary = phone.Send("tap proceed");
                 summary.Shows("SummaryPage");
                 Assert.Contains("\"3 Months\"", summary);
@@ -167,7 +162,7 @@ namespace Talvitec.Tests
         {
             using (var phone = CurrentSubscription(Phone.NewData()))
             {
-                Tap(phone, "bt_delete.png").Shows("BasePackChangePopup");
+                phone.Tap("bt_delete.png").Shows("BasePackChangePopup");
                 string s = phone.Send("tap ChangePackBtn");
                 s.Shows("ViewPackage");
                 Assert.Contains("bt_deleted.png", s);
