@@ -127,7 +127,7 @@ namespace Talvitec
                             ProgressBarLoader.SetBusyStateOn("Loading");
                             // SpecificPage and RechargeAmount are filled by
                             // OnAppLinkRequestReceived. If the page name is not recognised,
-                            // MainPage is not set here.
+                            // the home page opens.
                             if (SpecificPage.Equals("quickrecharge"))
                             {
                                 // A link with a query, such as ".../quickrecharge?250", opens
@@ -163,6 +163,10 @@ namespace Talvitec
                             else if (SpecificPage.Equals("offers"))
                             {
                                 MainPage = new OffersAndDiscounts(true);
+                            }
+                            else
+                            {
+                                MainPage = new MainPage();
                             }
                             ProgressBarLoader.SetBusyStateOff();
                             // The flag is reset so a later start without a new link goes down the
@@ -225,11 +229,15 @@ namespace Talvitec
             // Every "/" is removed, not just the leading one. For example, "quickrecharge/" and
             // "/quick/recharge" both become "quickrecharge".
             SpecificPage = arrayLinkPath[0].Replace("/", string.Empty);
-            // RechargeAmount is only overwritten when a query is present. Otherwise it keeps its
-            // previous value.
+            // RechargeAmount is taken from the query when one is present. Otherwise it is
+            // cleared.
             if (linkPath.Contains("?"))
             {
                 RechargeAmount = arrayLinkPath[1];
+            }
+            else
+            {
+                RechargeAmount = "";
             }
             
             IsSmsLinkClicked = true;

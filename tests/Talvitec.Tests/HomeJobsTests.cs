@@ -151,7 +151,7 @@ namespace Talvitec.Tests
                 phone.LogIn("1000000001", "Asha@1234").Shows("OffersAndDiscounts");
             }
             foreach (var (link, page) in new[] { ("quickrecharge?250", "Payments"), ("quickrecharge", "RechargeView"),
-                ("login", "home"), ("addons", "PackagePage"), ("offers", "OffersAndDiscounts") })
+                ("login", "home"), ("addons", "PackagePage"), ("offers", "OffersAndDiscounts"), ("help", "home") })
                 using (var phone = Phone.Start(data, "--link", portal + link))
                     phone.Screen.Shows(page);
         }
