@@ -260,6 +260,10 @@ namespace Talvitec.Base_Plan
 
                                     await Navigation.PushModalAsync(tmpPackageDetailAnimationPage);
                                 }
+                                else
+                                {
+                                    ProgressBarLoader.SetBusyStateOff();
+                                }
                             }
                             else
                             {
@@ -289,6 +293,10 @@ namespace Talvitec.Base_Plan
                                         ProgressBarLoader.SetBusyStateOff();
 
                                         await Navigation.PushModalAsync(tmpPackageDetailAnimationPage);
+                                    }
+                                    else
+                                    {
+                                        ProgressBarLoader.SetBusyStateOff();
                                     }
                                 }
                                 else
@@ -336,17 +344,23 @@ namespace Talvitec.Base_Plan
 
             var networkAccess = Connectivity.NetworkAccess;
 
-            // The loader is started without awaiting it, so the network check and the database
-            // read below are not held up by it.
-            Task.Run(() => { ProgressBarLoader.SetBusyStateOn("Loading"); });
+            // The loader is switched on before the network check, so it cannot come on after
+            // the handler has switched it off.
+            await Task.Run(() => { ProgressBarLoader.SetBusyStateOn("Loading"); });
 
             if (networkAccess == NetworkAccess.Internet)
             {
 
                 List<PriceListDto> PriceList = new List<PriceListDto>();
 
-                // The first listed plan is the one recharged; bs must hold at least one entry by
-                // this point.
+                // The first listed plan is the one recharged; nothing is recharged while bs is
+                // empty.
+                if (bs.Count == 0)
+                {
+                    ProgressBarLoader.SetBusyStateOff();
+                    RepeatEnable.IsEnabled = true;
+                    return;
+                }
                 packagedetails = bs[0];
 
                 byMonthDetailsList = await App.Database.GetMonthDetailAsync() ?? await new RechargeAPIServices().GetBYMonthDetails(packagedetails.PackageName);
@@ -369,7 +383,7 @@ namespace Talvitec.Base_Plan
                 {
                     DependencyService.Get<IMessage>().ToastMessage(byMonthDetailsList.PostMessage);
                 }
-                PriceList = byMonthDetailsList.ByMonthDetailsList.Select(a => new PriceListDto
+                PriceList = (byMonthDetailsList.ByMonthDetailsList ?? new List<ByMonthDetails>()).Select(a => new PriceListDto
                 {
                     PriceDescription = a.fld_month,
                     PackagePrice = float.Parse(a.fld_amount, CultureInfo.InvariantCulture.NumberFormat),
