@@ -226,6 +226,7 @@ namespace Talvitec.BroadcasterBouquest
                     await Task.Run(() => { ProgressBarLoader.SetBusyStateOn("Loading"); });
                     Frame btn = (Frame)sender;
                     var bouquetsData = (Packages)btn.BindingContext;
+                    Genrelists = new List<Genrelist>();
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
                         // False means details are available and the details page may open. Only
@@ -372,6 +373,7 @@ namespace Talvitec.BroadcasterBouquest
             }
             catch (Exception)
             {
+                IsInBusyState = false;
                 DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
             }
         }
@@ -483,6 +485,7 @@ namespace Talvitec.BroadcasterBouquest
             }
             catch (Exception)
             {
+                IsInBusyState = false;
                 DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
             }
         }
