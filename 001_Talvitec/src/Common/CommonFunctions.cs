@@ -51,7 +51,7 @@ namespace Talvitec.Common
         {
             var versionInfo = DependencyService.Get<IAppVersionProvider>().AppVersion; // determines the current app's version number
 
-            if (Convert.ToDouble(ServerVersion.Replace(".", "")) > Convert.ToDouble(versionInfo.Replace(".", "")))
+            if (CompareVersions(ServerVersion, versionInfo) > 0)
             {
                 return true;
             }
@@ -59,6 +59,22 @@ namespace Talvitec.Common
             {
                 return false;
             }
+        }
+
+        private static int CompareVersions(string first, string second)
+        {
+            var firstParts = first.Split('.');
+            var secondParts = second.Split('.');
+            for (int i = 0; i < Math.Max(firstParts.Length, secondParts.Length); i++)
+            {
+                long a = i < firstParts.Length ? Convert.ToInt64(firstParts[i]) : 0;
+                long b = i < secondParts.Length ? Convert.ToInt64(secondParts[i]) : 0;
+                if (a != b)
+                {
+                    return a.CompareTo(b);
+                }
+            }
+            return 0;
         }
     }
 }
