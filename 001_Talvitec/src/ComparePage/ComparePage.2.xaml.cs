@@ -176,7 +176,7 @@ namespace Talvitec.ComparePage
 
                         await Task.FromResult(true);
                     }
-                    else if (this.RightAddPackage.IsVisible == true && this.RightAddPackageClose.IsVisible == false)
+                    else if (this.RightAddPackage.IsVisible == true && this.RightAddPackageClose.IsVisible == false && (sender as Element)?.Parent != this.LeftAddPackageClose)
                     {
                         RightAddPackage.IsVisible = false;
                         RightAddPackageClose.IsVisible = true;
