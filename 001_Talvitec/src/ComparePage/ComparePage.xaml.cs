@@ -150,7 +150,7 @@ namespace Talvitec.ComparePage
                 {
                     // Only the Genres of the first element in the deserialised array are used. Any
                     // further elements are ignored.
-                    packageChanneldetail1.Genres = JsonConvert.DeserializeObject<List<PackChannelsListDto>>(packageChanneldetail1.GenreJsonString).FirstOrDefault().Genres;
+                    packageChanneldetail1.Genres = JsonConvert.DeserializeObject<List<PackChannelsListDto>>(packageChanneldetail1.GenreJsonString)?.FirstOrDefault()?.Genres;
 
                 }
             }
@@ -159,20 +159,20 @@ namespace Talvitec.ComparePage
                 packageChanneldetail2 = await _packagesAPIService.GetPackChannelDetailsList(Package2.PackageId, Package2.PackageName,0);
                 if (packageChanneldetail2 != null && !string.IsNullOrEmpty(packageChanneldetail2.GenreJsonString))
                 {
-                    packageChanneldetail2.Genres = JsonConvert.DeserializeObject<List<PackChannelsListDto>>(packageChanneldetail2.GenreJsonString).FirstOrDefault().Genres;
+                    packageChanneldetail2.Genres = JsonConvert.DeserializeObject<List<PackChannelsListDto>>(packageChanneldetail2.GenreJsonString)?.FirstOrDefault()?.Genres;
 
                 }
             }
             // The single-package branches run only when that package has at least one genre.
             // Otherwise control falls to the final else branch, which adds one placeholder row.
-            if (Package1 != null && Package2 == null && packageChanneldetail1.Genres.Count > 0)
+            if (Package1 != null && Package2 == null && packageChanneldetail1?.Genres?.Count > 0)
             {
                 foreach (var res in packageChanneldetail1.Genres)
                 {
                     item.Add(new LanguageWiseCompare { LanguageName = res.GenreName.ToUpper(), Package1Count = Convert.ToString(res.Channels.Count) + " " + resourceManager.GetString("Compare_Channels"), Package2Count = resourceManager.GetString("NoPackageSelected"), Channels1 = res.Channels, Channels2 = null });
                 }
             }
-            else if (Package1 == null && Package2 != null && packageChanneldetail2.Genres.Count > 0)
+            else if (Package1 == null && Package2 != null && packageChanneldetail2?.Genres?.Count > 0)
             {
                 foreach (var res in packageChanneldetail2.Genres)
                 {
@@ -187,13 +187,13 @@ namespace Talvitec.ComparePage
                     // When both packages are present, package 1's genres go in first with package
                     // 2 marked as not selected. Package 2's genres are then merged into those
                     // rows.
-                    if (packageChanneldetail1.Genres.Count > 0 || packageChanneldetail2.Genres.Count > 0)
+                    if (packageChanneldetail1?.Genres?.Count > 0 || packageChanneldetail2?.Genres?.Count > 0)
                     {
-                        foreach (var result in packageChanneldetail1.Genres)
+                        foreach (var result in packageChanneldetail1?.Genres ?? new List<Genrelist>())
                         {
                             item.Add(new LanguageWiseCompare { LanguageName = result.GenreName.ToUpper(), Package1Count = Convert.ToString(result.Channels.Count) + " " + resourceManager.GetString("Compare_Channels"), Package2Count = resourceManager.GetString("NoPackageSelected"), Channels1 = result.Channels, Channels2 = null });
                         }
-                        foreach (var result1 in packageChanneldetail2.Genres)
+                        foreach (var result1 in packageChanneldetail2?.Genres ?? new List<Genrelist>())
                         {
                             var ll = result1.GenreName.ToUpper();
                             // Matching is case-insensitive containment, not equality. A package 2
