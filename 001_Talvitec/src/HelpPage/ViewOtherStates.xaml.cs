@@ -97,6 +97,8 @@ namespace Talvitec.HelpPage
           // Assigning ItemsSource or reselecting can raise this event with no selection, so
           // stateSelected may be null here.
           var  stateSelected = (StateDto)StateList.SelectedItem;
+            if (stateSelected == null)
+                return;
             StateList.Title = resourceManager.GetString("State_Selection");
             helplineNo.Text = stateSelected.fld_contact_no;
             helpLineNumber =stateSelected.fld_contact_no;
