@@ -360,6 +360,7 @@ namespace Talvitec.Package
             }
             catch (Exception)
             {
+                IsInBusyState = false;
                 Common.ProgressBarLoader.SetBusyStateOff();
                 DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
             }
