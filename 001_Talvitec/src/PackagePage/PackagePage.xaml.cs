@@ -329,7 +329,7 @@ namespace Talvitec.PackagePage
             List<TalvitecBouquetsDto> BasePlanList = new List<TalvitecBouquetsDto>();
             // Convert.ToInt64 throws on a non-numeric Package_ID. A value of 0 or less is treated
             // as having no base plan and shows the empty-package toast.
-            if (!string.IsNullOrEmpty(loginLocalDb.Package_Name) && !string.IsNullOrEmpty(loginLocalDb.Package_ID) && Convert.ToInt64(loginLocalDb.Package_ID) > 0)
+            if (loginLocalDb != null && !string.IsNullOrEmpty(loginLocalDb.Package_Name) && !string.IsNullOrEmpty(loginLocalDb.Package_ID) && Convert.ToInt64(loginLocalDb.Package_ID) > 0)
             {
                 TalvitecBouquetsDto temp = new TalvitecBouquetsDto();
                 temp.PackageId = loginLocalDb.Package_ID;
