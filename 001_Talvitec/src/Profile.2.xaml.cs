@@ -77,9 +77,12 @@ namespace Talvitec
         {
             // The page is looked up by name on the current main page rather than using this
             // instance, so the rows below go into whichever Profile that lookup returns. If the
-            // main page is not a Profile or holds none by that name, local is null and the first
-            // member access throws.
+            // main page holds no Profile by that name, nothing is added.
             var local = App.Current.MainPage.FindByName("Profile") as Profile;
+            if (local == null)
+            {
+                return;
+            }
 
             var label = new Label()
             {
