@@ -149,7 +149,7 @@ namespace Talvitec
                 }
                 else
                 {
-                    DependencyService.Get<IMessage>().ToastMessage(transactionDetailsList.PostMessage);
+                    DependencyService.Get<IMessage>().ToastMessage(transactionDetailsList?.PostMessage);
                 }
             }
             else
