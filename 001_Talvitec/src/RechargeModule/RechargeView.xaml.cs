@@ -123,7 +123,7 @@ namespace Talvitec.RechargeModule
                     byAmountDetailsList = await App.Database.GetAmountDetailAsync();
                     if (byAmountDetailsList != null)
                     {
-                        if (byAmountDetailsList.amtList != null && !string.IsNullOrEmpty(byAmountDetailsList.amountBlob))
+                        if (!string.IsNullOrEmpty(byAmountDetailsList.amountBlob))
                         {
                             byAmountDetailsList.amtList = JsonConvert.DeserializeObject<List<ByAmountDto>>(byAmountDetailsList.amountBlob);
                         }
@@ -138,7 +138,7 @@ namespace Talvitec.RechargeModule
                     }
                     loginDetailsOutput = await App.Database.GetLoginDetails();
                 }
-                if (byAmountDetailsList.PostStatus)
+                if (byAmountDetailsList != null && byAmountDetailsList.PostStatus)
                 {
                     if (byAmountDetailsList != null)
                     {
@@ -151,13 +151,13 @@ namespace Talvitec.RechargeModule
                         }
                     }
                 }
-                else
+                else if (byAmountDetailsList != null)
                 {
                     // On a failed status the server's message is shown and the previous list
                     // content stays in place.
                     DependencyService.Get<IMessage>().ToastMessage(byAmountDetailsList.PostMessage);
                 }
-                if (byMonthDetailsList.PostStatus)
+                if (byMonthDetailsList != null && byMonthDetailsList.PostStatus)
                 {
                     if (byMonthDetailsList != null)
                     {
@@ -169,7 +169,7 @@ namespace Talvitec.RechargeModule
                         }
                     }
                 }
-                else
+                else if (byMonthDetailsList != null)
                 {
                     DependencyService.Get<IMessage>().ToastMessage(byMonthDetailsList.PostMessage);
                 }
