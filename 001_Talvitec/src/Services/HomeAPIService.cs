@@ -47,9 +47,8 @@ namespace Talvitec.Services
             {
                 HttpClient client = new HttpClient { BaseAddress = uri };
                 
-                // .Result blocks the calling thread until the POST completes, unlike the awaited
-                // read on the next line.
-                HttpResponseMessage response = client.PostAsync("Get_Recommended_Pack", content).Result;
+                // The POST is awaited, like the read on the next line.
+                HttpResponseMessage response = await client.PostAsync("Get_Recommended_Pack", content);
                 string responseData = await response.Content.ReadAsStringAsync();
                 // The log is written before the status check, so failed HTTP responses are logged
                 // with their status code and body too.
@@ -148,7 +147,7 @@ namespace Talvitec.Services
             {
                 HttpClient client = new HttpClient { BaseAddress = uri };
                 
-                HttpResponseMessage response = client.PostAsync("Get_Recommended_Pack_LDR", content).Result;
+                HttpResponseMessage response = await client.PostAsync("Get_Recommended_Pack_LDR", content);
                 string responseData = await response.Content.ReadAsStringAsync();
                 await log.AddLog(new LogDto()
                 {
@@ -222,7 +221,7 @@ namespace Talvitec.Services
             {
                 HttpClient client = new HttpClient { BaseAddress = uri };
                 
-                HttpResponseMessage response = client.GetAsync("Get_Offer_Cashback").Result;
+                HttpResponseMessage response = await client.GetAsync("Get_Offer_Cashback");
                 string responseData = await response.Content.ReadAsStringAsync();
                 
                 JArray jsonResponse = JArray.Parse(string.Join("", new[] { "[" + responseData + "]" }));
