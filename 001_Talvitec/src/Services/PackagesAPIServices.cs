@@ -34,7 +34,7 @@ namespace Talvitec.Services
                 {
 
 
-                    var response = httpClient.GetAsync("getlanguage").Result;
+                    var response = await httpClient.GetAsync("getlanguage");
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -106,7 +106,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.GetAsync("getproduct").Result;
+                    var response = await httpClient.GetAsync("getproduct");
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -184,7 +184,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getPackdetail", formContent).Result;
+                    var response = await httpClient.PostAsync("getPackdetail", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -257,7 +257,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("Getchanneldetail", formContent).Result;
+                    var response = await httpClient.PostAsync("Getchanneldetail", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -348,7 +348,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getAddondetail", formContent).Result;
+                    var response = await httpClient.PostAsync("getAddondetail", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
                     var logDetails = new LogDto();
                     logDetails.StartDateTime = Starttime;
@@ -416,7 +416,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.GetAsync("getNetworks").Result;
+                    var response = await httpClient.GetAsync("getNetworks");
                     var responseData = await response.Content.ReadAsStringAsync();
                     var logDetails = new LogDto();
                     logDetails.StartDateTime = Starttime;
@@ -491,7 +491,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getPackageNetworkChannels", formContent).Result;
+                    var response = await httpClient.PostAsync("getPackageNetworkChannels", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
                     var logDetails = new LogDto();
                     logDetails.StartDateTime = Starttime;
@@ -564,7 +564,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getAlacartedetail", formContent).Result;
+                    var response = await httpClient.PostAsync("getAlacartedetail", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
                     var logDetails = new LogDto();
                     logDetails.StartDateTime = Starttime;
@@ -637,7 +637,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("GetAllCustPackages", formContent).Result;
+                    var response = await httpClient.PostAsync("GetAllCustPackages", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
                     var logDetails = new LogDto();
                     logDetails.StartDateTime = Starttime;
@@ -824,7 +824,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("Get_FTA_Alacarte", formContent).Result;
+                    var response = await httpClient.PostAsync("Get_FTA_Alacarte", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -906,7 +906,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("insert_FTA_Alacarte", formContent).Result;
+                    var response = await httpClient.PostAsync("insert_FTA_Alacarte", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
                     var logDetails = new LogDto();
                     logDetails.StartDateTime = Starttime;
@@ -977,7 +977,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getChanneldetail_myfta", formContent).Result;
+                    var response = await httpClient.PostAsync("getChanneldetail_myfta", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -1050,7 +1050,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getPackdetailsearch", formContent).Result;
+                    var response = await httpClient.PostAsync("getPackdetailsearch", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -1124,7 +1124,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getAddondetailsearch", formContent).Result;
+                    var response = await httpClient.PostAsync("getAddondetailsearch", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -1204,7 +1204,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getAlacartedetailsearch", formContent).Result;
+                    var response = await httpClient.PostAsync("getAlacartedetailsearch", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -1280,7 +1280,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getPackageNetworkSearchChannels", formContent).Result;
+                    var response = await httpClient.PostAsync("getPackageNetworkSearchChannels", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
                     var logDetails = new LogDto();
                     logDetails.StartDateTime = Starttime;
@@ -1365,7 +1365,7 @@ namespace Talvitec.Services
                 FormUrlEncodedContent formContent = new FormUrlEncodedContent(keyvalue);
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    response = httpClient.PostAsync("Get_Subscription_details_inactive", formContent).Result;
+                    response = await httpClient.PostAsync("Get_Subscription_details_inactive", formContent);
 
                     responseData = await response.Content.ReadAsStringAsync();
                 }
@@ -1439,7 +1439,7 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
-                    var response = httpClient.PostAsync("getChanneldetail_myfta_new", formContent).Result;
+                    var response = await httpClient.PostAsync("getChanneldetail_myfta_new", formContent);
                     var responseData = await response.Content.ReadAsStringAsync();
 
                     var logDetails = new LogDto();
@@ -1513,6 +1513,8 @@ namespace Talvitec.Services
             {
                 using (var httpClient = new HttpClient { BaseAddress = baseAddress })
                 {
+                    // Callers wait on this method with .Result on the UI thread, so the request is not
+                    // awaited: its continuation would wait for that blocked thread.
                     var response = httpClient.PostAsync("Get_Subscription_details", formContent).Result;
                     var responseData = await response.Content.ReadAsStringAsync();
 
