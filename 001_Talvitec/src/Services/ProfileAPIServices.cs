@@ -70,7 +70,7 @@ namespace Talvitec.Services
                 try
                 {
                     HttpClient client = new HttpClient() { BaseAddress = BaseAddress };
-                    var response = client.PostAsync("Get_TransactionHistory_Hybird", q).Result;
+                    var response = await client.PostAsync("Get_TransactionHistory_Hybird", q);
 
                     responseData = await response.Content.ReadAsStringAsync();
 
