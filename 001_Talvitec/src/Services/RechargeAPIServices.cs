@@ -470,8 +470,9 @@ namespace Talvitec.Services
             catch (Exception)
             {
                 // If the exception happens after result was replaced by mobj.data, this sets
-                // Response on that object. If mobj.data was null, the exception reaches here with
-                // result still the initial empty object.
+                // Response on that object. If mobj.data was null, result is replaced with a new
+                // empty object.
+                result = result ?? new RechargeResponseDto();
                 result.Response = "Failed";
             }
 
@@ -635,6 +636,7 @@ namespace Talvitec.Services
                 var responseData = Ex.Message;
                 // Any exception, including parse errors, gives the fixed message "Payment error"
                 // instead of the exception text.
+                details = details ?? new RechargeInitDto();
                 details.PostStatus = false;
                 details.PostMessage = "Payment error";
                 await log.AddLog(new LogDto
