@@ -191,11 +191,14 @@ namespace Talvitec.Tests
                 phone.Tap("\"Kids Fun Bouquet\"", "addButton");
                 phone.Send("tap \"3 months\"");
                 phone.Tap("\"Sports Bouquet\"", "addButton");
-                phone.Send("tap \"3 months\"");
+                phone.Send("tap \"1 month\"");
                 string cart = phone.Send("tap Checkout");
                 cart.Shows("ShoppingCart");
                 Assert.Contains("GstLabel \"GST (18%) :\"", cart);
-                // 260 pays for Kids Fun Bouquet (102.66) but not then for Sports Bouquet (173.46).
+                // Meanwhile the wallet is spent elsewhere (the two Suryodaya packs, 102.66 of the 260). The 157.34 left
+                // pays for Kids Fun Bouquet (102.66) but not then for Sports Bouquet (57.82).
+                Assert.All((await new RechargeAPIServices().PurAddOnDto("[{\"Addon_name\":\"Suryodaya Tamil Pack\",\"Addon_poid\":\"N301\",\"Addon_Cycle\":\"1\",\"Addon_amount\":\"45\"},{\"Addon_name\":\"Suryodaya Telugu Pack\",\"Addon_poid\":\"N302\",\"Addon_Cycle\":\"1\",\"Addon_amount\":\"42\"}]", "1000000012")).AddOnOutputDtoList,
+                    a => Assert.Equal("Added successfully", a.Result));
                 string result = phone.Send("tap paynowButton");
                 result.Shows("AddonResultPage");
                 Assert.Contains("\"Added successfully\"", result);
@@ -203,11 +206,13 @@ namespace Talvitec.Tests
                 string left = phone.Send("back");
                 Assert.DoesNotContain("Kids Fun Bouquet", left);
                 Assert.Contains("cardCount \"1 package\"", left);
-                phone.Send("tap paynowButton");
+                // 54.68 covers Sports Bouquet before tax (49) but not with it (57.82): the gap is asked for, not paid.
+                Assert.Contains("InsufficientBalance \"3.14\"", left);
+                Assert.DoesNotContain("paynowButton", left);
                 Assert.Equal(new[] { "Sports Bouquet" }, Cart().Select(c => c.PackageName));
             }
             Assert.Contains("Kids Fun Bouquet", await Packs("1000000012"));
-            Assert.Equal(before - 102.66, await Phone.Balance("1000000012"), 2);
+            Assert.Equal(before - 102.66 - 102.66, await Phone.Balance("1000000012"), 2);
         }
 
         [Fact]

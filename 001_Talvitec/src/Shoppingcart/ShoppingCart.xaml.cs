@@ -108,19 +108,17 @@ namespace Talvitec.Shoppingcart
                 // only when PostStatus is false.
                 if (!string.IsNullOrEmpty(Login_details.CUST_BAL))
                 {
-                    // The check uses the pre-tax total, while the shortfall shown below adds tax
-                    // on top. Balance 100 and total 120 give a shortfall of 20 plus tax on 20, not
-                    // the gap to the grand total.
-                    if (total > Convert.ToDouble(Login_details.CUST_BAL))
+                    // The check and the shortfall shown below both use the grand total with tax.
+                    // Balance 100 and total 120 with 18% tax give a shortfall of 141.60 - 100 = 41.60.
+                    if (GrandTotal_Calculation(total, GstCalculation_Amount(total)) > Convert.ToDouble(Login_details.CUST_BAL))
                     {
                         InsufficientBalanceFrame.IsVisible = true;
                         rechargeButton.IsVisible = true;
                         paynowButton.IsVisible = false;
                         Note.IsVisible = true;
                         Note.Text = resourceManager.GetString("Note") + " " + resourceManager.GetString("Label_NoteInsufficient");
-                        double InSufficient_amt = Math.Round((total - Convert.ToDouble(Login_details.CUST_BAL)), 2);
-                        double GstInsufficient_amt = GstCalculation_Amount(InSufficient_amt);
-                        InsufficientBalance.Text = Convert.ToString(Math.Round(InSufficient_amt + GstInsufficient_amt, 2));
+                        double InSufficient_amt = Math.Round((GrandTotal_Calculation(total, GstCalculation_Amount(total)) - Convert.ToDouble(Login_details.CUST_BAL)), 2);
+                        InsufficientBalance.Text = Convert.ToString(InSufficient_amt);
                         AvailableBalance.Text = Login_details.CUST_BAL;
                     }
                     else
@@ -144,6 +142,7 @@ namespace Talvitec.Shoppingcart
             {
                 // Without a stored smartcard number nothing can be looked up, so the page closes
                 // itself.
+                ProgressBarLoader.SetBusyStateOff();
                 DependencyService.Get<Resource.IMessage>().ToastMessage(resourceManager.GetString("PleaseTry"));
                 await Navigation.PopModalAsync(true);
             }
