@@ -139,6 +139,7 @@ namespace Talvitec.SubscribedPacks
                 // WhenAll rethrows the first failure from either request, so a service exception
                 // from either call lands in the catch blocks below and no list is filled.
                 await Task.WhenAll(subscribedTalvitecPacksTask, subscribedBroadCastPacksTask);
+                await Helpers.StopSpinner(this);
 
                 // Only the first response's code is checked. When it is rejected the method
                 // returns before any list, flag or no-data label is touched, so all three sections
@@ -287,8 +288,8 @@ namespace Talvitec.SubscribedPacks
                 // Any non-service exception, including a null field in either response, ends here
                 // with code 109 and the exception type and message as detail.
                 Helpers.LogException(exception);
-                // The spinner is stopped in every catch branch but never on the success path of
-                // this method.
+                // The spinner is stopped in every catch branch and also once both requests of
+                // this method complete.
                 await Helpers.StopSpinner(this);
                 await ActionPopupDialog(string.Concat(PageFlowConstants.SubscribedPacks, StatusCodesConstants.ServiceCode109),
                     "SubscribedPacks_Exception",
