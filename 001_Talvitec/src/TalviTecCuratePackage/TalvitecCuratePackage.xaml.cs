@@ -78,7 +78,7 @@ namespace Talvitec.TalviTecCuratePackage
             NetworkAccess accessType = Xamarin.Essentials.Connectivity.NetworkAccess;
 
             GetLanguagePackageList(languageid);
-            MessagingCenter.Subscribe<App>(Xamarin.Forms.Application.Current, "OnPopUpClosed", (sender) =>
+            MessagingCenter.Subscribe<App>(this, "OnPopUpClosed", (sender) =>
             {
                 OnAppearing();
             });
@@ -96,6 +96,9 @@ namespace Talvitec.TalviTecCuratePackage
         public TalvitecCuratePackage(int languageId, string languageName, string languageImage, List<TalvitecBouquetsDto> data)
         {
             InitializeComponent(); LanguageDetails(languageId, languageName, languageImage);
+            _packagesAPIService = new PackagesAPIServices();
+            sessionLanguageId = Convert.ToString(languageId);
+            items = data;
         }
 
         private async void GetLanguagePackageList(string languageId)
@@ -117,18 +120,18 @@ namespace Talvitec.TalviTecCuratePackage
             sessionProductId = productID;
             if (!string.IsNullOrEmpty(productID))
             {
-                packageList = await GetPackageList(languageId, productID);
+                packageList = await GetPackageList(languageId, productID) ?? new PackDetailsListDto();
                 if (productID.Equals(GetEnumDescription(ProductType.SD)))
                 {
                     SDColorChange.TextColor = Color.FromHex("#EE3823");
                     HDColorChange.TextColor = Color.FromHex("#B9B9B9");
-                    TalviTecCuratePackage.ItemsSource = new ObservableCollection<TalvitecBouquetsDto>(packageList.PackagesList);
+                    TalviTecCuratePackage.ItemsSource = new ObservableCollection<TalvitecBouquetsDto>(packageList.PackagesList ?? new List<TalvitecBouquetsDto>());
                 }
                 else if (productID.Equals(GetEnumDescription(ProductType.HD)))
                 {
                     HDColorChange.TextColor = Color.FromHex("#EE3823");
                     SDColorChange.TextColor = Color.FromHex("#B9B9B9");
-                    TalviTecCuratePackage.ItemsSource = new ObservableCollection<TalvitecBouquetsDto>(packageList.PackagesList);
+                    TalviTecCuratePackage.ItemsSource = new ObservableCollection<TalvitecBouquetsDto>(packageList.PackagesList ?? new List<TalvitecBouquetsDto>());
                     channeltype = "HD+";
                 }
             }
@@ -172,6 +175,7 @@ namespace Talvitec.TalviTecCuratePackage
         async void BackButton_Clicked(object e, EventArgs eventArgs)
         {
             Back_Btn.IsEnabled = false;
+            MessagingCenter.Unsubscribe<App>(this, "OnPopUpClosed");
             await Navigation.PopModalAsync(true);
             Back_Btn.IsEnabled = true;
         }
@@ -324,6 +328,7 @@ namespace Talvitec.TalviTecCuratePackage
         {
 
             var accessType = Xamarin.Essentials.Connectivity.NetworkAccess;
+            Sdcustomer = false;
             if (channeltype.Equals("HD+") && Preferences.Get("Customer_Type", "").ToUpper().Contains("SD"))
             {
                 Sdcustomer = true;
@@ -446,6 +451,10 @@ namespace Talvitec.TalviTecCuratePackage
                                         await Navigation.PushModalAsync(myftapackagedetail);
                                         ProgressBarLoader.SetBusyStateOff();
                                     }
+                                    else
+                                    {
+                                        ProgressBarLoader.SetBusyStateOff();
+                                    }
                                 }
                                 else
                                 {
@@ -518,6 +527,10 @@ namespace Talvitec.TalviTecCuratePackage
                                             await PopupNavigation.Instance.PushAsync(new RechargePopup(packagedetails.PackageName, recommendedProductsList, false, packagedetails.PackageId, packagedetails.Poid), true);
                                             ProgressBarLoader.SetBusyStateOff();
 
+                                        }
+                                        else
+                                        {
+                                            ProgressBarLoader.SetBusyStateOff();
                                         }
                                     }
                                     else
@@ -601,6 +614,7 @@ namespace Talvitec.TalviTecCuratePackage
 
         private async void GotoCompareButton_Clicked(object sender, EventArgs e)
         {
+            Sdcustomer = false;
             if (channeltype.Equals("HD+") && Preferences.Get("Customer_Type", "").ToUpper().Contains("SD"))
             {
                 Sdcustomer = true;
@@ -641,6 +655,7 @@ namespace Talvitec.TalviTecCuratePackage
                 {
                 });
 
+                Sdcustomer = false;
                 if (channeltype.Equals("HD+") && Preferences.Get("Customer_Type", "").ToUpper().Contains("SD"))
                 {
                     Sdcustomer = true;
@@ -660,6 +675,7 @@ namespace Talvitec.TalviTecCuratePackage
                     listAddon.SDCustomer = Sdcustomer;
                     listAddon.IsBasepack = true;
                 });
+                Genrelists = new List<Genrelist>();
                 SearchText.IsVisible = false;
                 var accessType = Xamarin.Essentials.Connectivity.NetworkAccess;
 
@@ -749,6 +765,7 @@ namespace Talvitec.TalviTecCuratePackage
             }
             else
             {
+                MessagingCenter.Unsubscribe<App>(this, "OnPopUpClosed");
                 await Navigation.PopModalAsync(true);
             }
 
