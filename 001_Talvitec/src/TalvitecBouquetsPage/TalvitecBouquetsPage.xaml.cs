@@ -158,7 +158,10 @@ namespace Talvitec.TalvitecBouquetsPage
                             addOnDetailsListDto.AddOnDetailsList = JsonConvert.DeserializeObject<List<AddOnDetail>>(addOnDetailsListDto.AddonJsonString);
                         }
 
-                        items = addOnDetailsListDto.AddOnDetailsList;
+                        if (addOnDetailsListDto.AddOnDetailsList != null)
+                        {
+                            items = addOnDetailsListDto.AddOnDetailsList;
+                        }
                     }
                 }
                 else
@@ -171,7 +174,10 @@ namespace Talvitec.TalvitecBouquetsPage
                             addOnDetailsListDto.AddOnDetailsList = JsonConvert.DeserializeObject<List<AddOnDetail>>(addOnDetailsListDto.AddonJsonString);
                         }
 
-                        items = addOnDetailsListDto.AddOnDetailsList;
+                        if (addOnDetailsListDto.AddOnDetailsList != null)
+                        {
+                            items = addOnDetailsListDto.AddOnDetailsList;
+                        }
                     }
                 }
                 setCartBadge(items);
