@@ -138,7 +138,7 @@ namespace Talvitec.Views.Help
                 }
             }
 
-            // A null result reaches the inner else, which reads PostMessage from the null object.
+            // A null result reaches the outer else, which shows the connection message.
             if (CMTypeList != null)
                 if (CMTypeList.PostStatus)
                 {
@@ -179,7 +179,7 @@ namespace Talvitec.Views.Help
             else
             {
                 ProgressBarLoader.SetBusyStateOff();
-                DependencyService.Get<IMessage>().ToastMessage(CMTypeList.PostMessage);
+                DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoInternetConnection"));
             }
         }
 
@@ -353,7 +353,7 @@ namespace Talvitec.Views.Help
                     else
                     {
                         ProgressBarLoader.SetBusyStateOff();
-                        DependencyService.Get<IMessage>().ToastMessage(CompalintManagementOuputOk.PostMessage);
+                        DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoInternetConnection"));
                     }
                 }
                 else
@@ -443,7 +443,7 @@ namespace Talvitec.Views.Help
                         else
                         {
                             ProgressBarLoader.SetBusyStateOff();
-                            DependencyService.Get<IMessage>().ToastMessage(CompalintStatusOk.PostMessage);
+                            DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoInternetConnection"));
                         }
                     }
                     else
