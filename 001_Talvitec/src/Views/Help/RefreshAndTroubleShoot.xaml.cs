@@ -184,7 +184,7 @@ namespace Talvitec.Views.Help
                 else
                 {
                     ProgressBarLoader.SetBusyStateOff();
-                    DependencyService.Get<IMessage>().ToastMessage(refreshOk.PostMessage);
+                    DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
                 }
             }
             else
