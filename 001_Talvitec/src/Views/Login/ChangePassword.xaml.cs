@@ -183,6 +183,11 @@ namespace Talvitec.Views.Login
                                 }
 
                             }
+                            else
+                            {
+                                IsError = true;
+                                ErrorMessage = resourceManager.GetString("passwordFailureMessage");
+                            }
                         }
                         else if (userPasswordDto.PostMessage.Equals(resourceManager.GetString("passwordFailureValue")))
                         {
