@@ -97,16 +97,16 @@ namespace Talvitec.Views.Login
                         // The request is keyed on the stored smartcard number, not on the number
                         // shown in the entry, which cannot be edited.
                         forgotPassword = await _loginAPIServices.ForgotPasswordAync(smcNumber, nounce);
+
+                        // Only a send made while connected stores its Trans_id, so an offline tap
+                        // keeps any id stored by an earlier send.
+                        Application.Current.Properties["Trans_id"] = forgotPassword.Trans_id;
                     }
                     else
                     {
                         ProgressBarLoader.SetBusyStateOff();
                         DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoInternetConnection"));
                     }
-
-                    // This runs even when there is no connection, so the empty DTO's Trans_id
-                    // overwrites any id stored by an earlier send.
-                    Application.Current.Properties["Trans_id"] = forgotPassword.Trans_id;
                 });
 
                 ProgressBarLoader.SetBusyStateOff();
@@ -161,8 +161,8 @@ namespace Talvitec.Views.Login
                     string lasttransactionid = "";
 
                     // Without a stored transaction id there is nothing to verify against, so the
-                    // user is asked for a valid code. If the key exists but its value is empty,
-                    // nothing is shown and the loader stays on.
+                    // user is asked for a valid code, whether the key is missing or its value is
+                    // empty.
                     if (Xamarin.Forms.Application.Current.Properties.ContainsKey("Trans_id"))
                     {
                         if (!string.IsNullOrEmpty((string)Application.Current.Properties["Trans_id"]))
@@ -215,6 +215,11 @@ namespace Talvitec.Views.Login
                                     DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoInternetConnection"));
                                 }
                             }
+                        }
+                        else
+                        {
+                            ProgressBarLoader.SetBusyStateOff();
+                            DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("ValidOTP"));
                         }
                     }
 
