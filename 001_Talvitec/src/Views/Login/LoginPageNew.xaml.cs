@@ -225,6 +225,11 @@ namespace Talvitec.Views.Login
                         IsError = true;
                         ErrorMessage = resourceManager.GetString("CredentialsEmpty");
                     }
+                    if (Login_details == null && IsError == false)
+                    {
+                        IsError = true;
+                        ErrorMessage = resourceManager.GetString("NoInternetConnection");
+                    }
                     if (Login_details != null && IsError == false)
                     {
                         if (Login_details.PostStatus && !string.IsNullOrEmpty(Login_details.CUST_SMARTCARD))
@@ -329,7 +334,7 @@ namespace Talvitec.Views.Login
                         }
                         else if (App.SpecificPage.Equals("addons"))
                         {
-                            _ = Task.Run(() =>
+                            await Task.Run(() =>
                             {
                                 ProgressBarLoader.SetBusyStateOn("Loading");
                             });
