@@ -171,6 +171,11 @@ namespace Talvitec.Views.Login
                                         ProgressBarLoader.SetBusyStateOff();
                                     }
                                 }
+                                else
+                                {
+                                    DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("PleaseTry"));
+                                    ProgressBarLoader.SetBusyStateOff();
+                                }
                             }
                             else
                             {
