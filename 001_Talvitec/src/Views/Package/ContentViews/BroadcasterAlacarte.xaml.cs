@@ -54,10 +54,15 @@ namespace Talvitec.Views.Package.ContentViews
         }
         public async void GetAlacarteListAsync()
         {
+            string requestedKey = SearchKey;
             List<GenreDetails> data = await GetAlacarteDetails();
             List<GenreDetails> gengridetails = data;
             Device.BeginInvokeOnMainThread(() =>
             {
+                if (requestedKey != SearchKey)
+                {
+                    return;
+                }
                 BroadCasteAlacartelist.ItemsSource = GroupingListView(gengridetails);
             });
         }
@@ -100,9 +105,8 @@ namespace Talvitec.Views.Package.ContentViews
                 {
                     if (apidata.PostStatus)
                     {
-                        // Either check passes for any non-empty string, so deserialisation runs
-                        // only when JSON is present.
-                        if (!string.IsNullOrEmpty(apidata.GenreJsonString) || apidata.GenreJsonString != "")
+                        // Deserialisation runs only when JSON is present.
+                        if (!string.IsNullOrEmpty(apidata.GenreJsonString))
                         {
                             apidata.GenreDetailsList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<GenreDetails>>(apidata.GenreJsonString);
                             if (apidata != null && apidata.GenreDetailsList != null && apidata.GenreDetailsList.Count > 0)
