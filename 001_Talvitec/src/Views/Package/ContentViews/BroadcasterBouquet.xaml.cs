@@ -111,7 +111,7 @@ namespace Talvitec.Views.Package.ContentViews
                 {
                     if (query.PostStatus)
                     {
-                        if (!string.IsNullOrEmpty(query.NetworkJsonString) || query.NetworkJsonString != "")
+                        if (!string.IsNullOrEmpty(query.NetworkJsonString))
                         {
                             query.NetworkDetailsList = JsonConvert.DeserializeObject<List<NetworkDetails>>(query.NetworkJsonString);
                             if (query != null && query.NetworkDetailsList != null && query.NetworkDetailsList.Count > 0)
