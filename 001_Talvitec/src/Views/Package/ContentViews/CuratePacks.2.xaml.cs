@@ -130,8 +130,13 @@ namespace Talvitec.Views.Package.ContentViews
                                                 await Navigation.PushModalAsync(packageDetailPage);
                                                 // The loader is turned off only after the modal is
                                                 // pushed. If PostStatus is true but GenreJsonString
-                                                // is empty, no branch here turns the loader off.
+                                                // is empty, the else branch below turns it off.
                                                 ProgressBarLoader.SetBusyStateOff();
+                                            }
+                                            else
+                                            {
+                                                ProgressBarLoader.SetBusyStateOff();
+                                                DependencyService.Get<Resource.IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
                                             }
                                         }
                                         else
@@ -208,6 +213,11 @@ namespace Talvitec.Views.Package.ContentViews
                                                     }).ToList();
                                                     await PopupNavigation.Instance.PushAsync(new RechargePopup(packagedetails.PackageName, recemmpacklist, false));
                                                     ProgressBarLoader.SetBusyStateOff();
+                                                }
+                                                else
+                                                {
+                                                    ProgressBarLoader.SetBusyStateOff();
+                                                    DependencyService.Get<Resource.IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
                                                 }
                                             }
                                             else
@@ -393,7 +403,7 @@ namespace Talvitec.Views.Package.ContentViews
         /// <summary>
         /// Builds the compare page, which can run off the UI thread. The modal push, the loader
         /// reset and the ButtonClicked reset are marshalled to the main thread. If the build
-        /// throws, none of these resets run.
+        /// throws, the catch block runs these resets on the main thread.
         /// </summary>
         private async Task ComparePageNavigation()
         {
@@ -412,12 +422,18 @@ namespace Talvitec.Views.Package.ContentViews
             }
             catch (Exception ex)
             {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    ProgressBarLoader.SetBusyStateOff();
+                    ButtonClicked = false;
+                });
                 await this.log.AddExceptionLog(ex);
             }
         }
         #endregion
 
         #region Common for All smartcardstatus
+        private int packageListRequestId;
         /// <summary>
         /// Loads the packs for a language. A product id saved in the session overrides the stored
         /// customer type, so an SD/HD toggle persists across language changes. Without any type, SD
@@ -427,6 +443,7 @@ namespace Talvitec.Views.Package.ContentViews
         {
             try
             {
+                int requestId = ++packageListRequestId;
                 var logindetail = await App.Database.GetLoginDetails();
                 string productId = "";
                 if (!string.IsNullOrEmpty(sessionProductId))
@@ -468,6 +485,10 @@ namespace Talvitec.Views.Package.ContentViews
                 if (!string.IsNullOrEmpty(productId))
                 {
                     packageList = await GetPackageList(languageId, productId);
+                    if (requestId != packageListRequestId)
+                    {
+                        return;
+                    }
                     // Collapsed view shows the first 3 packs, matching the 460 height set below.
                     if (!ViewMoreClicked)
                     {
@@ -615,7 +636,7 @@ namespace Talvitec.Views.Package.ContentViews
 
         /// <summary>
         /// Each keystroke triggers a reload with the new search key. The loader method is async
-        /// void, so responses can arrive out of order.
+        /// void, so responses can arrive out of order; only the latest request updates the list.
         /// </summary>
         private void OnTextChanged(object sender, EventArgs e)
         {
