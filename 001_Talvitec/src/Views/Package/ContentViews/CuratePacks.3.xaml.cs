@@ -122,8 +122,9 @@ namespace Talvitec.Views.Package.ContentViews
                             }
                             else
                             {
-                                // When the fetch fails, this return leaves without
-                                // SetBusyStateOff, so the loader keeps showing.
+                                // When the fetch fails, the loader is turned off before
+                                // returning.
+                                ProgressBarLoader.SetBusyStateOff();
                                 return;
                             }
                         }
