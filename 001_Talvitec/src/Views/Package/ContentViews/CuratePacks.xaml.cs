@@ -172,6 +172,7 @@ namespace Talvitec.Views.Package.ContentViews
                         }
                         else
                         {
+                            ProgressBarLoader.SetBusyStateOff();
                             DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
                         }
                     }
@@ -427,6 +428,7 @@ namespace Talvitec.Views.Package.ContentViews
                     addOnDetail.IsInSubscription = packagesData.IsInSubscription;
                     addOnDetail.IsInCart = packagesData.IsInCart;
                     addOnDetail.IsInUnsubscribeCart = packagesData.IsInUnsubscribeCart;
+                    Genrelists = new List<Genrelist>();
 
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
@@ -478,9 +480,8 @@ namespace Talvitec.Views.Package.ContentViews
                             DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoInternetConnection"));
                         }
                     }
-                    // Genrelists is an instance field and is not cleared per tap. When the current
-                    // fetch yields no genres, the previous pack's genres are attached to this
-                    // pack.
+                    // Genrelists is an instance field and is cleared per tap. When the current
+                    // fetch yields no genres, an empty list is attached to this pack.
                     addOnDetail.Genres = Genrelists;
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
