@@ -170,9 +170,9 @@ namespace Talvitec.Views.Package.ContentViews
             var cartitems = App.Database.Cart_GetAllCartItems();
             List<UnsubscribeShoppingCart> unsubscribelist = App.Database.UnsubscribeCart_GetAllCartItems();
 
-            // Blocks on the async database call because this method is synchronous. It is called
-            // from async handlers and from a Task.Run path.
-            SubscriptionDetailsDto Allsubscriptionlist = App.Database.GetSubscriptionDetails().Result;
+            // Waits for the async database call run on a pool thread because this method is
+            // synchronous and is called from async handlers on the UI thread.
+            SubscriptionDetailsDto Allsubscriptionlist = Task.Run(() => App.Database.GetSubscriptionDetails()).Result;
             if (Allsubscriptionlist!=null && !string.IsNullOrEmpty(Allsubscriptionlist.SubscriptionListString))
             {
                 Allsubscriptionlist.subscriptionlist = JsonConvert.DeserializeObject<List<SubscriptionDetails>>(Allsubscriptionlist.SubscriptionListString);
@@ -184,7 +184,7 @@ namespace Talvitec.Views.Package.ContentViews
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
                     string smartCard = Preferences.Get("smartcard", "");
-                    Allsubscriptionlist = _packagesAPIServices.GetSubscriptionDetails(smartCard).Result;
+                    Allsubscriptionlist = Task.Run(() => _packagesAPIServices.GetSubscriptionDetails(smartCard)).Result;
                 }
                 else
                 {
@@ -534,7 +534,7 @@ namespace Talvitec.Views.Package.ContentViews
         void Button_Clicked(System.Object sender, System.EventArgs e)
         {
             Button selectButton = sender as Button;
-            if (selectButton != null)
+            if (selectButton != null && Application.Current.Properties.ContainsKey("TalvitecBouquestlist"))
             {
                 if (!ViewMoreClicked)
                 {
@@ -557,10 +557,9 @@ namespace Talvitec.Views.Package.ContentViews
         {
             SearchBar searchEntry = (SearchBar)sender;
             SearchKey = searchEntry.Text;
-            // PackList is async void, so this await finishes as soon as the load starts, not when
-            // it completes. Quick typing can start overlapping loads that all write the shared
-            // items list.
-            await Task.Run(() => PackList());
+            // PackList is async void and runs on the UI thread, so loads started by quick typing
+            // take turns writing the shared items list.
+            PackList();
         }
         public void SearchBarVisiblity()
         {
