@@ -23,7 +23,7 @@ namespace Talvitec.Views.Package
             var genreDetails = obj.GenreDetail.FirstOrDefault(a => a.IsSelected).genreName;
 
             var genrelist = Genrelists.FirstOrDefault(g => g.GenreName.Equals(genreDetails));
-            var channelDetails = obj.ChannelDetail.Where(a => a.Poid.Equals(selectedChannel.Poid)).Select(a => new { a.ChannelName, a.IsChannelUpdated, a.IsChannelSelected }).FirstOrDefault();
+            var channelDetails = obj.ChannelDetail.Where(a => a.ChannelName.Equals(selectedChannel.ChannelName) && a.Poid.Equals(selectedChannel.Poid)).Select(a => new { a.ChannelName, a.IsChannelUpdated, a.IsChannelSelected }).FirstOrDefault();
             // The matching channel inside the selected genre's list is updated too, since the
             // count is computed from Genrelists rather than from obj.
             var selectedChannels = genrelist.Channels.FirstOrDefault(a => a.ChannelName.Equals(selectedChannel.ChannelName) && a.Poid.Equals(selectedChannel.Poid));
