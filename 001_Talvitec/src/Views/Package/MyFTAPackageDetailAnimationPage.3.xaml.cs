@@ -645,13 +645,19 @@ namespace Talvitec.Views.Package
                 // first branch. A channel can never be added twice by this if/else.
                 foreach (var item in res.data.exclude_channels)
                 {
-                    // Clearing keeps only mandatory channels. For excluded channels only
-                    // Allselectdchannels is filled here, so the id and rate lists can end up
-                    // shorter than it.
+                    // Clearing keeps only mandatory channels, and the three lists grow in step.
                     if (MyFTAPackageDetailPage.prestigeoffercode != "" && item.prestigeMandatoryFlag == "Y")
+                    {
                         Allselectdchannels.Add(item);
+                        Allselectdchannelsnew.Add(item.id.ToString());
+                        Allselectdchannelsbudget.Add(item.apply_rate.ToString());
+                    }
                     else if (item.mandatoryFlag == "Y")
+                    {
                         Allselectdchannels.Add(item);
+                        Allselectdchannelsnew.Add(item.id.ToString());
+                        Allselectdchannelsbudget.Add(item.apply_rate.ToString());
+                    }
                 }
                 oldCheckChannelsSub(); ;
                 SelectAllFunction = true;
