@@ -75,10 +75,6 @@ namespace Talvitec.Views.Package {
             InitializeHeading();
             UpdateSelectAllCheckboxes();
             ChannelCount.FadeTo(0, 1000);
-            // Lets another part of the app close this modal by sending "OnTwoPop".
-            MessagingCenter.Subscribe<App>(Application.Current, "OnTwoPop", (sender) => {
-                Navigation.PopModalAsync();
-            });
             int channelCount = 0;
             foreach (Genrelist genreItem in Genrelists) {
                 // A channel's selection comes from ChannelSelectStatus ("1") until the user has
@@ -94,9 +90,18 @@ namespace Talvitec.Views.Package {
 
         protected override void OnAppearing() {
             base.OnAppearing();
+            // Lets another part of the app close this modal by sending "OnTwoPop".
+            MessagingCenter.Subscribe<App>(this, "OnTwoPop", (sender) => {
+                Navigation.PopModalAsync();
+            });
             if (IsgenresCountZero) {
                 DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoChannel"));
             }
+        }
+
+        protected override void OnDisappearing() {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<App>(this, "OnTwoPop");
         }
 
         public void InitializeHeading(bool isSelectAll = true) {
