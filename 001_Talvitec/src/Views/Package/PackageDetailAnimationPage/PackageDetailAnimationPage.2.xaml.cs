@@ -56,6 +56,11 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                                                                addOnDetailsList.PackageName, smartCard);
                                 PackChannelsList = _ReturnValuePackChannelsList;
                             });
+                            if (PackChannelsList == null)
+                            {
+                                ProgressBarLoader.SetBusyStateOff();
+                                DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
+                            }
                         }
                         else
                         {
@@ -77,10 +82,12 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                         {
                             // GenreJsonString holds a JSON array. Only the first element's Genres
                             // are used, and an empty array would make FirstOrDefault return null.
-                            if (!string.IsNullOrEmpty(PackChannelsList.GenreJsonString))
+                            //serializing with Json convert 
+                            var firstGenreList = !string.IsNullOrEmpty(PackChannelsList.GenreJsonString)
+                                ? JsonConvert.DeserializeObject<List<PackChannelsListDto>>(PackChannelsList.GenreJsonString)?.FirstOrDefault() : null;
+                            if (firstGenreList != null)
                             {
-                                //serializing with Json convert 
-                                PackChannelsList.Genres= JsonConvert.DeserializeObject<List<PackChannelsListDto>>(PackChannelsList.GenreJsonString).FirstOrDefault().Genres;
+                                PackChannelsList.Genres= firstGenreList.Genres;
                                 //Navigating to  MYFTA details page
                                 MyFTAPackageDetailAnimationPage myFTAPackageDetailAnimationPage = new MyFTAPackageDetailAnimationPage(
                                new AddOnDetail()
@@ -94,6 +101,11 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                                 // sit over the new page.
                                 ProgressBarLoader.SetBusyStateOff();
                                 await Navigation.PushModalAsync(myFTAPackageDetailAnimationPage);
+                            }
+                            else
+                            {
+                                ProgressBarLoader.SetBusyStateOff();
+                                DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
                             }
                         }
                         else if (PackChannelsList != null)
@@ -130,6 +142,11 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                                     // addOnDetailsList. The default branch passes empty strings
                                     // for both.
                                     await PopupNavigation.Instance.PushAsync(new RechargePopup(PackName.Text, addOnDetailsList.Pricelist, false, adddetails.PackageId.ToString(), adddetails.Poid));
+                                    ProgressBarLoader.SetBusyStateOff();
+                                }
+                                else
+                                {
+                                    DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
                                     ProgressBarLoader.SetBusyStateOff();
                                 }
                             }
@@ -451,7 +468,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                 addButton.IsVisible = true;
                 addButton2.IsVisible = true;
                 //To consider additional packs as One month
-                if (!string.IsNullOrEmpty(adddetails.Month) && adddetails.Month.Contains(System.Text.RegularExpressions.Regex.Match(adddetails.Month, @"\d+").Value)
+                if (!string.IsNullOrEmpty(adddetails.Month) && System.Text.RegularExpressions.Regex.IsMatch(adddetails.Month, @"\d+")
                     && !adddetails.Month.Contains("Unlimited"))
                 {
                     // Keeps only the first run of digits, so "3 Months" becomes "3".
