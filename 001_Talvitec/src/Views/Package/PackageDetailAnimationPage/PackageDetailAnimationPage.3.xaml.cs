@@ -66,15 +66,15 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
 
         private async void AddCuratePackButton_Clicked(object sender, EventArgs e)
         {
+            bool ownsBusyState = false;
             try
             {
                 var button = (ImageButton)sender;
                 var curItem = (AddOnDetail)button.BindingContext;
                 bool answer = false;
                 var shoppingCart = App.Database.Cart_GetAllCartItems();
-                // .Result blocks the UI thread until the database read completes, and it runs
-                // before any busy indicator is shown.
-                var currentPacks = App.Database.GetSubscriptionDetails().Result;
+                // The database read runs before any busy indicator is shown.
+                var currentPacks = await App.Database.GetSubscriptionDetails();
                 if (currentPacks != null && !string.IsNullOrEmpty(currentPacks.SubscriptionListString))
                 {
                     currentPacks.subscriptionlist =
@@ -88,8 +88,8 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                 {
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
-                        currentPacks = _packagesAPIService
-                            .GetSubscriptionDetails(Preferences.Get("smartcard", "")).Result;
+                        currentPacks = await _packagesAPIService
+                            .GetSubscriptionDetails(Preferences.Get("smartcard", ""));
                     }
                     else
                     {
@@ -126,6 +126,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                     if (!IsInBusyState)
                     {
                         IsInBusyState = true;
+                        ownsBusyState = true;
                         selectButton2.IsEnabled = false;
                         selectButton.IsEnabled = false;
                         // The loader is turned on from a pool thread, and each branch below turns
@@ -178,8 +179,8 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                                     {
                                         // The stored genre JSON is a list of channel-list DTOs,
                                         // and only the first entry's genres are used. The page
-                                        // opens only when that string is present, so otherwise the
-                                        // loader stays on until the reset below.
+                                        // opens only when that string is present; otherwise the
+                                        // loader is turned off.
                                         responce.Genres = JsonConvert.DeserializeObject<List<PackChannelsListDto>>(responce.GenreJsonString).FirstOrDefault().Genres;
                                         MyFTAPackageDetailAnimationPage packageDetailAnimation = new MyFTAPackageDetailAnimationPage(new AddOnDetail
                                         {
@@ -191,6 +192,10 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                                         ProgressBarLoader.SetBusyStateOff();
 
                                         await Navigation.PushModalAsync(packageDetailAnimation);
+                                    }
+                                    else
+                                    {
+                                        ProgressBarLoader.SetBusyStateOff();
                                     }
                                 }
                                 else
@@ -235,9 +240,14 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
 
                                             }
 
+                                            else
+                                            {
+                                                ProgressBarLoader.SetBusyStateOff();
+                                            }
+
                                             // Leaves the switch whether or not any price rows came
                                             // back. With an empty list no popup opens and the
-                                            // loader is not turned off here.
+                                            // loader is turned off above.
                                             break;
                                         }
                                         else
@@ -293,6 +303,13 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
             }
             catch (Exception ex)
             {
+                if (ownsBusyState)
+                {
+                    ProgressBarLoader.SetBusyStateOff();
+                    selectButton.IsEnabled = true;
+                    selectButton2.IsEnabled = true;
+                    IsInBusyState = false;
+                }
                 DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
             }
 
@@ -374,17 +391,16 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                     IsBasepack = true,
                     
                 };
-                // Both tasks are started right away on pool threads, so the popup push and the
-                // modal pop run at the same time. ContinueWith only waits for task1 and then
-                // returns task2 without awaiting it, so errors from task2 never reach the catch
-                // below.
-                Task task1 = Task.Run(async () =>
+                // Both tasks run on the main thread: the popup push finishes before the modal
+                // pop starts, and both are awaited so their errors reach the catch below.
+                Task task1 = Device.InvokeOnMainThreadAsync(async () =>
                             {
 
                                 await
                                     PopupNavigation.Instance.PushAsync(new BasePackChangePopup(cart, false), false);
                             });
-                Task task2 = Task.Run(async () =>
+                await task1;
+                Task task2 = Device.InvokeOnMainThreadAsync(async () =>
                   {
                       // The month-tap subscription is dropped before the page closes, so later
                       // messages no longer reach this page.
@@ -392,7 +408,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                       await Navigation.PopModalAsync();
 
                   });
-                await task1.ContinueWith((_) => task2);
+                await task2;
             }
             catch (Exception ex)
             {
