@@ -483,7 +483,7 @@ namespace Talvitec.Views.Package.ViewPackage
                         // languagelist is loaded by GetLanguageList without being awaited, so it
                         // may still be null here. In that case SelectedLanguage is null and the
                         // section is cleared.
-                        var SelectedLanguage = languagelist?.languagesList.Where(a => a.VLANGUAGENAME.ToLower().Equals(UserLanguagenName.ToLower())).FirstOrDefault();
+                        var SelectedLanguage = languagelist?.languagesList?.Where(a => a.VLANGUAGENAME.ToLower().Equals(UserLanguagenName.ToLower())).FirstOrDefault();
                         if (SelectedLanguage != null)
                         {
                             Application.Current.Properties["PackageObject"] = SelectedLanguage;
@@ -521,7 +521,7 @@ namespace Talvitec.Views.Package.ViewPackage
                     }
                     else
                     {
-                        var DefaultSelectedLanguage = languagelist?.languagesList.FirstOrDefault();
+                        var DefaultSelectedLanguage = languagelist?.languagesList?.FirstOrDefault();
                         if (DefaultSelectedLanguage != null)
                         {
                             Application.Current.Properties["PackageObject"] = DefaultSelectedLanguage;
@@ -642,8 +642,8 @@ namespace Talvitec.Views.Package.ViewPackage
                 if (languagelist == null)
                 {
                     // On a failed API call an empty DTO is stored, so later null checks on
-                    // languagelist pass. Its languagesList can still be null, though, and the "?."
-                    // in InitialSetup does not guard against that.
+                    // languagelist pass. Its languagesList can still be null, so InitialSetup
+                    // checks that as well.
                     languagelist = new LanguageListDto();
                 }
                 else
@@ -664,6 +664,12 @@ namespace Talvitec.Views.Package.ViewPackage
                 {
                     languagelist.languagesList = JsonConvert.DeserializeObject<List<LanguagesDto>>(languagelist.languageBlob);
                 }
+            }
+            // The list may arrive after InitialSetup has already read it, so the open curated
+            // section is set up again with the loaded list.
+            if (recentActivepage == 1 && SpecificLanguage == null && TalvitecCuratePackList.IsVisible && TalvitecCuratePack.BindingContext == null)
+            {
+                InitialSetup(1, true);
             }
         }
 
