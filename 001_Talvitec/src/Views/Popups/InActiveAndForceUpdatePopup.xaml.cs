@@ -72,6 +72,7 @@ namespace Talvitec.Views.Popups
                 if (!IsButtonClicked)
                 {
                     IsButtonClicked = true;
+                    bool popQueued = false;
                     // The popup chooses its action by comparing the shown title and message with
                     // the localized resource strings. Both must match exactly in the current
                     // culture, or the click only reaches the pop below.
@@ -124,6 +125,7 @@ namespace Talvitec.Views.Popups
                                 // after it. The pop is not awaited.
                                 TalviTecCuartePacks packPage = new TalviTecCuartePacks(response, true);
                                 await Navigation.PushModalAsync(packPage);
+                                popQueued = true;
                                 Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
 
                             }
@@ -140,6 +142,7 @@ namespace Talvitec.Views.Popups
                                 {
                                     TalviTecCuartePacks packPage = new TalviTecCuartePacks(response, true);
                                     await Navigation.PushModalAsync(packPage);
+                                    popQueued = true;
                                     Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
                                 }
                                 else
@@ -166,6 +169,7 @@ namespace Talvitec.Views.Popups
                                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                                 {
                                     await _packagesAPIServices.GetLanguagesList();
+                                    popQueued = true;
                                     Device.BeginInvokeOnMainThread(() =>
                                     {
                                         MessagingCenter.Send((App)Application.Current, "NavToPackages");
@@ -177,6 +181,7 @@ namespace Talvitec.Views.Popups
                                     LanguageListDto packsResponse = await App.Database.GetPacksDetailsAsync();
                                     if (packsResponse != null)
                                     {
+                                        popQueued = true;
                                         Device.BeginInvokeOnMainThread(() =>
                                         {
                                             MessagingCenter.Send((App)Application.Current, "NavToPackages");
@@ -206,6 +211,7 @@ namespace Talvitec.Views.Popups
                                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                                 {
                                     await _packagesAPIServices.GetLanguagesList();
+                                    popQueued = true;
                                     Device.BeginInvokeOnMainThread(() =>
                                     {
                                         MessagingCenter.Send((App)Application.Current, "NavToPackages");
@@ -217,6 +223,7 @@ namespace Talvitec.Views.Popups
                                     LanguageListDto packsResponse = await App.Database.GetPacksDetailsAsync();
                                     if (packsResponse != null)
                                     {
+                                        popQueued = true;
                                         Device.BeginInvokeOnMainThread(() =>
                                         {
                                             MessagingCenter.Send((App)Application.Current, "NavToPackages");
@@ -233,9 +240,10 @@ namespace Talvitec.Views.Popups
                         }
                     }
 
-                    // A final pop runs on every path, including the toast-only paths and any
-                    // non-matching title. It may remove whatever popup is on top of the stack.
-                    if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
+                    // A final pop runs on every path that has not already popped this popup,
+                    // including the toast-only paths and any non-matching title. It may remove
+                    // whatever popup is on top of the stack.
+                    if (!popQueued && Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
                     {
                         Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
                     }
@@ -247,8 +255,9 @@ namespace Talvitec.Views.Popups
             catch
             {
                 // Any exception resets the guard so the button works again. The error is
-                // swallowed, and the busy state is left as it was.
+                // swallowed, and the busy state is turned off.
                 IsButtonClicked = false;
+                ProgressBarLoader.SetBusyStateOff();
             }
         }
         /// <summary>
