@@ -26,6 +26,7 @@ namespace Talvitec.Views.Popups
         bool IsPackageAnimationPage;
         bool IsInBusyState;
         bool IsEditMonth;
+        double? PerMonthPrice;
 
         List<AlacarteChannelDetail> alacarteChannelDetails = new List<AlacarteChannelDetail>();
         AlacarteChannelDetail alacarteChannelDetail = new AlacarteChannelDetail();
@@ -69,32 +70,35 @@ namespace Talvitec.Views.Popups
             IsAlacarte = false;
             IsPackageAnimationPage = true;
 
+            string month = addOnDetailobj.Month;
+            var price = addOnDetailobj.PackageNewPrice;
             if (Cycles.Any())
             {
                 // Reduce a label such as "6 months" to its digits, so the stored price can be
                 // split into a per-month amount below.
-                if (addOnDetailobj.Month.Contains(Regex.Match(addOnDetailobj.Month, @"\d+").Value) && !addOnDetailobj.Month.Contains("Unlimited"))
+                if (month.Contains(Regex.Match(month, @"\d+").Value) && !month.Contains("Unlimited"))
                 {
-                    addOnDetailobj.Month = Regex.Match(addOnDetailobj.Month, @"\d+").Value;
+                    month = Regex.Match(month, @"\d+").Value;
 
                 }
-                else if (addOnDetailobj.Month.Contains("Unlimited"))
+                else if (month.Contains("Unlimited"))
                 {
                     // Unlimited is stored as "0", the same code the cycle list uses for the
                     // unlimited term.
-                    addOnDetailobj.Month = "0";
+                    month = "0";
                 }
                 // A month count of zero (unlimited) skips the division, so the price stays as it
                 // is rather than being divided by zero.
-                if (double.Parse(addOnDetailobj.Month) > 0)
+                if (double.Parse(month) > 0)
                 {
                     // Turn the term total into a per-month base. For example, 600 for "6 months"
                     // becomes 100, and GetMultipleMonthsAsync then multiplies it back by each
                     // cycle.
-                    addOnDetailobj.PackageNewPrice = addOnDetailobj.PackageNewPrice / double.Parse(addOnDetailobj.Month);
+                    price = price / double.Parse(month);
                 }
             }
-            GetMultipleMonthsAsync(Cycles, addOnDetailobj.PackageNewPrice.ToString());
+            this.PerMonthPrice = price;
+            GetMultipleMonthsAsync(Cycles, price.ToString());
             this.addOnDetail = addOnDetailobj;
         }
         /// <summary>
@@ -109,29 +113,32 @@ namespace Talvitec.Views.Popups
             IsAlacarte = false;
             IsPackageAnimationPage = false;
 
+            string month = obj.Month;
+            var price = obj.PackageNewPrice;
             if (Cycles.Any())
             {
-                if (obj.Month.Contains(Regex.Match(obj.Month, @"\d+").Value) && !obj.Month.Contains("Unlimited"))
+                if (month.Contains(Regex.Match(month, @"\d+").Value) && !month.Contains("Unlimited"))
                 {
-                    obj.Month = Regex.Match(obj.Month, @"\d+").Value;
+                    month = Regex.Match(month, @"\d+").Value;
 
                 }
-                else if (obj.Month.Contains("Unlimited"))
+                else if (month.Contains("Unlimited"))
                 {
-                    obj.Month = "0";
+                    month = "0";
                 }
-                if (double.Parse(obj.Month) > 0)
+                if (double.Parse(month) > 0)
                 {
-                    obj.PackageNewPrice = obj.PackageNewPrice / double.Parse(obj.Month);
+                    price = price / double.Parse(month);
                 }
             }
-            GetMultipleMonthsAsync(Cycles, obj.PackageNewPrice.ToString());
+            this.PerMonthPrice = price;
+            GetMultipleMonthsAsync(Cycles, price.ToString());
             this.addOnDetails = items;
             this.addOnDetail = obj;
             this.PackIndex = index;
         }
         /// <summary>
-        /// Opens for a broadcaster bouquet. It normalises Price in place in the same way as the
+        /// Opens for a broadcaster bouquet. It works out the per-month price in the same way as the
         /// other item constructors.
         /// </summary>
         public MutipleCyclePopup(List<string> Cycles, List<Packages> channels, Packages obj, int index)
@@ -142,23 +149,26 @@ namespace Talvitec.Views.Popups
             IsAlacarte = false;
             IsPackageAnimationPage = false;
 
+            string month = obj.Month;
+            double price = obj.Price;
             if (Cycles.Any())
             {
-                if (obj.Month.Contains(Regex.Match(obj.Month, @"\d+").Value) && !obj.Month.Contains("Unlimited"))
+                if (month.Contains(Regex.Match(month, @"\d+").Value) && !month.Contains("Unlimited"))
                 {
-                    obj.Month = Regex.Match(obj.Month, @"\d+").Value;
+                    month = Regex.Match(month, @"\d+").Value;
 
                 }
-                else if (obj.Month.Contains("Unlimited"))
+                else if (month.Contains("Unlimited"))
                 {
-                    obj.Month = "0";
+                    month = "0";
                 }
-                if (double.Parse(obj.Month) > 0)
+                if (double.Parse(month) > 0)
                 {
-                    obj.Price = obj.Price / double.Parse(obj.Month);
+                    price = price / double.Parse(month);
                 }
             }
-            GetMultipleMonthsAsync(Cycles, obj.Price.ToString());
+            this.PerMonthPrice = price;
+            GetMultipleMonthsAsync(Cycles, price.ToString());
             this.packages = channels;
             this.package = obj;
             this.PackIndex = index;
@@ -175,23 +185,26 @@ namespace Talvitec.Views.Popups
             IsAlacarte = true;
             IsPackageAnimationPage = false;
 
+            string month = obj.month;
+            double price = obj.ChannelPrice;
             if (Cycles.Any())
             {
-                if (obj.month.Contains(Regex.Match(obj.month, @"\d+").Value) && !obj.month.Contains("Unlimited"))
+                if (month.Contains(Regex.Match(month, @"\d+").Value) && !month.Contains("Unlimited"))
                 {
-                    obj.month = Regex.Match(obj.month, @"\d+").Value;
+                    month = Regex.Match(month, @"\d+").Value;
 
                 }
-                else if (obj.month.Contains("Unlimited"))
+                else if (month.Contains("Unlimited"))
                 {
-                    obj.month = "0";
+                    month = "0";
                 }
-                if (double.Parse(obj.month) > 0)
+                if (double.Parse(month) > 0)
                 {
-                    obj.ChannelPrice = obj.ChannelPrice / double.Parse(obj.month);
+                    price = price / double.Parse(month);
                 }
             }
-            GetMultipleMonthsAsync(Cycles, obj.ChannelPrice.ToString());
+            this.PerMonthPrice = price;
+            GetMultipleMonthsAsync(Cycles, price.ToString());
             this.alacarteChannelDetails = channels;
             this.alacarteChannelDetail = obj;
             this.PackIndex = index;
@@ -292,7 +305,7 @@ namespace Talvitec.Views.Popups
                     {
                         // Keep the per-month price in baseprice before PackageNewPrice is
                         // overwritten with the total for the chosen term.
-                        addOnDetail.baseprice = addOnDetail.PackageNewPrice.ToString();
+                        addOnDetail.baseprice = PerMonthPrice.ToString();
                         addOnDetail.PackageNewPrice = Convert.ToDouble(monthData.Price);
                         addOnDetail.Month = monthData.Month;
                         ProgressBarLoader.SetBusyStateOff();
@@ -300,7 +313,7 @@ namespace Talvitec.Views.Popups
                     }
                     else if (IsBroadcasterBouquet)
                     {
-                        package.baseprice = package.Price.ToString();
+                        package.baseprice = PerMonthPrice.ToString();
                         package.Price = Convert.ToDouble(monthData.Price);
                         package.Month = monthData.Month;
                         ProgressBarLoader.SetBusyStateOff();
@@ -310,7 +323,7 @@ namespace Talvitec.Views.Popups
                     {
                         // As with the bouquets, baseprice keeps the per-month price and
                         // ChannelPrice becomes the term total.
-                        alacarteChannelDetail.baseprice = alacarteChannelDetail.ChannelPrice.ToString();
+                        alacarteChannelDetail.baseprice = PerMonthPrice.ToString();
                         alacarteChannelDetail.ChannelPrice = double.Parse(monthData.Price);
                         alacarteChannelDetail.month = monthData.Month;
                         ProgressBarLoader.SetBusyStateOff();
@@ -318,7 +331,7 @@ namespace Talvitec.Views.Popups
                     }
                     else if (IsPackageAnimationPage)
                     {
-                        addOnDetail.baseprice = addOnDetail.PackageNewPrice.ToString();
+                        addOnDetail.baseprice = PerMonthPrice.ToString();
                         addOnDetail.PackageNewPrice = Convert.ToDouble(monthData.Price);
                         addOnDetail.Month = monthData.Month;
                         var addpack = new Views.Package.PackageDetailAnimationPage.PackageDetailAnimationPage();
