@@ -296,6 +296,11 @@ namespace Talvitec.Views.Popups
 
         public void OnEnterPressed(object sender, EventArgs e)
         {
+            if (SubmitButton.IsVisible)
+            {
+                Submit_Button_Clicked(sender, e);
+                return;
+            }
             Login_Button_Clicked(sender, e);
         }
 
