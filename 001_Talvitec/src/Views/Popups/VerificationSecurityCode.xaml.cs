@@ -258,6 +258,11 @@ namespace Talvitec.Views.Popups
 								DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoInternetConnection"));
 							}
 						}
+						else
+						{
+							Common.ProgressBarLoader.SetBusyStateOff();
+							DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("ValidOTP"));
+						}
 					}
 					else
 					{
@@ -290,14 +295,13 @@ namespace Talvitec.Views.Popups
 					if (Connectivity.NetworkAccess == NetworkAccess.Internet)
 					{
 						frgtPassword = await _loginAPIServices.ForgotPasswordAync(smcNumber, otpmode);
+						Application.Current.Properties["Trans_id"] = frgtPassword.Trans_id;
 					}
 					else
 					{
 						Common.ProgressBarLoader.SetBusyStateOff();
 						DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("NoInternetConnection"));
 					}
-
-					Application.Current.Properties["Trans_id"] = frgtPassword.Trans_id;
 				});
 				Common.ProgressBarLoader.SetBusyStateOff();
 				if (!string.IsNullOrEmpty(frgtPassword.Status))
