@@ -83,7 +83,7 @@ namespace Talvitec.Views.Recharge
 
             }
             // After rounding, Amount has no fraction, so 200 is written as "200".
-            string rechargeUrl = "custNameVal=" + CustName + "&custEVal=&custRMNVal=" + Mobile + "&custsmcVal=" + smartCardId + "&custID=" + CustId + "&UpiID=" + UpiValue + "&rndVal=xyz&custrcgVal=" + Amount.ToString() + "&Custmode=" + customMode;
+            string rechargeUrl = "custNameVal=" + Uri.EscapeDataString(CustName) + "&custEVal=&custRMNVal=" + Uri.EscapeDataString(Mobile) + "&custsmcVal=" + Uri.EscapeDataString(smartCardId) + "&custID=" + Uri.EscapeDataString(CustId) + "&UpiID=" + Uri.EscapeDataString(UpiValue ?? "") + "&rndVal=xyz&custrcgVal=" + Amount.ToString() + "&Custmode=" + Uri.EscapeDataString(customMode ?? "");
             var Url = new Uri("https://payments.example/mobilepreprodpg/" + rechargeUrl);
             PaymentWebView.Source = Url;
             PaymentWebView.Navigating += WebViewUrl;
