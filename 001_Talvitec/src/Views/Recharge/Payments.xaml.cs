@@ -3,6 +3,7 @@ using Talvitec.Model;
 using Talvitec.Resource;
 using Talvitec.Services;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
@@ -345,9 +346,9 @@ namespace Talvitec.Views.Recharge
         private async void ProceedButton_Clicked(object e, EventArgs eventArgs)
         {
             ProceedBtn.IsEnabled = false;
-            // Normalises the amount string using the current culture, for example "0100" becomes
+            // Normalises the amount string using the invariant culture, for example "0100" becomes
             // "100". A value that is not numeric throws here, before any request is made.
-            Amount = Convert.ToDecimal(Amount).ToString();
+            Amount = Convert.ToDecimal(Amount, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
             RechargeInitDto rechargeInitDto = new RechargeInitDto();
 
             // The order of the checks matters. buttonAction wins even if a wallet provider flag is
