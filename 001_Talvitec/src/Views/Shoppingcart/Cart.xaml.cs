@@ -38,6 +38,7 @@ namespace Talvitec.Views.Shoppingcart
         string smartCard = Preferences.Get("smartcard", "");
         public string amount = "";
         public bool isvisible;
+        Action<App> editedCallback;
         #endregion
         #region Constructor
         public Cart()
@@ -52,21 +53,29 @@ namespace Talvitec.Views.Shoppingcart
             _loginAPIServices = new LoginAPIServices();
             _rechargeAPIService = new RechargeAPIServices();
             _packagesAPIServices = new PackagesAPIServices();
-            MessagingCenter.Subscribe<App>(Application.Current as App, "IsEdited", (sender) =>
+            editedCallback = (sender) =>
             {
                  SetCart();
                 cartList.ItemsSource = null;
                 cartList.ItemsSource = Cartlist;
                 UpdateWalletBalance();
-            });
+            };
+            MessagingCenter.Subscribe<App>(this, "IsEdited", editedCallback);
 
         }
         #endregion
         #region Events
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<App>(this, "IsEdited");
+        }
         //OnApp Appearing
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            MessagingCenter.Unsubscribe<App>(this, "IsEdited");
+            MessagingCenter.Subscribe<App>(this, "IsEdited", editedCallback);
             Task.Run(() =>
             {
                 ProgressBarLoader.SetBusyStateOn("Loading");
@@ -296,12 +305,13 @@ namespace Talvitec.Views.Shoppingcart
                 if (accesstype == NetworkAccess.Internet && !IsItemDeleted)
                 {
                     var mode = GetEnumDescription(LoginType.SMC);
-                    // The balance is parsed inside the background task, so an empty CUST_BAL from
-                    // the server throws there rather than reaching the empty check below.
+                    // The balance is parsed inside the background task only when present; an empty
+                    // CUST_BAL from the server is left to the empty check below.
                     await Task.Run(async () =>
                     {
                         Login_details = await _loginAPIServices.LoginAync(smartCard, mode);
-                        TotalPrice.Walletamount = double.Parse(Login_details.CUST_BAL);
+                        if (!string.IsNullOrEmpty(Login_details.CUST_BAL))
+                            TotalPrice.Walletamount = double.Parse(Login_details.CUST_BAL);
                     });
                 }
                 else
