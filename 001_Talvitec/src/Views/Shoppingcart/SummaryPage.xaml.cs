@@ -548,9 +548,10 @@ namespace Talvitec.Views.Shoppingcart
             List<CartInputDto> cart = new List<CartInputDto>();
             List<CartInputDto> cart1 = new List<CartInputDto>();
             var GetSubscriptionlist = _packagesAPIServices.GetSubscriptionDetails(smartCard);
+            await GetSubscriptionlist;
 
-            // Blocks on the request through .Result. If PostStatus is false, both lists stay empty
-            // but the popup still opens.
+            // The request is awaited before .Result is read. If PostStatus is false, a retry
+            // message is shown and the popup does not open.
             if (GetSubscriptionlist.Result.PostStatus == true)
             {
                 var cartitem = App.Database.UnsubscribeCart_GetAllCartItems();
@@ -572,6 +573,11 @@ namespace Talvitec.Views.Shoppingcart
                     else
                         cart1.Add(new CartInputDto() { Addon_id = Int32.Parse(item.PackageID), Addon_cycle = Int32.Parse(item.Addon_Cycle), Type = "E" });
                 }
+            }
+            else
+            {
+                DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
+                return;
             }
 
             // Connectivity is checked only after the subscription request has already been made.
