@@ -26,7 +26,7 @@ namespace Talvitec.Views.Shoppingcart
         /// </summary>
         public static string Amount = "";
         public List<AddOnInputDto> inputDto = new List<AddOnInputDto>();
-        private readonly RechargeAPIServices _rechargeAPIService;
+        private readonly RechargeAPIServices _rechargeAPIService = new RechargeAPIServices();
         ResourceManager resourceManager = new ResourceManager("Talvitec.Resource.Resources", Assembly.GetExecutingAssembly());
         private string smartCard = Preferences.Get("smartcard", "");
         commonDtoCart c = new commonDtoCart();
