@@ -45,7 +45,7 @@ namespace Talvitec.Views.SunshineStorePage
         private async void PincodeEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
             SunShineStoreOutputDto _SunShineStoreOutputDto = new SunShineStoreOutputDto();
-            await Task.Run(() => IsBusy = true);
+            IsBusy = true;
             string val = e.NewTextValue;
             int length = val.Length;
             // Only a code of exactly the configured length triggers a lookup; the entry's
