@@ -157,10 +157,18 @@ namespace Talvitec
                     // The fetch runs off the UI thread, but the popup is built back on the
                     // awaiting context. The loader is turned off before the popup opens so the two
                     // do not overlap.
-                    await Task.Run(async () => { byAmountDetailsList = await GetAmountDetailsAPI(); });
-                    ProgressBarLoader.SetBusyStateOff();
-                    var rechargeViaAmountPopUp = new ByAmountRechargePopUp(byAmountDetailsList);
-                    await PopupNavigation.Instance.PushAsync(rechargeViaAmountPopUp);
+                    try
+                    {
+                        await Task.Run(async () => { byAmountDetailsList = await GetAmountDetailsAPI(); });
+                        ProgressBarLoader.SetBusyStateOff();
+                        var rechargeViaAmountPopUp = new ByAmountRechargePopUp(byAmountDetailsList);
+                        await PopupNavigation.Instance.PushAsync(rechargeViaAmountPopUp);
+                    }
+                    catch (Exception)
+                    {
+                        ProgressBarLoader.SetBusyStateOff();
+                        DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("PleaseTry"));
+                    }
                 }
                 else
                 {
@@ -551,6 +559,12 @@ namespace Talvitec
                         // The channel data arrives as a JSON list inside GenreJsonString. Only the
                         // first entry is used, and that entry replaces the response object.
                         packChannelsList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<PackChannelsListNewDto>>(packChannelsList.GenreJsonString).FirstOrDefault();
+                        if (packChannelsList == null)
+                        {
+                            ProgressBarLoader.SetBusyStateOff();
+                            IsInBusyState = false;
+                            return;
+                        }
                         var packageList = new MyFTAPackageDetailAnimationPage(new AddOnDetail
                         {
                             PackageId = packChannelsList.PackageId,
@@ -567,6 +581,10 @@ namespace Talvitec
                         ProgressBarLoader.SetBusyStateOff();
                         await Navigation.PushModalAsync(packageList);
 
+                    }
+                    else
+                    {
+                        ProgressBarLoader.SetBusyStateOff();
                     }
                 }
                 else
