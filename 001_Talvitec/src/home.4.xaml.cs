@@ -50,8 +50,8 @@ namespace Talvitec
                         ProgressBarLoader.SetBusyStateOn("Loading");
                     });
 
-                    // Navigation is pushed from a thread-pool task here, not from the UI thread.
-                    await Task.Run(async () =>
+                    // Navigation is pushed on the UI thread.
+                    await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         await Task.Delay(500);
                         //Page Content Here
