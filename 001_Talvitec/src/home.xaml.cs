@@ -391,8 +391,9 @@ namespace Talvitec
             Current_Balance.Text = user.CUST_BAL;
 
             Expiry_date.Text = this.resourceManager.GetString("Home_CurrentPack") + System.Environment.NewLine + user.dateFormat;
-            var customerName = user.CUST_FNAME.Split(' ')[0].ToLower();
-            Title = String.Concat(this.resourceManager.GetString("Home_Welcome"), " ", char.ToUpper(customerName[0]), customerName.Substring(1).ToLower());
+            var customerName = (user.CUST_FNAME ?? String.Empty).Split(' ')[0].ToLower();
+            if (customerName.Length > 0)
+                Title = String.Concat(this.resourceManager.GetString("Home_Welcome"), " ", char.ToUpper(customerName[0]), customerName.Substring(1).ToLower());
             // The count is added only when offers exist. For example, four offers give the title
             // plus "(4)", and none gives the title with a trailing space.
             OffersAndDiscountsTitle.Text = String.Concat(this.resourceManager.GetString("OffersAndDiscounts_Title"), " ",
@@ -543,10 +544,14 @@ namespace Talvitec
                         // The genre JSON holds a list and only its first entry is used. If
                         // PostStatus is true but the JSON is empty, the outer object is kept and
                         // Genrelists stays empty.
-                        PackChannelsList = JsonConvert
+                        var genrePack = JsonConvert
                             .DeserializeObject<List<PackChannelsListDto>>(PackChannelsList.GenreJsonString)
                             .FirstOrDefault();
-                        Genrelists = PackChannelsList.Genres;
+                        if (genrePack != null)
+                        {
+                            PackChannelsList = genrePack;
+                            Genrelists = PackChannelsList.Genres;
+                        }
                     }
                 }
                 else
