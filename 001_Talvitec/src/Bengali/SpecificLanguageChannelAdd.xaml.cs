@@ -319,7 +319,7 @@ namespace Talvitec.Bengali
                             items.Insert(index, obj);
 
                             // channel monthly use or not
-                            if (!string.IsNullOrEmpty(items[index].month) && items[index].month.Contains(System.Text.RegularExpressions.Regex.Match(items[index].month, @"\d+").Value) && !items[index].month.Contains("Unlimited"))
+                            if (!string.IsNullOrEmpty(items[index].month) && System.Text.RegularExpressions.Regex.IsMatch(items[index].month, @"\d+") && !items[index].month.Contains("Unlimited"))
                             {
                                 items[index].month = System.Text.RegularExpressions.Regex.Match(items[index].month, @"\d+").Value;
 

@@ -449,7 +449,7 @@ namespace Talvitec.BroadcasterBouquest
                             // Restores the row's one-month display after removal. For example,
                             // "For 3 months" at 600 becomes Month "3", then the price becomes 600
                             // / 3 = 200 and the label becomes "For 1 month".
-                            if (!string.IsNullOrEmpty(items[index].Month) && items[index].Month.Contains(System.Text.RegularExpressions.Regex.Match(items[index].Month, @"\d+").Value) && !items[index].Month.Contains("Unlimited"))
+                            if (!string.IsNullOrEmpty(items[index].Month) && System.Text.RegularExpressions.Regex.IsMatch(items[index].Month, @"\d+") && !items[index].Month.Contains("Unlimited"))
                             {
                                 items[index].Month = System.Text.RegularExpressions.Regex.Match(items[index].Month, @"\d+").Value;
                                 var month = Convert.ToInt32(items[index].Month);

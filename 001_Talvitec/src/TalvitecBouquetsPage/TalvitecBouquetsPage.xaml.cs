@@ -539,11 +539,9 @@ namespace Talvitec.TalvitecBouquetsPage
 
                             // This undoes the multi-month price on removal. It takes the first
                             // number in Month as the month count and divides the price by it. For
-                            // example, 300 "For 3 months" becomes 100 "For 1 month". Month must
-                            // contain digits unless it says "Unlimited". If it does not, the empty
-                            // match still passes Contains, Convert.ToInt32 throws, and the catch
-                            // shows "TryAgain".
-                            if (!string.IsNullOrEmpty(items[index].Month) && items[index].Month.Contains(System.Text.RegularExpressions.Regex.Match(items[index].Month, @"\d+").Value) && !items[index].Month.Contains("Unlimited"))
+                            // example, 300 "For 3 months" becomes 100 "For 1 month". A Month
+                            // without digits is left as it is.
+                            if (!string.IsNullOrEmpty(items[index].Month) && System.Text.RegularExpressions.Regex.IsMatch(items[index].Month, @"\d+") && !items[index].Month.Contains("Unlimited"))
                             {
                                 items[index].Month = System.Text.RegularExpressions.Regex.Match(items[index].Month, @"\d+").Value;
                                 int month = Convert.ToInt32(items[index].Month);

@@ -294,7 +294,7 @@ namespace Talvitec.Views.Package.ContentViews
                             // "Unlimited". It turns the cart's multi-month total back into a
                             // one-month price. For example, "For 3 month" at 300 becomes "3", then
                             // 300 / 3 = 100, labelled "For 1 month".
-                            if (!string.IsNullOrEmpty(dataList[mainIndex].channels[index].month) && dataList[mainIndex].channels[index].month.Contains(Regex.Match(dataList[mainIndex].channels[index].month, @"\d+").Value) && !dataList[mainIndex].channels[index].month.Contains("Unlimited"))
+                            if (!string.IsNullOrEmpty(dataList[mainIndex].channels[index].month) && Regex.IsMatch(dataList[mainIndex].channels[index].month, @"\d+") && !dataList[mainIndex].channels[index].month.Contains("Unlimited"))
                             {
                                 dataList[mainIndex].channels[index].month = Regex.Match(dataList[mainIndex].channels[index].month, @"\d+").Value;
                                 int month = Convert.ToInt32(dataList[mainIndex].channels[index].month);

@@ -445,7 +445,7 @@ namespace Talvitec.Views.Package.ContentViews
                             // removal. For example, "For 3 Month" at 300 becomes 100 and "For 1
                             // month". Only the first run of digits in Month is used. "Unlimited"
                             // entries are just relabelled, keeping their price.
-                            if (!string.IsNullOrEmpty(items[index].Month) && items[index].Month.Contains(Regex.Match(items[index].Month, @"\d+").Value) && !items[index].Month.Contains("Unlimited"))
+                            if (!string.IsNullOrEmpty(items[index].Month) && Regex.IsMatch(items[index].Month, @"\d+") && !items[index].Month.Contains("Unlimited"))
                             {
                                 items[index].Month = Regex.Match(items[index].Month, @"\d+").Value;
                                 int months = Convert.ToInt32(items[index].Month);
