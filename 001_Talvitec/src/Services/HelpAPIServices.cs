@@ -38,10 +38,9 @@ namespace Talvitec.Services
                
 
                 var client = new HttpClient { BaseAddress = baseAddress };
-                // .Result blocks the calling thread until the POST completes, and only the body
-                // read after it is awaited. A transport failure comes out here wrapped in an
-                // AggregateException and is caught below.
-                var results = client.PostAsync("get_Sunshine_store", response_).Result;
+                // The POST is awaited, like the body read after it. A transport failure is caught
+                // below.
+                var results = await client.PostAsync("get_Sunshine_store", response_);
                 responseData = await results.Content.ReadAsStringAsync();
                 // The log entry is written before the body is parsed, so the raw response is
                 // recorded even when parsing fails next.
@@ -156,7 +155,7 @@ namespace Talvitec.Services
             var client = new HttpClient { BaseAddress = baseAddress };
             try
             {
-                var results = client.GetAsync("get_customercareInfo").Result;
+                var results = await client.GetAsync("get_customercareInfo");
                 var responseData = await results.Content.ReadAsStringAsync();
 
                 await log.AddLog(new LogDto
@@ -235,7 +234,7 @@ namespace Talvitec.Services
             try
             {
                 var client = new HttpClient { BaseAddress = baseAddress };
-                var results = client.PostAsync("Get_Customercare_Contact", response_).Result;
+                var results = await client.PostAsync("Get_Customercare_Contact", response_);
                 var responseData = await results.Content.ReadAsStringAsync();
                 await log.AddLog(new LogDto
                 {
@@ -312,7 +311,7 @@ namespace Talvitec.Services
             var client = new HttpClient { BaseAddress = baseAddress };
             try
             {
-                var results = client.GetAsync("OEARefresh_Get_Params").Result;
+                var results = await client.GetAsync("OEARefresh_Get_Params");
                 var responseData = await results.Content.ReadAsStringAsync();
                 await log.AddLog(new LogDto
                 {
@@ -467,7 +466,7 @@ namespace Talvitec.Services
             var client = new HttpClient { BaseAddress = baseAddress };
             try
             {
-                var results = client.GetAsync("SRCreation_Data_Loading").Result;
+                var results = await client.GetAsync("SRCreation_Data_Loading");
                 var responseData = await results.Content.ReadAsStringAsync();
 
                 await log.AddLog(new LogDto

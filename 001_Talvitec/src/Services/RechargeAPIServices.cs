@@ -52,7 +52,7 @@ namespace Talvitec.Services
             {
                 // This call sends no input. The plans returned do not depend on the smartcard,
                 // which is read only for logging.
-                var response = client.GetAsync("Get_byAmount").Result;
+                var response = await client.GetAsync("Get_byAmount");
 
                 string responseData = await response.Content.ReadAsStringAsync();
 
@@ -149,7 +149,7 @@ namespace Talvitec.Services
             try
             {
                 HttpClient client = new HttpClient { BaseAddress = BaseAddress };
-                var response = client.PostAsync("Get_byMonth", q).Result;
+                var response = await client.PostAsync("Get_byMonth", q);
 
                 string responseData = await response.Content.ReadAsStringAsync();
 
@@ -248,7 +248,7 @@ namespace Talvitec.Services
             try
             {
                 HttpClient client = new HttpClient() { BaseAddress = BaseAddress };
-                var response = client.PostAsync("Get_pur_addon", q).Result;
+                var response = await client.PostAsync("Get_pur_addon", q);
 
                 responseData = await response.Content.ReadAsStringAsync();
                 await log.AddLog(new LogDto
@@ -360,7 +360,7 @@ namespace Talvitec.Services
             try
             {
                 HttpClient client = new HttpClient() { BaseAddress = BaseAddress };
-                var response = client.PostAsync("Set_Subscribe_UnSubscribe_Addon", q).Result;
+                var response = await client.PostAsync("Set_Subscribe_UnSubscribe_Addon", q);
 
                 responseData = await response.Content.ReadAsStringAsync();
                 await log.AddLog(new LogDto
@@ -590,7 +590,7 @@ namespace Talvitec.Services
             try
             {
                 HttpClient client = new HttpClient() { BaseAddress = BaseAddress };
-                var response = client.PostAsync("Get_Recharge_Init", q).Result;
+                var response = await client.PostAsync("Get_Recharge_Init", q);
 
                 string responseData = await response.Content.ReadAsStringAsync();
                 await log.AddLog(new LogDto
