@@ -1,4 +1,4 @@
-// Issue 13: contact us, store locator, complaints, set-top box refresh, chat and offers, each from the launcher.
+// Contact us, store locator, complaints, set-top box refresh, chat and offers, each from the launcher.
 using System;
 using System.IO;
 using System.Net;

@@ -1,4 +1,4 @@
-// Issue 9: home, drawer, profile, the update/inactive check, notifications, app links and the head's services,
+// Home, drawer, profile, the update/inactive check, notifications, app links and the head's services,
 // each driven from the launcher as a user would (accounts from stubs/Backend/data.json).
 using System.IO;
 using Talvitec.Launcher;

@@ -1,4 +1,4 @@
-// Issue 8: the login and account jobs, each from the launcher on the phone and servers' stand-ins.
+// The login and account jobs, each from the launcher on the phone and servers' stand-ins.
 // The servers' state is shared by the whole run: a test that changes a password or a number puts it back.
 using System;
 using System.IO;

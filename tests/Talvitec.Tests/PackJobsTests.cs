@@ -1,4 +1,4 @@
-// Issue 10: packs, cart and wallet purchase, each job driven from the start on the data file's subscribers
+// Packs, cart and wallet purchase, each job driven from the start on the data file's subscribers
 // (1000000007 MY FTA, 1000000008 buys packs, 1000000009 a small wallet, 1000000012 pays for part of its cart).
 using System;
 using System.Linq;

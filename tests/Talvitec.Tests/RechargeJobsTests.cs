@@ -1,4 +1,4 @@
-// Issue 12: recharge and payment, from the launcher against the servers' stand-in (the gateway answers unpaid
+// Recharge and payment, from the launcher against the servers' stand-in (the gateway answers unpaid
 // unless a test asks the stand-in to make the next payment succeed).
 using System;
 using System.IO;

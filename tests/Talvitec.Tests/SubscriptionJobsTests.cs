@@ -1,4 +1,4 @@
-// Issue 11: subscribed packs, unsubscribe and the current subscription, run from the launcher on the phone
+// Subscribed packs, unsubscribe and the current subscription, run from the launcher on the phone
 // stand-in against the servers' stand-in (accounts from stubs/Backend/data.json).
 using System;
 using System.IO;
