@@ -143,7 +143,7 @@ namespace Talvitec.Base_Plan
             {
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
-                    PackChannelsList = await _packagesAPIService.GetPackChannelDetailsList(basePlanDetails.PackageId.ToString(), basePlanDetails.PackageName, 4);
+                    PackChannelsList = await _packagesAPIService.GetPackChannelDetailsList(basePlanDetails.PackageId.ToString(), basePlanDetails.PackageName, Convert.ToInt32(Enums.GetEnumDescription(Enums.PackChannelDetails.BasePlan)));
 
                     if (PackChannelsList.PostStatus)
                     {

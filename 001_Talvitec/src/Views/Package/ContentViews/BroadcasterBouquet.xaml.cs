@@ -315,7 +315,7 @@ namespace Talvitec.Views.Package.ContentViews
                             {
                                 // The flag is read before query is replaced by the deserialized
                                 // item, and then copied onto the new object so it is not lost.
-                                var value = (bool)query.Broadcasterbouquets;
+                                var value = query.Broadcasterbouquets;
                                 if (!string.IsNullOrEmpty(query.GenreJsonString))
                                 {
                                     query = JsonConvert.DeserializeObject<List<PackChannelsListDto>>(query.GenreJsonString).FirstOrDefault();
