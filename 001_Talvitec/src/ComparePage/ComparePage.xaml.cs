@@ -195,16 +195,16 @@ namespace Talvitec.ComparePage
                         }
                         foreach (var result1 in packageChanneldetail2?.Genres ?? new List<Genrelist>())
                         {
-                            var ll = result1.GenreName.ToUpper();
+                            var genreName = result1.GenreName.ToUpper();
                             // Matching is case-insensitive containment, not equality. A package 2
                             // genre joins the first existing row whose name contains it. For
                             // example, "MOVIES" would match a row "HINDI MOVIES".
-                            var result11 = item.Where(x => x.LanguageName.ToLower().Contains((ll.ToLower()))).FirstOrDefault();
-                            if (result11 != null)
+                            var matchingRow = item.Where(x => x.LanguageName.ToLower().Contains((genreName.ToLower()))).FirstOrDefault();
+                            if (matchingRow != null)
                             {
-                                var aa = item.IndexOf(result11);
-                                item[aa].Package2Count = Convert.ToString(result1.Channels.Count) + " " + resourceManager.GetString("Compare_Channels");
-                                item[aa].Channels2 = result1.Channels;
+                                var rowIndex = item.IndexOf(matchingRow);
+                                item[rowIndex].Package2Count = Convert.ToString(result1.Channels.Count) + " " + resourceManager.GetString("Compare_Channels");
+                                item[rowIndex].Channels2 = result1.Channels;
                             }
                             else
                             {
