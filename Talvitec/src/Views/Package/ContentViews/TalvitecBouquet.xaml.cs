@@ -170,9 +170,9 @@ namespace Talvitec.Views.Package.ContentViews
             var cartitems = App.Database.Cart_GetAllCartItems();
             List<UnsubscribeShoppingCart> unsubscribelist = App.Database.UnsubscribeCart_GetAllCartItems();
 
-            // Waits for the async database call run on a pool thread because this method is
-            // synchronous and is called from async handlers on the UI thread.
-            SubscriptionDetailsDto Allsubscriptionlist = Task.Run(() => App.Database.GetSubscriptionDetails()).Result;
+            // Blocks on the async database call because this method is synchronous. It is called
+            // from async handlers on the UI thread.
+            SubscriptionDetailsDto Allsubscriptionlist = App.Database.GetSubscriptionDetails().Result;
             if (Allsubscriptionlist!=null && !string.IsNullOrEmpty(Allsubscriptionlist.SubscriptionListString))
             {
                 Allsubscriptionlist.subscriptionlist = JsonConvert.DeserializeObject<List<SubscriptionDetails>>(Allsubscriptionlist.SubscriptionListString);
@@ -184,7 +184,7 @@ namespace Talvitec.Views.Package.ContentViews
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
                     string smartCard = Preferences.Get("smartcard", "");
-                    Allsubscriptionlist = Task.Run(() => _packagesAPIServices.GetSubscriptionDetails(smartCard)).Result;
+                    Allsubscriptionlist = _packagesAPIServices.GetSubscriptionDetails(smartCard).Result;
                 }
                 else
                 {
