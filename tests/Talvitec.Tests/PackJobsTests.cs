@@ -55,6 +55,10 @@ namespace Talvitec.Tests
             phone.Tap("\"Suryodaya Networks\"", "SelectedIcon");
             phone.Tap("\"Suryodaya Tamil Pack\"", "addButton");
             phone.Send("tap \"1 month\"");
+            // Offline, another network does not show the packs cached for this one.
+            phone.Send("offline");
+            Assert.Contains("~ toast: No internet connection", phone.Tap("\"Bluebird Media\"", "SelectedIcon"));
+            phone.Send("online");
             phone.Send("tap BroadcasterAlacartePlusButton");
             phone.Tap("\"Sports\"", "ic_plus");
             phone.Tap("\"Cricket One\"", "addButton");
@@ -94,6 +98,10 @@ namespace Talvitec.Tests
             Assert.Contains("PackageNameLeft \"English Basic SD\"", compare);
             Assert.Contains("PackageNameRight \"MY FTA\"", compare);
             Assert.Contains("Image (http://api.dthprovider.example/logos/world_news.png)", phone.Tap("\"NEWS\"", "ic_plus.png"));
+            // Choosing a period for the left pack puts that pack in the cart as the base pack.
+            phone.Tap("PackageNameLeft", "bt_add.png").Shows("RechargePopup");
+            Assert.Contains("~ toast: Added to cart", phone.Tap("\"3 Months\""));
+            Assert.Equal(new[] { ("English Basic SD", "108", "3 Months", true) }, Cart().Select(c => (c.PackageName, c.PackageId, c.Month, c.IsBasepack)));
         }
 
         [Fact]

@@ -189,11 +189,11 @@ namespace Talvitec.BroadcasterBouquest
             else
             {
                 InternetConnection = false;
-                // The offline path reads one cached package network record and ignores networkId,
-                // so every broadcaster gets the same cached packages.
+                // The offline path reads the one cached package network record; it is used only
+                // when it holds this broadcaster's packages.
                 networkPackage = await App.Database.GetPackageNetworksDetails();
 
-                if (networkPackage != null)
+                if (networkPackage != null && networkPackage.NetworkId == networkId)
                 {
                     if (networkPackage.PostStatus)
                     {

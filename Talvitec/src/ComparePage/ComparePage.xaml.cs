@@ -196,10 +196,9 @@ namespace Talvitec.ComparePage
                         foreach (var result1 in packageChanneldetail2?.Genres ?? new List<Genrelist>())
                         {
                             var genreName = result1.GenreName.ToUpper();
-                            // Matching is case-insensitive containment, not equality. A package 2
-                            // genre joins the first existing row whose name contains it. For
-                            // example, "MOVIES" would match a row "HINDI MOVIES".
-                            var matchingRow = item.Where(x => x.LanguageName.ToLower().Contains((genreName.ToLower()))).FirstOrDefault();
+                            // Matching is case-insensitive equality. A package 2 genre joins the
+                            // existing row of the same name.
+                            var matchingRow = item.Where(x => x.LanguageName.ToLower().Equals((genreName.ToLower()))).FirstOrDefault();
                             if (matchingRow != null)
                             {
                                 var rowIndex = item.IndexOf(matchingRow);

@@ -96,14 +96,14 @@ namespace Talvitec.HelpPage
         {
             if (!IsInBusyState)
             {
+                IsInBusyState = true;
                 await Task.Run(() =>
                 {
-                    // The loader is turned on before the busy flag is set, and it is turned off on
-                    // every path at the end of the handler.
+                    // The busy flag is set before the loader is turned on, and both are cleared
+                    // on every path at the end of the handler.
                     ProgressBarLoader.SetBusyStateOn("Loading");
                 });
 
-                IsInBusyState = true;
                 ViewOtherStateEnble.IsEnabled = false;
 
                 /// When Internet is ON

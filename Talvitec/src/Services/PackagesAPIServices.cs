@@ -476,7 +476,7 @@ namespace Talvitec.Services
 
         public async Task<NetworkPackagesDto> GetPackageNetworkChannelsList(string networkId, string packageName)
         {
-            var output = new NetworkPackagesDto();
+            var output = new NetworkPackagesDto { NetworkId = networkId };
 
             var keyvalue = new KeyValuePair<string, string>[]
             {
@@ -1265,7 +1265,7 @@ namespace Talvitec.Services
 
         public async Task<NetworkPackagesDto> GetPackageNetworkChannelsListWithSearch(string networkId, string packageName, string searchKey = "")
         {
-            var output = new NetworkPackagesDto();
+            var output = new NetworkPackagesDto { NetworkId = networkId };
 
             var keyvalue = new KeyValuePair<string, string>[]
             {

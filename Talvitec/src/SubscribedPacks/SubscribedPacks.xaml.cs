@@ -607,7 +607,7 @@ namespace Talvitec.SubscribedPacks
             }
             else if (Navigation.NavigationStack.Count > 0)
             {
-                await Navigation.PopModalAsync();
+                await Navigation.PopAsync();
             }
             else
             {
@@ -657,7 +657,10 @@ namespace Talvitec.SubscribedPacks
             }
             catch (Exception)
             {
-                // Any failure while opening the details page shows the try-again toast.
+                // Any failure while opening the details page shows the try-again toast, and the
+                // page takes taps again.
+                IsInBusyState = false;
+                ProgressBarLoader.SetBusyStateOff();
                 DependencyService.Get<IMessage>().ToastMessage(resourceManager.GetString("TryAgain"));
             }
         }

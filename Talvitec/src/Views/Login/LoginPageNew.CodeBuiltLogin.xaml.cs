@@ -525,8 +525,6 @@ namespace Talvitec.Views.Login
                                              await myLoader.Hide();
                                              await Application.Current.MainPage.Navigation.PopPopupAsync();
 
-                                         }).ConfigureAwait(false);
-
                                         //Open popup
 
                                         // New Changes in Login Response - 20 Sep 23
@@ -538,6 +536,7 @@ namespace Talvitec.Views.Login
                                         // The returned task is discarded, so this method never
                                         // waits for the push to finish.
                                         _ = Application.Current.MainPage.Navigation.PushPopupAsync(myPopup_new, false);
+                                         }).ConfigureAwait(false);
                                     }
                                 }
                             }
@@ -666,13 +665,12 @@ namespace Talvitec.Views.Login
                                                             await myLoader.Hide();
                                                             await Application.Current.MainPage.Navigation.PopPopupAsync();
 
-                                                        }).ConfigureAwait(false);
-
                                                         // New Changes in Login Response - 20 Sep 23
                                                         //Open popup
                                                         CustomPopupPage myPopup_new = new CustomPopupPage(batchno: objList.batchno, regdate: objList.regdate, endDate: objList.endDate, otpchannel: objList.otpchannel, planName: objList.planname, amount: objList.lccnt, hdcnt: objList.hdcnt, nextCyclecnt: objList.nextcyclecnt, regName: objList.name, number: objList.number, numberType: (int)requestVM.numberType, isFromDashBoard: isFromDashBoard, subscriberCode: objList.subscribercode, inputNumber: (Mobileno_Entry.IsVisible == true ? phoneNumberEntry.Text.Trim() : (Crid_Entry.IsVisible == true) ? CRIDNumberEntry.Text.Trim() : SmartCardNumberEntry.Text.Trim()), isLoginResendClicked: false, planSummary: objList.plansummary);
                                                         CustomPopupPage.instance.Destroy();
                                                         _ = Application.Current.MainPage.Navigation.PushPopupAsync(myPopup_new, false);
+                                                        }).ConfigureAwait(false);
                                                     }
                                                 }
                                             }

@@ -65,8 +65,8 @@ namespace Talvitec.Views.Popups
 
         /// <summary>
         /// This constructor and the TalvitecBouquetsDto one both leave select false, so a tap adds
-        /// packagedetails to the cart. Here packagedetails keeps its default empty value, because
-        /// only pck is stored.
+        /// packagedetails to the cart. Here packagedetails is the compare slot (Package1 or
+        /// Package2) that packType names.
         /// </summary>
         public RechargePopup(List<PriceListDto> pricelist, ComparePageDto pck, string type, string packType)
         {
@@ -74,6 +74,7 @@ namespace Talvitec.Views.Popups
             comparePageDetails = pck;
             channeltype = type;
             Pack = packType;
+            packagedetails = (TalvitecBouquetsDto)Application.Current.Properties[packType == resourceManager.GetString("Pack1") ? "Package1" : "Package2"];
             // Maps each price to a row. fld_amount is the package price and fld_amount_gst is the
             // total price, and both are turned into strings with ToString().
             bymonth = (from a in pricelist

@@ -134,8 +134,8 @@ namespace Talvitec.Views.Package.ContentViews
         }
         /// <summary>
         /// PackSearchKey is sent only on the online call, so offline results ignore the pack search
-        /// text. The offline call takes no network id, so it returns whatever the database holds
-        /// for package networks.
+        /// text. Offline, the one cached package network record is used only when it holds this
+        /// network's packages.
         /// </summary>
         public async Task<List<Packages>> GetNetworkPackages(string networkId)
         {
@@ -163,7 +163,7 @@ namespace Talvitec.Views.Package.ContentViews
             else
             {
                 query = await App.Database.GetPackageNetworksDetails();
-                if (query != null)
+                if (query != null && query.NetworkId == networkId)
                 {
                     if (query.PostStatus)
                     {

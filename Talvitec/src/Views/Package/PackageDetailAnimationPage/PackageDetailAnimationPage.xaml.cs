@@ -149,6 +149,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
                 selectButton2.IsVisible = false;
             }
             addOnDetailsList = addOnDetailsListDto;
+            adddetails = addOnDetailsListDto;
             PackName.Text = addOnDetailsListDto.PackageName;
             packagename = addOnDetailsListDto.PackageName;
             id = addOnDetailsListDto.PackageId;
@@ -175,12 +176,14 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
             {
                 selectButton2.FadeTo(0, 250);
             }
-            // These subscriptions target Application.Current, so they outlive this page unless
-            // unsubscribed; each new instance adds another handler for the same messages.
+            // These subscriptions target Application.Current, so they outlive this page; each new
+            // instance first drops the handlers of the page opened before it.
+            MessagingCenter.Unsubscribe<App>(Xamarin.Forms.Application.Current, "OnPopUpClosed");
             MessagingCenter.Subscribe<App>(Xamarin.Forms.Application.Current, "OnPopUpClosed", (sender) =>
             {
                 checkComparepackage();
             });
+            MessagingCenter.Unsubscribe<App>(Xamarin.Forms.Application.Current, "OnTwoPop");
             MessagingCenter.Subscribe<App>(Xamarin.Forms.Application.Current, "OnTwoPop", (sender) =>
             {
                 // OnTwoPop pops this page modally, so it assumes the page was pushed with
@@ -189,6 +192,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
             });
             // This overload updates the price and billing label from the message payload, unlike
             // the other two overloads, which read from adddetails.
+            MessagingCenter.Unsubscribe<App, AddOnDetail>(Xamarin.Forms.Application.Current, "OnPackageDetailMonthTapClicked");
             MessagingCenter.Subscribe<App, AddOnDetail>(Xamarin.Forms.Application.Current, "OnPackageDetailMonthTapClicked", (sender, data) =>
             {
 
@@ -298,6 +302,7 @@ namespace Talvitec.Views.Package.PackageDetailAnimationPage
             {
                 selectButton2.FadeTo(0, 250);
             }
+            MessagingCenter.Unsubscribe<App, AddOnDetail>(Xamarin.Forms.Application.Current, "OnPackageDetailMonthTapClicked");
             MessagingCenter.Subscribe<App, AddOnDetail>(Xamarin.Forms.Application.Current, "OnPackageDetailMonthTapClicked", (sender, data) =>
             {
 
